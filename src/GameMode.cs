@@ -1,0 +1,11 @@
+namespace DRARAVAN.AvatarWarfare
+{
+    /// <summary>
+    /// Match rules chosen for a session.
+    /// </summary>
+    public enum GameMode
+    {
+        FreeForAll,
+        TeamDeathmatch,
+    }
+}

@@ -1,0 +1,173 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Net;
+using DRARAVAN.Drawing.Particles;
+using DRARAVAN.Audio;
+using DRARAVAN.Drawing;
+using DRARAVAN.Drawing.Animation;
+using DRARAVAN.AvatarWarfare.Net;
+
+namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
+{
+    /// <summary>
+    /// A frag grenade that bounces off the arena, detonates once its lifetime runs out and damages
+    /// only the local player, so each machine works out its own damage.
+    /// </summary>
+    public class NormalGrenade : Grenade
+    {
+
+        public NormalGrenade(Player shooter)
+            : base(shooter)
+        {
+            this.GrenadeType = GrenadeTypes.Normal;
+            // Main gravity and micro gravity are kept apart; a bounce that leaves the grenade slow
+            // zeroes both so it stays at rest.
+            this.Gravity = new Vector3(0, -10, 0);
+            this.MicroGravity = new Vector3(0, -2, 0);
+        }
+
+        protected override TimeSpan TotalLifeTime
+        {
+            get
+            {
+                return TimeSpan.FromSeconds((double)5);
+            }
+        }
+
+        public override void Update(DRARAVANGame game, GameTime gameTime)
+        {
+            if (!InHand)
+            {
+                // Only the thrower's machine sends the explode message, so one grenade makes one
+                // explosion across the session; the detonated flag stops it being sent on every
+                // later frame.
+                if (_lifeTime <= TimeSpan.Zero && _shooter == AvatarWarfareGame.Instance.LocalPlayer && !detonated)
+                {
+                    SendExplodeMessage();
+                }
+                else if (_lifeTime <= -TotalLifeTime)
+                {
+                    RemoveFromParent();
+                }
+            }
+
+            base.Update(game, gameTime);
+        }
+
+        //boom
+        public override void Explode()
+        {
+            // A grenade already removed from the scene has no parent to hold the effect emitters,
+            // so it does nothing.
+            if (this.Parent == null)
+            {
+                return;
+            }
+            this.LocalRotation = Quaternion.Identity;
+
+            if (!_game.LocalPlayer.Dead)
+            {
+                // The thrower can hurt themselves; teammates of the thrower are never damaged.
+                if (_shooter == _game.LocalPlayer || _shooter.Team != _game.LocalPlayer.Team)
+                {
+                    // The line ends one unit above the player's position, so the line-of-sight
+                    // test aims at the body rather than the feet.
+                    LineF3D line = new LineF3D(base.LocalPosition, _game.LocalPlayer.LocalPosition + Vector3.UnitY);
+                    if (line.Length < this.MaxDamageRadius)
+                    {
+                        // Any hit against the arena geometry along the line blocks all damage, so
+                        // cover fully shields the player.
+                        float? collision = _game.GameScreen._environment.arenaCollsion.CollidesWith(line);
+                        if (!collision.HasValue)
+                        {
+                            _game.GameScreen.HUD.HitByGrenade();
+                            float dam = DamageAmount;
+                            if (_game.LocalPlayer.Perk == Perks.BlastShield)
+                            {
+                                dam /= 2f;
+                            }
+                            // Damage falls linearly with distance: with a radius of 10 and a
+                            // distance of 4, the player takes 0.6 of the damage, halved again
+                            // under BlastShield.
+                            float damage = (1.0f - line.Length / MaxDamageRadius) * dam; ;
+
+                            bool dead = _game.GameScreen.HUD.ApplyDamage(damage, _shooter.Gamer.Id, base.LocalPosition);
+                            if (dead)
+                            {
+                                _game.PlayerStats.GrenadeDeaths++;
+                            }
+                            // The thrower is told of the hit whether or not the player died, so
+                            // hit counting does not depend on the kill.
+                            GrenadeHitPlayerMessage.Send(_game.LocalPlayer.Gamer, _shooter.Gamer, GrenadeTypes.Normal);
+
+                        }
+                    }
+
+                }
+
+            }
+            ParticleEmitter emit = _spashEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
+            emit.Reset();
+            emit.Emitting = true;
+            emit.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
+
+            ParticleEmitter emit2 = _sparkEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
+            emit2.Reset();
+            emit2.Emitting = true;
+            emit2.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
+
+            ParticleEmitter emit3 = _smokeEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
+            emit3.Reset();
+            emit3.Emitting = true;
+            emit3.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
+            // This reflected direction is derived from the last surface hit, which OnCollisionWith
+            // records in explodingPlane.
+            Vector3 normal = Vector3.Reflect(this.GrenadePhysics.WorldVelocity, explodingPlane.Normal);
+            normal.Normalize();
+            emit.LocalPosition = this.WorldPosition;
+            emit2.LocalPosition = this.WorldPosition;
+            emit3.LocalPosition = this.WorldPosition;
+            // The emitters are added to the grenade's parent rather than the grenade, so they
+            // outlive its removal.
+            this.Parent.Children.Add(emit);
+            this.Parent.Children.Add(emit2);
+            this.Parent.Children.Add(emit3);
+
+            base.Explode();
+        }
+
+        //bounce off what the grenade hit, and come to rest when slow enough
+        public override void OnCollisionWith(Entity e, Plane collsionPlane)
+        {
+
+            if (this.Parent != null)
+            {
+                // The last plane hit is kept so an explosion can orient itself against it.
+                explodingPlane = collsionPlane;
+                
+                // Each bounce keeps half the speed, so the grenade settles after a few bounces.
+                this.GrenadePhysics.Reflect(collsionPlane.Normal,.5f);
+                // Moving back to the previous position keeps the grenade from sinking into the
+                // surface, and skipping the next frame's collision stops it hitting the same plane
+                // twice.
+                this.LocalPosition = _lastPosition;
+                _noCollideFrame = true;
+                // The bounce sound plays only while the grenade is still moving fast; below 0.5
+                // squared speed it comes to rest silently.
+                if (this.GrenadePhysics.LocalVelocity.LengthSquared() > .5f)
+                {
+                    DRARAVAN.Audio.SoundManager.Instance.PlayInstance("Hit", this.SoundEmitter);
+                }
+                else
+                {
+
+                    this.GrenadePhysics.WorldVelocity = Vector3.Zero;
+                    this.Gravity = Vector3.Zero;
+                    this.MicroGravity = Vector3.Zero;
+                }
+            }
+        }
+
+    }
+}
