@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using DRARAVAN.AvatarWarfare.Weapons;
+using Grenades = DRARAVAN.AvatarWarfare.Weapons.Grenades;
 
 namespace DRARAVAN.AvatarWarfare
 {

@@ -322,12 +322,7 @@ namespace DRARAVAN.AvatarWarfare
                 _game.PlayerStats.PrimaryWeapon = GunID.M16;
             }
 
-            if (!_primaryWeaponScreen.GunUnlocked(GunClass.GetGunType(_game.PlayerStats.PrimaryWeapon)))
-            {
-                _game.PlayerStats.PrimaryWeapon = GunID.M16;
-            }
-
-            if (_game.PlayerStats.Sidearm != GunID.Colt)
+            if (!_sidearmScreen.GunUnlocked(GunClass.GetGunType(_game.PlayerStats.Sidearm)))
             {
                 _game.PlayerStats.Sidearm = GunID.Colt;
             }

@@ -14,7 +14,7 @@ namespace DRARAVAN.AvatarWarfare
         /// <summary>
         /// Sprites for the Icons of the perks.
         /// </summary>
-        public static DRARAVAN.Drawing.Sprite[] Sprites = new Sprite[(int)Perks.PerkCount];
+        public static DRARAVAN.Drawing.Sprite[] Sprites = new Sprite[(int)Perks.Count];
 
         /// <summary>
         /// The static constructor runs on first use of PerksManager, so AvatarWarfareGame.Instance
@@ -23,7 +23,7 @@ namespace DRARAVAN.AvatarWarfare
         /// </summary>
         static PerksManager()
         {
-            // Each slot is indexed by the enum value, so every perk below PerkCount needs an entry
+            // Each slot is indexed by the enum value, so every perk below Count needs an entry
             // here; a missed one is left null in Sprites.
             Sprites[(int)Perks.Ammo] = AvatarWarfareGame.Instance._dxtIconSprites["Ammo"];
             Sprites[(int)Perks.BlastShield] = AvatarWarfareGame.Instance._dxtIconSprites["BlastShield"];
@@ -66,7 +66,7 @@ namespace DRARAVAN.AvatarWarfare
         /// <summary>
         /// The ranks that are unlocked with each perk.
         /// </summary>
-        public static RankLevels[] UnlockRanks = new RankLevels[(int)Perks.PerkCount];
+        public static RankLevels[] UnlockRanks = new RankLevels[(int)Perks.Count];
 
         /// <summary>
         /// The perk as a display string.
@@ -109,7 +109,7 @@ namespace DRARAVAN.AvatarWarfare
                     // None shows as "Locked" rather than a perk name.
                     return "Locked";
                 default:
-                    // Any value without a case, PerkCount included, yields an empty string instead
+                    // Any value without a case, Count included, yields an empty string instead
                     // of throwing.
                     return "";
             }
@@ -172,7 +172,7 @@ namespace DRARAVAN.AvatarWarfare
             builder.Concat((int)UnlockRanks[(int)perk] + 1);
             builder.Append(" - ");
             // An out-of-range perk would fail on the array index before this point, because
-            // UnlockRanks only holds PerkCount entries.
+            // UnlockRanks only holds Count entries.
             builder.Append(RankManager.RankString(UnlockRanks[(int)perk]));
             return builder.ToString();
         }

@@ -69,6 +69,11 @@ namespace DRARAVAN.AvatarWarfare {
 
         public Team Team;
 
+        /// <summary>
+        /// The lethal and tactical grenade types this player threw last, as its grenade messages carry them.
+        /// </summary>
+        public GrenadeTypes LethalGrenadeType = GrenadeTypes.Normal, TacticalGrenadeType = GrenadeTypes.Flash;
+
         private ShieldBubble ShieldBubble;
 
         public bool IsThrowingLethalGrenade {
@@ -131,7 +136,7 @@ namespace DRARAVAN.AvatarWarfare {
         public bool Shouldering = false;
         public bool BoltGun = false;
         public bool Reloading = false;
-        public PlayerMode _playerMode = PlayerMode.Carbine;
+        public PlayerMode _playerMode = PlayerMode.Gun;
         public Entity RightHand, LeftHand;
         public GunEntity GunEntityInHand;
 
@@ -757,6 +762,7 @@ namespace DRARAVAN.AvatarWarfare {
                 LeftHand.Children.Clear();
                 Avatar.Animations.Play("Grenade_Reset", (int)AnimChannels.LeftArm, TimeSpan.Zero);
                 Grenade g = Grenade.Create(this, msg.Type);
+                if (msg.Type == GrenadeTypes.Normal || msg.Type == GrenadeTypes.Sticky) LethalGrenadeType = msg.Type; else TacticalGrenadeType = msg.Type;
                 g.UpdateCookTime(msg.CookTime);
                 Scene.Children.Add(g);
                 g.LocalPosition = msg.Location;
@@ -786,7 +792,7 @@ namespace DRARAVAN.AvatarWarfare {
                 for (int i = 0; i < Grenades.Count; i++) {
                     if (Grenades[i].ID == msg.ID) {
                         if (IsLocal) {
-                            if (Grenades[i].GrenadeType == GrenadeTypes.Frag || Grenades[i].GrenadeType == GrenadeTypes.Sticky) {
+                            if (Grenades[i].GrenadeType == GrenadeTypes.Normal || Grenades[i].GrenadeType == GrenadeTypes.Sticky) {
                                 AvatarWarfareGame.Instance.GameScreen.HUD.SingleGrenadeKills = 0;
                             }
                             if (Grenades[i].GrenadeType == GrenadeTypes.Flash) {
@@ -1247,9 +1253,9 @@ namespace DRARAVAN.AvatarWarfare {
                             (int)AnimChannels.Upper, TimeSpan.FromSeconds(0.25));
                         float diff = (float)CurrentGun.ReloadTime.TotalSeconds;
 
-                        // The RapidFire perk halves the reload time. Example: a 2 s reload with a
+                        // The SleightOfHand perk halves the reload time. Example: a 2 s reload with a
                         // 1 s clip gives speed 1 at the normal time and speed 2 with the perk.
-                        if (this.Perk == Perks.RapidFire) {
+                        if (this.Perk == Perks.SleightOfHand) {
                             diff /= 2.0f;
                         }
 
@@ -1806,7 +1812,7 @@ namespace DRARAVAN.AvatarWarfare {
             // A lethal grenade is marked ready once it has been cooked for 4 s.
             if (PlayGrenadeAnim && !ReadyToThrowGrenade) {
                 grenadeCookTime += gameTime.ElapsedGameTime;
-                if (AvatarWarfareGame.Instance.GameScreen.HUD.IsThrowingLethalGrenade &&
+                if (IsThrowingLethalGrenade &&
                     grenadeCookTime >= TimeSpan.FromSeconds(4)) {
                     ReadyToThrowGrenade = true;
                     AvatarWarfareGame.Instance.SendStateMessage = true;

@@ -90,6 +90,7 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             if (bullet == null)
             {
                 bullet = new AttractBullet(startLoc);
+                _garbage.Add(bullet);
             }
 
             // Every per-shot field must be reset here, because a reused bullet still holds its
@@ -102,9 +103,6 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             bullet._noCollideFrame = false;
 
             bullet._startLocation = startLoc;
-            // A reused bullet is added to the list again, so the list can hold the same instance
-            // more than once.
-            _garbage.Add(bullet);
             return bullet;
 
         }

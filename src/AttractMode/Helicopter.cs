@@ -156,7 +156,7 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             }
 
             // place sky in a camera -- any camera, I mean
-            _cameraIndex = _rand.Next(cameras.Count - 1);
+            _cameraIndex = _rand.Next(cameras.Count);
             cameras[_cameraIndex].Children.Add(sky);
             _sky = sky;
 
@@ -265,11 +265,11 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
                     _switchCameraTimer.Reset();
 
                     // get a new camera!
-                    int newCam = _rand.Next(cameras.Count - 1);
+                    int newCam = _rand.Next(cameras.Count);
                     // Rerolls until a different camera from the current one is chosen.
                     while (newCam == _cameraIndex)
                     {
-                        newCam = _rand.Next(cameras.Count - 1);
+                        newCam = _rand.Next(cameras.Count);
                     }
                     _cameraIndex = newCam;
                     // The sky must leave its old camera before joining the new one.

@@ -304,10 +304,10 @@ namespace DRARAVAN.AvatarWarfare.UI
                     currentAnimState = AnimationState.Reloading;
                     AnimationPlayer player = Avatar.Animations.Play(CurrentGun._reloadAnimation, 2, TimeSpan.FromSeconds(.25));
                     float time = (float)CurrentGun.ReloadTime.TotalSeconds;
-                    if (_game.LocalPlayer.Perk == Perks.Resupply)
+                    if (_game.LocalPlayer.Perk == Perks.SleightOfHand)
                         time /= 2;
                     // Speed scales the clip to last exactly the reload time; e.g. a 2 s clip with
-                    // a 1 s reload plays at 2x, and Resupply halves the time to 4x.
+                    // a 1 s reload plays at 2x, and SleightOfHand halves the time to 4x.
                     player.Speed = (float)(player.Duration.TotalSeconds / time);
                 }
             }

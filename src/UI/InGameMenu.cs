@@ -80,15 +80,15 @@ namespace DRARAVAN.AvatarWarfare.UI
             // centred vertically; otherwise it fits the height and is centred horizontally.
             if ((((float)_mapBackground.Width) / ((float)_mapBackground.Height)) > (((float)realDrawArea.Width) / ((float)realDrawArea.Height)))
             {
-                float scale = ((float)realDrawArea.Width) / ((float)_mapBackground.Width);
-                int scaledHeight = (int)(scale * _mapBackground.Height);
+                float fitScale = ((float)realDrawArea.Width) / ((float)_mapBackground.Width);
+                int scaledHeight = (int)(fitScale * _mapBackground.Height);
                 int whiteSpace = realDrawArea.Height - scaledHeight;
                 spriteFinalRect = new Rectangle(realDrawArea.Left, (whiteSpace / 2) + realDrawArea.Top, realDrawArea.Width, scaledHeight);
             }
             else
             {
-                float scale = ((float)realDrawArea.Height) / ((float)_mapBackground.Height);
-                int scaledWidth = (int)(scale * _mapBackground.Width);
+                float fitScale = ((float)realDrawArea.Height) / ((float)_mapBackground.Height);
+                int scaledWidth = (int)(fitScale * _mapBackground.Width);
                 int whiteSpace = realDrawArea.Width - scaledWidth;
                 spriteFinalRect = new Rectangle((whiteSpace / 2) + realDrawArea.Left, realDrawArea.Top, scaledWidth, realDrawArea.Height);
             }

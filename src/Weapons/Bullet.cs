@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using DRARAVAN.Net;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Audio;
 using DRARAVAN.Drawing.Collision;
 using DRARAVAN.Drawing.Drawing2D;
@@ -110,6 +111,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
             if (bullet == null)
             {
                 bullet = new Bullet(shooter);
+                _garbage.Add(bullet);
             }
 
             bullet._hitWater = false;
@@ -124,9 +126,6 @@ namespace DRARAVAN.AvatarWarfare.Weapons
             bullet._firstUpdate = true;
             bullet._noCollideFrame = false;
             bullet.GunFiredFrom = shooter.CurrentGun;
-            // This adds the bullet to the pool again even when it was taken from the pool, so a
-            // reused bullet appears in the list more than once.
-            _garbage.Add(bullet);
             return bullet;
         }
 
@@ -306,6 +305,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                                 }
 
                                 LocalPosition = shootLine.GetValue(dist.Value);
+                                shootLine = new LineF3D(shootLine.GetValue(0), LocalPosition);
                                 p = triCol.GetPlane();
                                 e = c;
                         }
@@ -349,6 +349,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                             }
                             e = c;
                             LocalPosition = shootLine.GetValue(dist);
+                            shootLine = new LineF3D(shootLine.GetValue(0), LocalPosition);
                             Vector3 a = new Vector3(c.LocalPosition.X, 0, c.LocalPosition.Z);
                             Vector3 b = new Vector3(LocalPosition.X, 0, LocalPosition.Z);
                             Vector3 forward = a - b;
@@ -383,7 +384,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                 SoundManager.Instance.PlayInstance("Splash", Emitter);
                 waterSplash.DrawPriority = 6;
             }
-                // Only the last candidate that set e is reported, with its plane.
+                // The nearest hit, the last to set e, is reported with its plane.
                 if (e != null)
                     OnCollisionWith(e, p);
                 // The current position becomes the start of next frame's segment.

@@ -6,6 +6,7 @@ using DRARAVAN.Drawing.Lights;
 using DRARAVAN.Drawing.Particles;
 using DRARAVAN.Timers;
 using DRARAVAN.AvatarWarfare.Net;
+using Microsoft.Xna.Framework.Net;
 using DRARAVAN.Drawing.Collision;
 
 namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
@@ -73,7 +74,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
         protected override ParticleEmitter CreateTrailEffect(Color color)
         {
             ParticleEmitter trailEffect = _trailEffectECM.CreateEmitter(AvatarWarfareGame.Instance);
-            trailEffect.DrawPriority = (int)(DRARAVAN.AvatarWarfare.Environment.World.DrawPriority.Weapons);
+            trailEffect.DrawPriority = (int)DrawPriorities.Effects;
             trailEffect.EntityColor = color;
             trailEffect.Emitting = true;
             return trailEffect;
@@ -142,7 +143,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                                 // The shield change must reach the other peers through the next
                                 // state message.
                                 _game.SendStateMessage = true;
-                                GrenadeHitPlayerMessage.Send(AvatarWarfareGame.Instance.LocalPlayer.Gamer, _shooter.Gamer, GrenadeTypes.ECM);
+                                GrenadeHitPlayerMessage.Send((LocalNetworkGamer)AvatarWarfareGame.Instance.LocalPlayer.Gamer, _shooter.Gamer, GrenadeTypes.ECM);
                             }
                         }
                     }

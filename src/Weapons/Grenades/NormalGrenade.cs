@@ -99,7 +99,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                             }
                             // The thrower is told of the hit whether or not the player died, so
                             // hit counting does not depend on the kill.
-                            GrenadeHitPlayerMessage.Send(_game.LocalPlayer.Gamer, _shooter.Gamer, GrenadeTypes.Normal);
+                            GrenadeHitPlayerMessage.Send((LocalNetworkGamer)_game.LocalPlayer.Gamer, _shooter.Gamer, GrenadeTypes.Normal);
 
                         }
                     }
