@@ -1,0 +1,22 @@
+// Stand-in for XNA 4.0's GamerServices AvatarBone, which MonoGame lacks: the bones of the 71-bone avatar skeleton the game names or casts.
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    /// <summary>
+    /// A bone of the avatar skeleton (AvatarRenderer.BoneCount bones, Root = 0, parents before children).
+    /// Only the bones the game uses are named. The game casts 41 and 48 for the left- and right-hand attach
+    /// bones, which are SpecialLeft and SpecialRight.
+    /// </summary>
+    public enum AvatarBone
+    {
+        Root = 0,
+        BackLower = 1,
+        BackUpper = 4,
+        Neck = 7,
+        CollarLeft = 8,
+        CollarRight = 9,
+        HandRight = 34,
+        SpecialLeft = 41,
+        RightIndexFinger1 = 43,
+        SpecialRight = 48,
+    }
+}

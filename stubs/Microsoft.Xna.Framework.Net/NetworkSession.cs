@@ -1,0 +1,501 @@
+// Stand-in for XNA 4.0's Net NetworkSession (System Link and matchmaking), which MonoGame lacks: sessions hosted, found and joined inside this process.
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework.GamerServices;
+
+namespace Microsoft.Xna.Framework.Net
+{
+    /// <summary>
+    /// One machine's view of a network game. Create hosts a game in this process; Find lists the hosted games
+    /// of a kind whose properties match and that have room; Join gives a new session object on the same game,
+    /// in which the host's gamers are remote and the joiner's local. Gamer arrivals and departures, packets and
+    /// the end of the game reach a session object in order at its Update.
+    /// </summary>
+    public sealed class NetworkSession : IDisposable
+    {
+        private readonly NetworkGame _game;
+        private readonly List<NetworkGamer> _allGamers = new List<NetworkGamer>();
+        private readonly List<LocalNetworkGamer> _localGamers = new List<LocalNetworkGamer>();
+        private readonly List<NetworkGamer> _remoteGamers = new List<NetworkGamer>();
+        private readonly GamerCollection<NetworkGamer> _allGamerCollection;
+        private readonly GamerCollection<LocalNetworkGamer> _localGamerCollection;
+        private readonly GamerCollection<NetworkGamer> _remoteGamerCollection;
+        private readonly Queue<Action> _incoming = new Queue<Action>();
+        private bool _isDisposed;
+
+        private NetworkSession(NetworkGame game)
+        {
+            _game = game;
+            _allGamerCollection = new GamerCollection<NetworkGamer>(_allGamers);
+            _localGamerCollection = new GamerCollection<LocalNetworkGamer>(_localGamers);
+            _remoteGamerCollection = new GamerCollection<NetworkGamer>(_remoteGamers);
+        }
+
+        /// <summary>
+        /// Raised at Update for each gamer who joined, including, after Create or Join, every gamer already there.
+        /// </summary>
+        public event EventHandler<GamerJoinedEventArgs> GamerJoined;
+
+        /// <summary>
+        /// Raised at Update for each gamer who left.
+        /// </summary>
+        public event EventHandler<GamerLeftEventArgs> GamerLeft;
+
+        /// <summary>
+        /// Raised at Update once the host has ended the game.
+        /// </summary>
+        public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
+
+        /// <summary>
+        /// Raised when a gamer accepts an invitation: never, as there are no invitations here.
+        /// </summary>
+        public static event EventHandler<InviteAcceptedEventArgs> InviteAccepted
+        {
+            add { }
+            remove { }
+        }
+
+        /// <summary>
+        /// Every gamer in the session, the host first.
+        /// </summary>
+        public GamerCollection<NetworkGamer> AllGamers
+        {
+            get { return _allGamerCollection; }
+        }
+
+        /// <summary>
+        /// The gamers who play on this session object.
+        /// </summary>
+        public GamerCollection<LocalNetworkGamer> LocalGamers
+        {
+            get { return _localGamerCollection; }
+        }
+
+        /// <summary>
+        /// The gamers who play on other session objects.
+        /// </summary>
+        public GamerCollection<NetworkGamer> RemoteGamers
+        {
+            get { return _remoteGamerCollection; }
+        }
+
+        /// <summary>
+        /// The host, or null if this session object does not know it (yet).
+        /// </summary>
+        public NetworkGamer Host
+        {
+            get
+            {
+                foreach (NetworkGamer gamer in _allGamers)
+                {
+                    if (gamer.IsHost)
+                    {
+                        return gamer;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// True on the host's session object.
+        /// </summary>
+        public bool IsHost
+        {
+            get
+            {
+                foreach (LocalNetworkGamer gamer in _localGamers)
+                {
+                    if (gamer.IsHost)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        public bool IsDisposed
+        {
+            get { return _isDisposed; }
+        }
+
+        /// <summary>
+        /// Kept as set. The stand-in never migrates the host: the host leaving ends the game.
+        /// </summary>
+        public bool AllowHostMigration { get; set; }
+
+        /// <summary>
+        /// Kept as set. The stand-in has no game-in-progress state, so joining is always allowed while there is room.
+        /// </summary>
+        public bool AllowJoinInProgress { get; set; }
+
+        /// <summary>
+        /// The game's properties, shared by every session object of the game.
+        /// </summary>
+        public NetworkSessionProperties SessionProperties
+        {
+            get { return _game.Properties; }
+        }
+
+        public NetworkSessionType SessionType
+        {
+            get { return _game.SessionType; }
+        }
+
+        /// <summary>
+        /// Hosts a game for the given local gamers; the first is the host.
+        /// </summary>
+        public static NetworkSession Create(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers, int maxGamers, int privateGamerSlots, NetworkSessionProperties sessionProperties)
+        {
+            List<SignedInGamer> gamers = ToLocalGamerList(localGamers);
+            if (gamers.Count > maxGamers)
+            {
+                throw new ArgumentOutOfRangeException("maxGamers");
+            }
+            lock (NetworkGame.Sync)
+            {
+                NetworkGame game = new NetworkGame(sessionType, maxGamers, sessionProperties);
+                NetworkSession session = Enter(game, gamers);
+                NetworkGame.Hosted.Add(game);
+                return session;
+            }
+        }
+
+        public static IAsyncResult BeginCreate(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers, int maxGamers, int privateGamerSlots, NetworkSessionProperties sessionProperties, AsyncCallback callback, object asyncState)
+        {
+            return StandInAsyncResult.Start(() => Create(sessionType, localGamers, maxGamers, privateGamerSlots, sessionProperties), callback, asyncState);
+        }
+
+        public static NetworkSession EndCreate(IAsyncResult result)
+        {
+            return StandInAsyncResult.End<NetworkSession>(result);
+        }
+
+        /// <summary>
+        /// Lists the hosted games of the given kind whose properties match every property set in the search
+        /// and that have room for the local gamers.
+        /// </summary>
+        public static AvailableNetworkSessionCollection Find(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers, NetworkSessionProperties searchProperties)
+        {
+            List<SignedInGamer> gamers = ToLocalGamerList(localGamers);
+            List<AvailableNetworkSession> found = new List<AvailableNetworkSession>();
+            lock (NetworkGame.Sync)
+            {
+                foreach (NetworkGame game in NetworkGame.Hosted)
+                {
+                    if (game.SessionType == sessionType &&
+                        game.Gamers.Count + gamers.Count <= game.MaxGamers &&
+                        game.Properties.Matches(searchProperties))
+                    {
+                        found.Add(new AvailableNetworkSession(game, gamers, game.Host.SignedInGamer.Gamertag));
+                    }
+                }
+            }
+            return new AvailableNetworkSessionCollection(found);
+        }
+
+        public static IAsyncResult BeginFind(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers, NetworkSessionProperties searchProperties, AsyncCallback callback, object asyncState)
+        {
+            return StandInAsyncResult.Start(() => Find(sessionType, localGamers, searchProperties), callback, asyncState);
+        }
+
+        public static AvailableNetworkSessionCollection EndFind(IAsyncResult result)
+        {
+            return StandInAsyncResult.End<AvailableNetworkSessionCollection>(result);
+        }
+
+        /// <summary>
+        /// Joins a found game with the local gamers of the search: a new session object on the same game.
+        /// </summary>
+        public static NetworkSession Join(AvailableNetworkSession availableSession)
+        {
+            if (availableSession == null)
+            {
+                throw new ArgumentNullException("availableSession");
+            }
+            lock (NetworkGame.Sync)
+            {
+                NetworkGame game = availableSession.Game;
+                if (game.Ended)
+                {
+                    throw new InvalidOperationException("The session is no longer available.");
+                }
+                if (game.Gamers.Count + availableSession.LocalGamers.Count > game.MaxGamers)
+                {
+                    throw new InvalidOperationException("The session is full.");
+                }
+                return Enter(game, availableSession.LocalGamers);
+            }
+        }
+
+        public static IAsyncResult BeginJoin(AvailableNetworkSession availableSession, AsyncCallback callback, object asyncState)
+        {
+            return StandInAsyncResult.Start(() => Join(availableSession), callback, asyncState);
+        }
+
+        public static NetworkSession EndJoin(IAsyncResult result)
+        {
+            return StandInAsyncResult.End<NetworkSession>(result);
+        }
+
+        /// <summary>
+        /// Joins the game of an accepted invitation: fails, as there are no invitations here.
+        /// </summary>
+        public static NetworkSession JoinInvited(IEnumerable<SignedInGamer> localGamers)
+        {
+            throw new InvalidOperationException("There is no invitation to accept.");
+        }
+
+        public static IAsyncResult BeginJoinInvited(IEnumerable<SignedInGamer> localGamers, AsyncCallback callback, object asyncState)
+        {
+            return StandInAsyncResult.Start(() => JoinInvited(localGamers), callback, asyncState);
+        }
+
+        public static NetworkSession EndJoinInvited(IAsyncResult result)
+        {
+            return StandInAsyncResult.End<NetworkSession>(result);
+        }
+
+        /// <summary>
+        /// Takes in, in order, what reached this session object since the last Update: gamers joining
+        /// (GamerJoined), packets (made available to ReceiveData), gamers leaving (GamerLeft) and the end of the
+        /// game (SessionEnded).
+        /// </summary>
+        public void Update()
+        {
+            Action[] incoming;
+            lock (NetworkGame.Sync)
+            {
+                incoming = _incoming.ToArray();
+                _incoming.Clear();
+            }
+            foreach (Action action in incoming)
+            {
+                if (_isDisposed)
+                {
+                    break;
+                }
+                action();
+            }
+        }
+
+        /// <summary>
+        /// Leaves the game. The others see this object's gamers leave; if it is the host's, the game ends for all.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (NetworkGame.Sync)
+            {
+                if (_isDisposed)
+                {
+                    return;
+                }
+                _isDisposed = true;
+                _incoming.Clear();
+                _game.Members.Remove(this);
+                if (_game.Ended)
+                {
+                    // Already ended by the host: nobody is left to tell.
+                }
+                else if (_game.Host.Owner == this)
+                {
+                    _game.End();
+                    foreach (NetworkSession member in _game.Members)
+                    {
+                        NetworkSession session = member;
+                        session.Post(() => session.RaiseSessionEnded(NetworkSessionEndReason.HostEndedSession));
+                    }
+                }
+                else
+                {
+                    List<byte> leaving = new List<byte>();
+                    _game.Gamers.RemoveAll(entry =>
+                    {
+                        if (entry.Owner == this)
+                        {
+                            leaving.Add(entry.Id);
+                            return true;
+                        }
+                        return false;
+                    });
+                    foreach (NetworkSession member in _game.Members)
+                    {
+                        NetworkSession session = member;
+                        foreach (byte id in leaving)
+                        {
+                            byte leavingId = id;
+                            session.Post(() => session.RemoveGamer(leavingId));
+                        }
+                    }
+                }
+            }
+            foreach (NetworkGamer gamer in _allGamers)
+            {
+                gamer.IsDisposed = true;
+                if (gamer.IsLocal)
+                {
+                    gamer.HasLeftSession = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Queues a packet from a local gamer for every gamer of the game, or for one.
+        /// </summary>
+        internal void Send(LocalNetworkGamer sender, byte[] data, NetworkGamer recipient)
+        {
+            lock (NetworkGame.Sync)
+            {
+                if (_isDisposed || _game.Ended)
+                {
+                    return;
+                }
+                byte senderId = sender.Id;
+                foreach (NetworkGame.GamerEntry entry in _game.Gamers)
+                {
+                    if (recipient == null || entry.Id == recipient.Id)
+                    {
+                        NetworkSession owner = entry.Owner;
+                        byte recipientId = entry.Id;
+                        owner.Post(() => owner.Deliver(recipientId, senderId, data));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds the local gamers to the game as a new session object, tells the other session objects, and
+        /// queues GamerJoined for every gamer of the game. The caller holds NetworkGame.Sync.
+        /// </summary>
+        private static NetworkSession Enter(NetworkGame game, IList<SignedInGamer> localGamers)
+        {
+            NetworkSession session = new NetworkSession(game);
+            foreach (SignedInGamer gamer in localGamers)
+            {
+                NetworkGame.GamerEntry entry = game.AddGamer(gamer, session);
+                foreach (NetworkSession member in game.Members)
+                {
+                    NetworkSession other = member;
+                    other.Post(() => other.RaiseGamerJoined(other.AddGamer(entry)));
+                }
+            }
+            game.Members.Add(session);
+            foreach (NetworkGame.GamerEntry entry in game.Gamers)
+            {
+                NetworkGamer view = session.AddGamer(entry);
+                session.Post(() => session.RaiseGamerJoined(view));
+            }
+            return session;
+        }
+
+        private static List<SignedInGamer> ToLocalGamerList(IEnumerable<SignedInGamer> localGamers)
+        {
+            if (localGamers == null)
+            {
+                throw new ArgumentNullException("localGamers");
+            }
+            List<SignedInGamer> gamers = new List<SignedInGamer>();
+            foreach (SignedInGamer gamer in localGamers)
+            {
+                if (gamer == null)
+                {
+                    throw new ArgumentException("A local gamer is null.", "localGamers");
+                }
+                gamers.Add(gamer);
+            }
+            if (gamers.Count == 0)
+            {
+                throw new ArgumentException("At least one local gamer is needed.", "localGamers");
+            }
+            return gamers;
+        }
+
+        /// <summary>
+        /// Queues something for this session object's next Update. The caller holds NetworkGame.Sync.
+        /// </summary>
+        private void Post(Action action)
+        {
+            if (!_isDisposed)
+            {
+                _incoming.Enqueue(action);
+            }
+        }
+
+        private NetworkGamer AddGamer(NetworkGame.GamerEntry entry)
+        {
+            NetworkGamer gamer;
+            if (entry.Owner == this)
+            {
+                LocalNetworkGamer local = new LocalNetworkGamer(this, entry.Id, entry.SignedInGamer, entry.IsHost);
+                _localGamers.Add(local);
+                gamer = local;
+            }
+            else
+            {
+                gamer = new NetworkGamer(this, entry.Id, entry.SignedInGamer.Gamertag, entry.IsHost, false);
+                _remoteGamers.Add(gamer);
+            }
+            _allGamers.Add(gamer);
+            return gamer;
+        }
+
+        private NetworkGamer FindGamer(byte id)
+        {
+            foreach (NetworkGamer gamer in _allGamers)
+            {
+                if (gamer.Id == id)
+                {
+                    return gamer;
+                }
+            }
+            return null;
+        }
+
+        private void RemoveGamer(byte id)
+        {
+            NetworkGamer gamer = FindGamer(id);
+            if (gamer == null)
+            {
+                return;
+            }
+            _allGamers.Remove(gamer);
+            _remoteGamers.Remove(gamer);
+            gamer.HasLeftSession = true;
+            gamer.IsDisposed = true;
+            EventHandler<GamerLeftEventArgs> handler = GamerLeft;
+            if (handler != null)
+            {
+                handler(this, new GamerLeftEventArgs(gamer));
+            }
+        }
+
+        private void Deliver(byte recipientId, byte senderId, byte[] data)
+        {
+            LocalNetworkGamer recipient = FindGamer(recipientId) as LocalNetworkGamer;
+            NetworkGamer sender = FindGamer(senderId);
+            if (recipient != null && sender != null)
+            {
+                recipient.Receive(sender, data);
+            }
+        }
+
+        private void RaiseGamerJoined(NetworkGamer gamer)
+        {
+            EventHandler<GamerJoinedEventArgs> handler = GamerJoined;
+            if (handler != null)
+            {
+                handler(this, new GamerJoinedEventArgs(gamer));
+            }
+        }
+
+        private void RaiseSessionEnded(NetworkSessionEndReason reason)
+        {
+            EventHandler<NetworkSessionEndedEventArgs> handler = SessionEnded;
+            if (handler != null)
+            {
+                handler(this, new NetworkSessionEndedEventArgs(reason));
+            }
+        }
+    }
+}
