@@ -261,6 +261,7 @@ namespace DRARAVAN
                 ActiveAchievements.CheckAchievements();
             }
             UpdateNetworkSession(gameTime);
+            DRARAVAN.Audio.SoundManager.Instance.Update();
             base.Update(gameTime);
         }
 

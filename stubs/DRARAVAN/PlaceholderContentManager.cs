@@ -45,6 +45,11 @@ namespace DRARAVAN
         {
         }
 
+        /// <summary>
+        /// The asset from its .xnb, or else its placeholder (one per name, made on first load);
+        /// a name outside the content set, or a T other than its kind, throws
+        /// ContentLoadException.
+        /// </summary>
         public override T Load<T>(string assetName)
         {
             string name = assetName.Replace('/', '\\');

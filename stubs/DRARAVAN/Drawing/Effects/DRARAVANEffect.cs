@@ -90,15 +90,17 @@ namespace DRARAVAN.Drawing.Effects
                 if (p.Count == 0)
                 {
                     WriteParameterTail(writer, p.Type, p.Columns);
-                    continue;
                 }
-                writer.Write(p.Count); // array elements, then no structure members
-                for (int i = 0; i < p.Count; i++)
+                else
                 {
-                    WriteParameterHead(writer, p.Class, p.Type, "", p.Columns);
-                    WriteParameterTail(writer, p.Type, p.Columns);
+                    writer.Write(p.Count); // array elements, then no structure members
+                    for (int i = 0; i < p.Count; i++)
+                    {
+                        WriteParameterHead(writer, p.Class, p.Type, "", p.Columns);
+                        WriteParameterTail(writer, p.Type, p.Columns);
+                    }
+                    writer.Write(0);
                 }
-                writer.Write(0);
             }
 
             writer.Write(TechniqueNames.Length);

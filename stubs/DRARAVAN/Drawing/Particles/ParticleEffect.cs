@@ -17,7 +17,7 @@ namespace DRARAVAN.Drawing.Particles
         {
             ParticleLifeTime = TimeSpan.FromSeconds(1);
             ParticlesPerSecond = 30f;
-            EmitterLifeTime = TimeSpan.Zero;
+            EmitterLifeTime = TimeSpan.FromSeconds(0.5);
         }
 
         /// <summary>
@@ -31,9 +31,10 @@ namespace DRARAVAN.Drawing.Particles
         public float ParticlesPerSecond { get; set; }
 
         /// <summary>
-        /// How long an emitter emits after Reset before it stops by itself and, once its last
-        /// particle is gone, removes itself from its parent (a burst). Zero: it emits for as long
-        /// as Emitting is set and stays attached (a trail).
+        /// How long an emitter emits (counted while Emitting, from Reset) before it stops by itself
+        /// and, once its last particle is gone, removes itself from its parent: a burst (the
+        /// default, 0.5 s). Zero: it emits for as long as Emitting is set and stays attached (a
+        /// trail).
         /// </summary>
         public TimeSpan EmitterLifeTime { get; set; }
 

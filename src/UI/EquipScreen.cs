@@ -1,0 +1,110 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using DRARAVAN.Audio;
+using DRARAVAN.Input;
+using DRARAVAN.Drawing;
+using DRARAVAN.Drawing.UI;
+using DRARAVAN.AvatarWarfare.Weapons;
+using DRARAVAN.AvatarWarfare.Weapons.Grenades;
+
+namespace DRARAVAN.AvatarWarfare.UI
+{
+    /// <summary>
+    /// The loadout menu inside EquipScreenGroup. selectedIndex: 0 primary, 1 sidearm, 2 lethal
+    /// grenade, 3 tactical grenade, 4 perk, 5 killstreaks; A opens the entry's screen, B closes.
+    /// </summary>
+    class EquipScreen : Screen
+    {
+        static readonly string[] Entries = { "Primary", "Sidearm", "Lethal", "Tactical", "Perk", "Tagstreaks" };
+
+        AvatarWarfareGame _game;
+        public int selectedIndex = 0;
+
+        public EquipScreen(AvatarWarfareGame game)
+            : base(true, true)
+        {
+            _game = game;
+        }
+
+        protected override void OnPlayerInput(InputManager inputManager, GameController controller, KeyboardInput chatPad, GameTime gameTime)
+        {
+            const float stickOffThreshhold = 0.25f;
+
+            if (controller.PressedDPad.Down ||
+                (controller.CurrentState.ThumbSticks.Left.Y < -stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y > -stickOffThreshhold))
+            {
+                SoundManager.Instance.PlayInstance("Click");
+                selectedIndex = (selectedIndex + 1) % Entries.Length;
+            }
+
+            if (controller.PressedDPad.Up ||
+                (controller.CurrentState.ThumbSticks.Left.Y > stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y < stickOffThreshhold))
+            {
+                SoundManager.Instance.PlayInstance("Click");
+                selectedIndex = (selectedIndex + Entries.Length - 1) % Entries.Length;
+            }
+
+            if (controller.PressedButtons.B || controller.PressedButtons.Back)
+            {
+                // Closes the whole loadout group, which sits on the game's UI group.
+                SoundManager.Instance.PlayInstance("Click");
+                _game.GameScreen._uiGroup.PopScreen();
+            }
+
+            if (controller.PressedButtons.A || controller.PressedButtons.Start)
+            {
+                SoundManager.Instance.PlayInstance("Click");
+                switch (selectedIndex)
+                {
+                    case 0: _game.GameScreen.ShowPrimaryWeaponScreen(); break;
+                    case 1: _game.GameScreen.ShowSidearmScreen(); break;
+                    case 2: _game.GameScreen.ShowLethalGrenadeScreen(); break;
+                    case 3: _game.GameScreen.ShowTacticalGrenadeScreen(); break;
+                    case 4: _game.GameScreen.ShowPerksScreen(); break;
+                    case 5: _game.GameScreen.ShowKillstreaksMenu(); break;
+                }
+            }
+
+            base.OnPlayerInput(inputManager, controller, chatPad, gameTime);
+        }
+
+        /// <summary>
+        /// What each entry currently holds.
+        /// </summary>
+        private string EntryValue(int index)
+        {
+            AWPlayerStats stats = _game.PlayerStats;
+            switch (index)
+            {
+                case 0: return GunClass.GetGunType(stats.PrimaryWeapon).GunName;
+                case 1: return GunClass.GetGunType(stats.Sidearm).GunName;
+                case 2: return Grenade.GrenadeName(stats.LethalGrenade);
+                case 3: return Grenade.GrenadeName(stats.TacticalGrenade);
+                case 4: return PerksManager.PerkString(stats.Perk);
+                default: return stats.KillstreaksList.Count.ToString();
+            }
+        }
+
+        public override void Draw(GraphicsDevice device, SpriteBatch spriteBatch, GameTime gameTime)
+        {
+            Rectangle titleSafeArea = device.Viewport.TitleSafeArea;
+            Vector2 position = new Vector2(titleSafeArea.Left + 40, 130);
+
+            spriteBatch.Begin();
+            DrawingTools.DrawOutlinedText(spriteBatch, _game._largeSpaceFont, "Loadout", position, AWColors.MenuLightTurquoise, Color.Black, 1);
+            position.Y += _game._largeSpaceFont.LineSpacing;
+            for (int i = 0; i < Entries.Length; i++)
+            {
+                Color color = selectedIndex == i ? AWColors.MenuBurntOrange : AWColors.MenuDarkTurquoise;
+                if (selectedIndex == i)
+                    spriteBatch.Draw(_game.DummyTexture, new Rectangle((int)position.X - 5, (int)position.Y + 2, 420, 25), new Color(0.3f, 0.3f, 0.3f, 0.3f));
+                DrawingTools.DrawOutlinedText(spriteBatch, _game._medFont, Entries[i] + ": " + EntryValue(i), position, color, Color.Black, 1);
+                position.Y += _game._medFont.LineSpacing;
+            }
+            spriteBatch.End();
+
+            base.Draw(device, spriteBatch, gameTime);
+        }
+    }
+}
