@@ -3,8 +3,13 @@
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
+using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
 using DRARAVAN.AvatarWarfare;
+using DRARAVAN.AvatarWarfare.UI;
+using DRARAVAN.Drawing.UI;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -132,6 +137,89 @@ namespace Game.Tests
             e[12] = (byte)(type == 0x300 ? 1 : 0);
             BitConverter.GetBytes(sym).CopyTo(e, 20);
             Assert.Equal(1, SDL_PushEvent(e));
+        }
+
+        /// <summary>
+        /// Holds a key down for the given number of frames.
+        /// </summary>
+        public void Hold(Keys key, int frames)
+        {
+            PushKey(0x300, key);
+            Frames(frames);
+            PushKey(0x301, key);
+            Frames(3);
+        }
+
+        /// <summary>
+        /// Clicks a mouse button in the middle of the window through the X server, as a mouse would.
+        /// </summary>
+        public void Click(int button)
+        {
+            foreach (string step in new[] { "mousemove 640 360 mousedown " + button, "mouseup " + button })
+            {
+                using (Process p = Process.Start("xdotool", step))
+                    p.WaitForExit();
+                Frames(3);
+            }
+        }
+
+        public MenuItemElement Focused(MenuScreen menu)
+        {
+            return (MenuItemElement)typeof(MenuScreen).GetField("_focused", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+        }
+
+        /// <summary>
+        /// Moves the menu's focus down to the item with the tag and selects it with Enter.
+        /// </summary>
+        public void Choose(MenuScreen menu, object tag)
+        {
+            for (int i = 0; i < 12 && !OnGame(() => Focused(menu) != null && Equals(Focused(menu).Tag, tag)); i++)
+                Press(Keys.Down);
+            Press(Keys.Enter);
+        }
+
+        public bool AtMainMenu()
+        {
+            return Game.FrontEnd != null && Game.ScreenManager.CurrentScreen == Game.FrontEnd && Game.FrontEnd._uiGroup.CurrentScreen is MainMenu;
+        }
+
+        /// <summary>
+        /// Brings the game to the main menu: signs in from the start screen, or leaves a match.
+        /// </summary>
+        public void ToMainMenu()
+        {
+            WaitUntil(() => Game.FrontEnd != null && (Game.ScreenManager.CurrentScreen == Game.FrontEnd ||
+                Game.ScreenManager.CurrentScreen == Game.GameScreen), 120, "the front end");
+            if (OnGame(() => Game.GameScreen != null && Game.ScreenManager.CurrentScreen == Game.GameScreen))
+            {
+                OnGame(() => Game.EndGame());
+            }
+            if (OnGame(() => Game.FrontEnd._uiGroup.CurrentScreen is StartScreen))
+            {
+                if (OnGame(() => Gamer.SignedInGamers.Count == 0))
+                    Press(Keys.Enter);
+                WaitUntil(() => Gamer.SignedInGamers.Count == 1, 10, "the sign-in");
+                Press(Keys.Enter);
+            }
+            WaitUntil(AtMainMenu, 30, "the main menu");
+        }
+
+        /// <summary>
+        /// Brings the game into a practice match with the local player spawned.
+        /// </summary>
+        public void InMatch()
+        {
+            if (OnGame(() => Game.CurrentGameState == GameState.Playing && Game.GameScreen._uiGroup.CurrentScreen is InGameHUD))
+                return;
+            if (OnGame(() => Game.CurrentGameState == GameState.InMenus))
+            {
+                ToMainMenu();
+                MainMenu menu = OnGame(() => (MainMenu)Game.FrontEnd._uiGroup.CurrentScreen);
+                Choose(menu, MainMenuItems.PlayLocally);
+            }
+            WaitUntil(() => Game.CurrentGameState == GameState.ReadyToRespawn && Game.GameScreen._uiGroup.CurrentScreen is SummaryScreen, 30, "the scoreboard");
+            Press(Keys.Space);
+            WaitUntil(() => Game.CurrentGameState == GameState.Playing && Game.GameScreen._uiGroup.CurrentScreen is InGameHUD, 10, "the spawn");
         }
 
         public void Dispose()

@@ -1,7 +1,5 @@
 using DRARAVAN.AvatarWarfare;
-using DRARAVAN.AvatarWarfare.UI;
 using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Game.Tests
@@ -19,15 +17,10 @@ namespace Game.Tests
         [Fact]
         public void StartKeySignsInThenOpensTheMainMenu()
         {
-            AvatarWarfareGame game = _fixture.Game;
-            _fixture.WaitUntil(() => game.FrontEnd != null && game.ScreenManager.CurrentScreen == game.FrontEnd && game.FrontEnd._uiGroup.CurrentScreen is StartScreen, 120, "the start screen");
-
-            _fixture.Press(Keys.Enter);
-            _fixture.WaitUntil(() => Gamer.SignedInGamers.Count == 1, 10, "the sign-in");
-
-            _fixture.Press(Keys.Enter);
-            _fixture.WaitUntil(() => game.FrontEnd._uiGroup.CurrentScreen is MainMenu, 30, "the main menu");
-            Assert.Equal(Gamer.SignedInGamers[0].Gamertag, game.PlayerStats.GamerTag);
+            // From the start screen: the first Start signs in, the second loads the player and
+            // opens the main menu.
+            _fixture.ToMainMenu();
+            Assert.Equal(Gamer.SignedInGamers[0].Gamertag, _fixture.OnGame(() => _fixture.Game.PlayerStats.GamerTag));
         }
     }
 }
