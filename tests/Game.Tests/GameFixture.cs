@@ -117,6 +117,16 @@ namespace Game.Tests
             Frames(3);
         }
 
+        public void KeyDown(Keys key)
+        {
+            PushKey(0x300, key);
+        }
+
+        public void KeyUp(Keys key)
+        {
+            PushKey(0x301, key);
+        }
+
         static void PushKey(uint type, Keys key)
         {
             int sym;
