@@ -92,9 +92,19 @@ namespace Game.Tests
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!OnGame(condition))
             {
-                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+                Assert.True(DateTime.Now < end, "timed out waiting for " + what + " at " + OnGame(Describe));
                 Thread.Sleep(50);
             }
+        }
+
+        string Describe()
+        {
+            string text = Game.CurrentGameState + ", root " + Game.ScreenManager.CurrentScreen;
+            if (Game.FrontEnd != null)
+                text += ", front end " + Game.FrontEnd._uiGroup.CurrentScreen;
+            if (Game.GameScreen != null)
+                text += ", match " + Game.GameScreen._uiGroup.CurrentScreen;
+            return text;
         }
 
         public void Frames(int count)
@@ -204,6 +214,9 @@ namespace Game.Tests
             {
                 OnGame(() => Game.EndGame());
             }
+            for (int i = 0; i < 5 && OnGame(() => Game.CurrentGameState == GameState.InMenus &&
+                !(Game.FrontEnd._uiGroup.CurrentScreen is MainMenu || Game.FrontEnd._uiGroup.CurrentScreen is StartScreen)); i++)
+                Press(Keys.Escape);
             if (OnGame(() => Game.FrontEnd._uiGroup.CurrentScreen is StartScreen))
             {
                 if (OnGame(() => Gamer.SignedInGamers.Count == 0))
