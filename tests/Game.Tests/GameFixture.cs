@@ -216,7 +216,7 @@ namespace Game.Tests
             }
             for (int i = 0; i < 5 && OnGame(() => Game.CurrentGameState == GameState.InMenus &&
                 !(Game.FrontEnd._uiGroup.CurrentScreen is MainMenu || Game.FrontEnd._uiGroup.CurrentScreen is StartScreen)); i++)
-                Press(Keys.Escape);
+                Press(OnGame(() => Game.FrontEnd._uiGroup.CurrentScreen is DialogScreen) ? Keys.Enter : Keys.Escape);
             if (OnGame(() => Game.FrontEnd._uiGroup.CurrentScreen is StartScreen))
             {
                 if (OnGame(() => Gamer.SignedInGamers.Count == 0))

@@ -6,6 +6,7 @@ using DRARAVAN.AvatarWarfare;
 using DRARAVAN.AvatarWarfare.Net;
 using DRARAVAN.AvatarWarfare.Weapons;
 using DRARAVAN.Net;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
@@ -95,6 +96,24 @@ namespace Game.Tests
             bool ready = _fixture.OnGame(() => remote.ReadyToThrowGrenade);
             _fixture.KeyUp(Keys.E);
             Assert.False(ready);
+        }
+
+        [Fact]
+        public void MeleeHitsTheSecondPlayerInFront()
+        {
+            Player remote = _fixture.OnGame(RemotePlayer);
+            _fixture.OnGame(() =>
+            {
+                Player me = _game.LocalPlayer;
+                Vector3 forward = me.LocalToWorld.Forward;
+                forward.Y = 0;
+                forward.Normalize();
+                remote.Dead = false;
+                remote.Visible = true;
+                remote.LocalPosition = me.LocalPosition + forward;
+            });
+            _fixture.Press(Keys.V);
+            _fixture.WaitUntil(() => Pump() && _received.OfType<PlayerHitMeleeMessage>().Any(), 5, "the melee hit");
         }
     }
 }

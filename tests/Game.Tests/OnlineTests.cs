@@ -1,0 +1,87 @@
+using System;
+using DRARAVAN.AvatarWarfare;
+using DRARAVAN.AvatarWarfare.Net;
+using DRARAVAN.AvatarWarfare.UI;
+using DRARAVAN.Drawing.UI;
+using DRARAVAN.Net;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Net;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Online play (bought games only): matchmaking joins a session it finds, else hosts one.
+    /// </summary>
+    [Collection("Game")]
+    public class OnlineTests
+    {
+        readonly GameFixture _fixture;
+        readonly AvatarWarfareGame _game;
+
+        public OnlineTests(GameFixture fixture)
+        {
+            _fixture = fixture;
+            _game = fixture.Game;
+        }
+
+        void PlayOnline()
+        {
+            _fixture.ToMainMenu();
+            MenuScreen menu = _fixture.OnGame(() => (MenuScreen)_game.FrontEnd._uiGroup.CurrentScreen);
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                _fixture.Choose(menu, MainMenuItems.PlayOnline);
+                _fixture.WaitUntil(() => _game.CurrentGameState == GameState.ReadyToRespawn, 20, "the online match");
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
+        [Fact]
+        public void PlayOnlineHostsWhenNoSessionIsFound()
+        {
+            PlayOnline();
+            Assert.Equal(NetworkSessionType.PlayerMatch, _fixture.OnGame(() => _game.CurrentNetworkSession.SessionType));
+            Assert.True(_fixture.OnGame(() => _game.CurrentNetworkSession.IsHost));
+        }
+
+        [Fact]
+        public void PlayOnlineJoinsAFoundSession()
+        {
+            _fixture.ToMainMenu();
+            NetworkSessionProperties properties = new NetworkSessionProperties();
+            properties[(int)AvatarWarfareGame.NetworkProps.Version] = 4;
+            properties[(int)AvatarWarfareGame.NetworkProps.GameMode] = (int)GameMode.FreeForAll;
+            NetworkSession host = _fixture.OnGame(() => NetworkSession.Create(NetworkSessionType.PlayerMatch, Gamer.SignedInGamers, 16, 0, properties));
+            try
+            {
+                PlayOnline();
+                Assert.False(_fixture.OnGame(() => _game.CurrentNetworkSession.IsHost));
+
+                // The joiner announces its player to the host.
+                bool announced = false;
+                _fixture.WaitUntil(() =>
+                {
+                    host.Update();
+                    LocalNetworkGamer me = host.LocalGamers[0];
+                    while (me.IsDataAvailable)
+                    {
+                        PacketReader reader = new PacketReader();
+                        NetworkGamer sender;
+                        me.ReceiveData(reader, out sender);
+                        announced |= Message.ReadMessage(reader, sender) is PlayerExistsMessage;
+                    }
+                    return announced;
+                }, 10, "the joiner's player");
+            }
+            finally
+            {
+                _fixture.OnGame(() => host.Dispose());
+            }
+        }
+    }
+}
