@@ -128,5 +128,71 @@ namespace Game.Tests
                 Guide.SimulateTrialMode = true;
             }
         }
+
+        void OpenLoadoutEntry(int downs)
+        {
+            _fixture.InMatch();
+            _fixture.OnGame(() => _game.PlayerStats.TotalGamePoints = 100000);
+            _fixture.Press(Keys.Tab);
+            _fixture.Press(Keys.R);
+            _fixture.WaitUntil(() => _game.GameScreen._uiGroup.CurrentScreen is EquipScreenGroup, 5, "the loadout");
+            for (int i = 0; i < downs; i++)
+                _fixture.Press(Keys.Down);
+            _fixture.Press(Keys.Enter);
+        }
+
+        void CloseLoadout()
+        {
+            _fixture.Press(Keys.Escape);
+            _fixture.Press(Keys.Escape);
+            _fixture.WaitUntil(() => _game.GameScreen._uiGroup.CurrentScreen is SummaryScreen, 5, "the scoreboard");
+        }
+
+        [Fact]
+        public void ThePerksMenuEquipsAnUnlockedPerk()
+        {
+            OpenLoadoutEntry(4);
+            Assert.True(_fixture.OnGame(() => _game.GameScreen._uiGroup.CurrentScreen is PerksMenu));
+            _fixture.OnGame(() => _game.PlayerStats.Perk = Perks.None);
+            _fixture.Press(Keys.Enter);
+            Assert.Equal(Perks.SleightOfHand, _fixture.OnGame(() => _game.LocalPlayer.Perk));
+            CloseLoadout();
+        }
+
+        [Fact]
+        public void TheTagstreaksMenuTogglesAStreakInAndOut()
+        {
+            OpenLoadoutEntry(5);
+            Assert.True(_fixture.OnGame(() => _game.GameScreen._uiGroup.CurrentScreen is KillStreaksMenu));
+            _fixture.OnGame(() => _game.PlayerStats.KillstreaksList.Clear());
+            _fixture.Press(Keys.Enter);
+            Assert.Equal(new[] { KillStreaks.Ammo }, _fixture.OnGame(() => _game.PlayerStats.KillstreaksList.ToArray()));
+            _fixture.Press(Keys.Enter);
+            Assert.Empty(_fixture.OnGame(() => _game.PlayerStats.KillstreaksList));
+            CloseLoadout();
+        }
+
+        [Fact]
+        public void PlayerDataIsSavedAndADamagedSaveStartsFresh()
+        {
+            _fixture.ToMainMenu();
+            string gamerTag = _fixture.OnGame(() => _game.PlayerStats.GamerTag);
+            Assert.Equal(4321, _fixture.OnGame(() =>
+            {
+                _game.PlayerStats.M16ShotsFired = 4321;
+                _game.SavePlayerStats(_game.PlayerStats);
+                _game.PlayerStats = new AWPlayerStats();
+                _game.LoadPlayerData();
+                return _game.PlayerStats.M16ShotsFired;
+            }));
+
+            Assert.Equal(0, _fixture.OnGame(() =>
+            {
+                _game.SaveDevice.SaveRaw("stats.sav", stream => stream.Write(new byte[] { 1, 2, 3 }, 0, 3));
+                _game.LoadPlayerData();
+                return _game.PlayerStats.M16ShotsFired;
+            }));
+            Assert.Equal(gamerTag, _fixture.OnGame(() => _game.PlayerStats.GamerTag));
+        }
     }
 }
