@@ -115,5 +115,22 @@ namespace Game.Tests
             _fixture.Press(Keys.V);
             _fixture.WaitUntil(() => Pump() && _received.OfType<PlayerHitMeleeMessage>().Any(), 5, "the melee hit");
         }
+
+        [Fact]
+        public void TheRpgTagstreakFiresARocketThatDetonatesForEveryone()
+        {
+            _fixture.OnGame(() =>
+            {
+                _game.PlayerStats.KillstreaksList.Clear();
+                _game.PlayerStats.KillstreaksList.Add(KillStreaks.RPG);
+                for (int i = 0; i < DRARAVAN.AvatarWarfare.UI.KillStreaksMenu.KillsRequired[(int)KillStreaks.RPG]; i++)
+                    _game.GameScreen.HUD.killStreakManager.AddKill();
+            });
+            _fixture.Press(Keys.Up);
+            _fixture.WaitUntil(() => _game.GameScreen.HUD.ActiveGun.ID == GunID.RPG && !_game.LocalPlayer.SwitchGuns, 10, "the RPG");
+            _fixture.Click(1);
+            _fixture.WaitUntil(() => Pump() && _received.OfType<FireRocketMessage>().Any(), 5, "the launch");
+            _fixture.WaitUntil(() => Pump() && _received.OfType<DetonateRocketMessage>().Any(), 10, "the blast");
+        }
     }
 }
