@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -39,7 +38,6 @@ namespace DRARAVAN.AvatarWarfare
             _bubble.DrawPriority = (int)DrawPriorities.Shield;
             Children.Add(_bubble);
 
-            ShieldColor = Color.Green;
             Visible = false;
         }
 
@@ -48,7 +46,6 @@ namespace DRARAVAN.AvatarWarfare
         /// </summary>
         public Color ShieldColor
         {
-            get { return _bubble.ShieldColor; }
             set
             {
                 _bubble.ShieldColor = value;

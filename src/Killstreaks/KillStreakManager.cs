@@ -22,9 +22,9 @@ namespace DRARAVAN.AvatarWarfare.Killstreaks
         /// <summary>
         /// How long the timed streaks last.
         /// </summary>
-        public static readonly TimeSpan OpticCamoTime = TimeSpan.FromSeconds(30);
-        public static readonly TimeSpan ShieldTime = TimeSpan.FromSeconds(30);
-        public static readonly TimeSpan ReflectShotsTime = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan OpticCamoTime = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan ShieldTime = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan ReflectShotsTime = TimeSpan.FromSeconds(30);
 
         /// <summary>
         /// Armour absorbs this much damage (a full health bar is 1) before health is touched.
@@ -34,7 +34,7 @@ namespace DRARAVAN.AvatarWarfare.Killstreaks
         /// <summary>
         /// Gravity while micro-gravity runs, as a fraction of the normal one.
         /// </summary>
-        public const float MicroGravityScale = 0.2f;
+        private const float MicroGravityScale = 0.2f;
 
         private readonly AvatarWarfareGame _game;
         private readonly InGameHUD _hud;
@@ -108,7 +108,7 @@ namespace DRARAVAN.AvatarWarfare.Killstreaks
         /// <summary>
         /// Tags in a row a streak needs: the killstreak menu's count, one fewer with Hardline.
         /// </summary>
-        public int KillsRequired(KillStreaks killStreak)
+        private int KillsRequired(KillStreaks killStreak)
         {
             int kills = KillStreaksMenu.KillsRequired[(int)killStreak];
             if (_game.PlayerStats.Perk == Perks.Hardline)
@@ -337,10 +337,11 @@ namespace DRARAVAN.AvatarWarfare.Killstreaks
             }
             else if (message is ActivateCounterUAVMessage)
             {
-                // The sender's whole team drops off the other team's radar.
+                // The sender's whole team (in free-for-all, the sender alone) drops off the other
+                // players' radar.
                 ForEachPlayer(delegate(Player player)
                 {
-                    if (player.Team == sender.Team)
+                    if (player == sender || (player.Team == sender.Team && _game.GameMode != GameMode.FreeForAll))
                     {
                         player.UAVJammerTimer.Reset();
                     }

@@ -10,7 +10,7 @@ namespace DRARAVAN.AvatarWarfare.Net
     /// </summary>
     public class HighScoreMessage : Message
     {
-        public AWHighScoresManager HighScores = new AWHighScoresManager();
+        public AWHighScoresManager HighScores;
 
         private HighScoreMessage()
         {
@@ -43,8 +43,6 @@ namespace DRARAVAN.AvatarWarfare.Net
 
         protected override void RecieveData(BinaryReader reader)
         {
-            // A fresh list on receive, so the sender's own list is never overwritten by a reused
-            // message.
             HighScores = new AWHighScoresManager();
             HighScores.Load(reader);
         }

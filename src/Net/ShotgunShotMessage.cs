@@ -16,9 +16,9 @@ namespace DRARAVAN.AvatarWarfare.Net
         /// <summary>
         /// Pellets in one blast (Player fires the first five targets).
         /// </summary>
-        public const int PelletCount = 5;
+        private const int PelletCount = 5;
 
-        public Vector3[] ShootingAt = new Vector3[PelletCount];
+        public Vector3[] ShootingAt;
         public int Bounces;
 
         private ShotgunShotMessage()
@@ -53,12 +53,10 @@ namespace DRARAVAN.AvatarWarfare.Net
 
         protected override void RecieveData(BinaryReader reader)
         {
-            // Same order and widths as SendData: the bounce byte, the pellet count byte, then the
-            // points.
+            // Same order and widths as SendData: the bounce byte, then the points.
             Bounces = reader.ReadByte();
-            int count = reader.ReadByte();
-            ShootingAt = new Vector3[count];
-            for (int i = 0; i < count; i++)
+            ShootingAt = new Vector3[PelletCount];
+            for (int i = 0; i < PelletCount; i++)
             {
                 ShootingAt[i] = reader.ReadVector3();
             }
@@ -67,8 +65,7 @@ namespace DRARAVAN.AvatarWarfare.Net
         protected override void SendData(BinaryWriter writer)
         {
             writer.Write((byte)Bounces);
-            writer.Write((byte)ShootingAt.Length);
-            for (int i = 0; i < ShootingAt.Length; i++)
+            for (int i = 0; i < PelletCount; i++)
             {
                 writer.Write(ShootingAt[i]);
             }

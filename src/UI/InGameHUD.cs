@@ -29,8 +29,8 @@ namespace DRARAVAN.AvatarWarfare.UI
         /// How long the UAV and the advanced UAV show the enemy (GameScreen fades the advanced
         /// one's blips over its last 3 seconds, from 42 to 45).
         /// </summary>
-        public static readonly TimeSpan UAVTime = TimeSpan.FromSeconds(30);
-        public static readonly TimeSpan AdvRadarTime = TimeSpan.FromSeconds(45);
+        private static readonly TimeSpan UAVTime = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan AdvRadarTime = TimeSpan.FromSeconds(45);
 
         private const float MeleeRange = 1.75f;
         // Cosine of the 45° half-angle in front of the player that a melee reaches.
@@ -250,17 +250,12 @@ namespace DRARAVAN.AvatarWarfare.UI
         /// </summary>
         public bool drawHitIndicator
         {
-            get { return !_hitIndicatorTimer.Expired; }
             set
             {
                 if (value)
                 {
                     _hitIndicatorTimer.Reset();
                     SoundManager.Instance.PlayInstance("HitMarker");
-                }
-                else
-                {
-                    _hitIndicatorTimer.Update(HitIndicatorTime);
                 }
             }
         }

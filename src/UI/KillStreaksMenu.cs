@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
@@ -23,7 +22,7 @@ namespace DRARAVAN.AvatarWarfare.UI
         /// <summary>
         /// Rank at which each killstreak unlocks, indexed by KillStreaks.
         /// </summary>
-        public static readonly RankLevels[] UnlockRanks =
+        private static readonly RankLevels[] UnlockRanks =
         {
             RankLevels.Private, RankLevels.Corporal, RankLevels.Sergeant, RankLevels.SergeantFirstClass,
             RankLevels.FirstSergeant, RankLevels.CommandSergeantMajor, RankLevels.FirstLieutenant, RankLevels.Captain2,

@@ -49,7 +49,7 @@ namespace DRARAVAN.AvatarWarfare.UI
             if (controller.PressedButtons.B || controller.PressedButtons.Back)
             {
                 SoundManager.Instance.PlayInstance("Click");
-                _game.SaveData();
+                _game.SavePlayerStats(_game.PlayerStats);
                 PopMe();
             }
 
@@ -75,7 +75,7 @@ namespace DRARAVAN.AvatarWarfare.UI
                     _game.MusicSounds.SetVolume(stats.musicVolume);
                     break;
                 case 3:
-                    stats.brightness = MathHelper.Clamp(stats.brightness + step * 0.1f, 0f, 1f);
+                    stats.brightness = MathHelper.Clamp(stats.brightness + step * 0.1f, -1f, 1f);
                     _game.Brightness = stats.brightness;
                     break;
             }

@@ -25,17 +25,17 @@ namespace DRARAVAN.AvatarWarfare.Weapons
         /// <summary>
         /// Flight speed in units per second.
         /// </summary>
-        public const float Speed = 50f;
+        private const float Speed = 50f;
 
         /// <summary>
         /// Players closer than this to the blast take damage, falling off linearly to nothing here.
         /// </summary>
-        public const float BlastRadius = 8f;
+        private const float BlastRadius = 8f;
 
         /// <summary>
         /// Damage at the centre of the blast (a full health bar is 1).
         /// </summary>
-        public const float BlastDamage = 2f;
+        private const float BlastDamage = 2f;
 
         private static readonly TimeSpan FlightTime = TimeSpan.FromSeconds(5);
 

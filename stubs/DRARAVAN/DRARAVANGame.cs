@@ -15,7 +15,7 @@ namespace DRARAVAN
     /// <summary>
     /// Base of a game. Each frame it polls input, runs the screen stack (ScreenManager) and the network
     /// session; SecondaryLoad runs on a worker thread once the graphics device is ready, while frames go on.
-    /// Completions of asynchronous work (session create/join, sign-out) are handed to the game thread.
+    /// Completions of asynchronous work (session create/join) are handed to the game thread.
     /// </summary>
     public class DRARAVANGame : Game
     {
@@ -40,6 +40,8 @@ namespace DRARAVAN
         private readonly Queue<Action> _gameThreadWork = new Queue<Action>();
         private readonly PacketReader _packetReader = new PacketReader();
         private readonly Version _version;
+        // The sprite batch screens draw with (made in LoadContent).
+        private SpriteBatch _spriteBatch;
         private NetworkSessionEndReason? _sessionEndReason;
 
         /// <summary>
@@ -72,9 +74,6 @@ namespace DRARAVAN
         /// <summary>Gets the input of every controller, polled once per frame.</summary>
         public InputManager InputManager { get; private set; }
 
-        /// <summary>Gets the sprite batch screens draw with (made in LoadContent).</summary>
-        public SpriteBatch SpriteBatch { get; private set; }
-
         /// <summary>Gets the root screen group.</summary>
         public ScreenGroup ScreenManager { get; private set; }
 
@@ -98,16 +97,12 @@ namespace DRARAVAN
         /// <summary>The achievements checked each frame: the current player's manager.</summary>
         internal IAchievementTracker ActiveAchievements { get; set; }
 
-        /// <summary>Starts listening to the gamer services: a sign-out of the selected gamer reaches OnPlayerSignedOut.</summary>
+        /// <summary>
+        /// Starts listening to the gamer services: there is nothing to hear, as the stand-in profile never
+        /// signs out (so OnPlayerSignedOut is never called).
+        /// </summary>
         protected void StartGamerServices()
         {
-            SignedInGamer.SignedOut += delegate(object sender, SignedOutEventArgs e)
-            {
-                if (Screen.SelectedPlayerIndex == e.Gamer.PlayerIndex)
-                {
-                    RunOnGameThread(delegate { OnPlayerSignedOut(e.Gamer); });
-                }
-            };
         }
 
         /// <summary>Reports the error and closes the game.</summary>
@@ -127,63 +122,32 @@ namespace DRARAVAN
         /// <summary>
         /// Creates a session and makes it the current one; callback gets whether that worked.
         /// </summary>
+        /// <param name="allowHostMigration">not used: the stand-in never migrates the host (the host leaving ends the game).</param>
+        /// <param name="allowJoinInProgress">not used: the stand-in lets gamers join whenever there is room.</param>
         public void HostGame(NetworkSessionType sessionType, NetworkSessionProperties properties, IEnumerable<SignedInGamer> localGamers,
             int maxGamers, bool allowHostMigration, bool allowJoinInProgress, SuccessCallback callback)
         {
             LeaveGame();
-            NetworkSession.BeginCreate(sessionType, localGamers, maxGamers, 0, properties, delegate(IAsyncResult result)
-            {
-                NetworkSession session = null;
-                try
-                {
-                    session = NetworkSession.EndCreate(result);
-                    session.AllowHostMigration = allowHostMigration;
-                    session.AllowJoinInProgress = allowJoinInProgress;
-                }
-                catch (Exception e)
-                {
-                    Console.Error.WriteLine("Could not create a network session: " + e.Message);
-                }
-                RunOnGameThread(delegate { EnterSession(session, callback); });
-            }, null);
+            NetworkSession.BeginCreate(sessionType, localGamers, maxGamers, 0, properties,
+                EnterWhenDone(NetworkSession.EndCreate, "Could not create a network session: ", callback), null);
         }
 
         /// <summary>Joins a session found by NetworkSession.Find; callback gets whether that worked.</summary>
         public void JoinGame(AvailableNetworkSession availableSession, SuccessCallback callback)
         {
             LeaveGame();
-            NetworkSession.BeginJoin(availableSession, delegate(IAsyncResult result)
-            {
-                NetworkSession session = null;
-                try
-                {
-                    session = NetworkSession.EndJoin(result);
-                }
-                catch (Exception e)
-                {
-                    Console.Error.WriteLine("Could not join the network session: " + e.Message);
-                }
-                RunOnGameThread(delegate { EnterSession(session, callback); });
-            }, null);
+            NetworkSession.BeginJoin(availableSession,
+                EnterWhenDone(NetworkSession.EndJoin, "Could not join the network session: ", callback), null);
         }
 
-        /// <summary>Joins the session the gamers were invited to; callback gets whether that worked.</summary>
+        /// <summary>
+        /// Joins the session the gamers were invited to: there are no invitations here, so callback gets
+        /// false (on the game thread, as for a join that failed).
+        /// </summary>
         public void JoinInvitedGame(IEnumerable<SignedInGamer> localGamers, SuccessCallback callback)
         {
             LeaveGame();
-            NetworkSession.BeginJoinInvited(localGamers, delegate(IAsyncResult result)
-            {
-                NetworkSession session = null;
-                try
-                {
-                    session = NetworkSession.EndJoinInvited(result);
-                }
-                catch (Exception e)
-                {
-                    Console.Error.WriteLine("Could not join the invited session: " + e.Message);
-                }
-                RunOnGameThread(delegate { EnterSession(session, callback); });
-            }, null);
+            RunOnGameThread(delegate { callback(false); });
         }
 
         /// <summary>Leaves the current session, if any.</summary>
@@ -236,7 +200,7 @@ namespace DRARAVAN
 
         protected override void LoadContent()
         {
-            SpriteBatch = new SpriteBatch(GraphicsDevice);
+            _spriteBatch = new SpriteBatch(GraphicsDevice);
             DummyTexture = new Texture2D(GraphicsDevice, 1, 1);
             DummyTexture.SetData(new Color[] { Color.White });
             base.LoadContent();
@@ -268,7 +232,7 @@ namespace DRARAVAN
         protected override void Draw(GameTime gameTime)
         {
             GraphicsDevice.Clear(Color.Black);
-            ScreenManager.Draw(GraphicsDevice, SpriteBatch, gameTime);
+            ScreenManager.Draw(GraphicsDevice, _spriteBatch, gameTime);
             DrawOverlays();
             base.Draw(gameTime);
         }
@@ -281,19 +245,19 @@ namespace DRARAVAN
             {
                 // Multiplies every colour by (1 + brightness).
                 float amount = Math.Abs(brightness);
-                SpriteBatch.Begin(SpriteSortMode.Deferred, brightness > 0 ? BrightenBlend : DarkenBlend);
-                SpriteBatch.Draw(DummyTexture, screen, new Color(amount, amount, amount, 1f));
-                SpriteBatch.End();
+                _spriteBatch.Begin(SpriteSortMode.Deferred, brightness > 0 ? BrightenBlend : DarkenBlend);
+                _spriteBatch.Draw(DummyTexture, screen, new Color(amount, amount, amount, 1f));
+                _spriteBatch.End();
             }
             if (ShowTitleSafeArea)
             {
                 Rectangle safe = GraphicsDevice.Viewport.TitleSafeArea;
-                SpriteBatch.Begin();
-                SpriteBatch.Draw(DummyTexture, new Rectangle(safe.Left, safe.Top, safe.Width, 1), Color.White);
-                SpriteBatch.Draw(DummyTexture, new Rectangle(safe.Left, safe.Bottom - 1, safe.Width, 1), Color.White);
-                SpriteBatch.Draw(DummyTexture, new Rectangle(safe.Left, safe.Top, 1, safe.Height), Color.White);
-                SpriteBatch.Draw(DummyTexture, new Rectangle(safe.Right - 1, safe.Top, 1, safe.Height), Color.White);
-                SpriteBatch.End();
+                _spriteBatch.Begin();
+                _spriteBatch.Draw(DummyTexture, new Rectangle(safe.Left, safe.Top, safe.Width, 1), Color.White);
+                _spriteBatch.Draw(DummyTexture, new Rectangle(safe.Left, safe.Bottom - 1, safe.Width, 1), Color.White);
+                _spriteBatch.Draw(DummyTexture, new Rectangle(safe.Left, safe.Top, 1, safe.Height), Color.White);
+                _spriteBatch.Draw(DummyTexture, new Rectangle(safe.Right - 1, safe.Top, 1, safe.Height), Color.White);
+                _spriteBatch.End();
             }
         }
 
@@ -332,6 +296,27 @@ namespace DRARAVAN
                 }
                 work();
             }
+        }
+
+        /// <summary>
+        /// The completion of an asynchronous create or join: ends it with end (a failure is reported with
+        /// the failure text) and enters the session, or reports the failure to callback, on the game thread.
+        /// </summary>
+        private AsyncCallback EnterWhenDone(Func<IAsyncResult, NetworkSession> end, string failure, SuccessCallback callback)
+        {
+            return delegate(IAsyncResult result)
+            {
+                NetworkSession session = null;
+                try
+                {
+                    session = end(result);
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine(failure + e.Message);
+                }
+                RunOnGameThread(delegate { EnterSession(session, callback); });
+            };
         }
 
         private void EnterSession(NetworkSession session, SuccessCallback callback)
@@ -402,11 +387,6 @@ namespace DRARAVAN
                 {
                     NetworkGamer sender;
                     gamer.ReceiveData(_packetReader, out sender);
-                    // A packet whose sender has already left has nobody to answer for it.
-                    if (sender == null)
-                    {
-                        continue;
-                    }
                     Message message = Message.ReadMessage(_packetReader, sender);
                     if (message.Echo || sender != gamer)
                     {

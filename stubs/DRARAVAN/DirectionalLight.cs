@@ -8,8 +8,5 @@ namespace DRARAVAN
     /// </summary>
     public class DirectionalLight : Light
     {
-        public DirectionalLight()
-        {
-        }
     }
 }

@@ -75,7 +75,7 @@ namespace DRARAVAN
             object placeholder;
             if (!_placeholders.TryGetValue(name, out placeholder))
             {
-                placeholder = MakePlaceholder(name, asset);
+                placeholder = MakePlaceholder(asset);
                 _placeholders[name] = placeholder;
             }
             return (T)placeholder;
@@ -114,7 +114,7 @@ namespace DRARAVAN
             get { return ((IGraphicsDeviceService)ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice; }
         }
 
-        private object MakePlaceholder(string name, Asset asset)
+        private object MakePlaceholder(Asset asset)
         {
             switch (asset.Kind)
             {
@@ -142,9 +142,9 @@ namespace DRARAVAN
                     return new SpriteManager(MakeTexture(SpriteSize, SpriteSize), sprites);
                 case "AnimationClip":
                     double seconds = asset.Argument == null ? 1 : Number(asset.Argument);
-                    return new AnimationClip(name.Substring(name.LastIndexOf('\\') + 1), TimeSpan.FromSeconds(seconds));
+                    return new AnimationClip(TimeSpan.FromSeconds(seconds));
                 case "ParticleEffect":
-                    return new ParticleEffect();
+                    return new ParticleEffect(TimeSpan.FromSeconds(asset.Argument == null ? 0.5 : Number(asset.Argument)));
                 case "BSPTree":
                     List<Triangle3D> triangles = new List<Triangle3D>();
                     foreach (string[] part in asset.Parts)
@@ -232,7 +232,7 @@ namespace DRARAVAN
                         {
                             clips = new Dictionary<string, AnimationClip>();
                         }
-                        clips[clipName] = new AnimationClip(clipName, TimeSpan.FromSeconds(Number(part[1])));
+                        clips[clipName] = new AnimationClip(TimeSpan.FromSeconds(Number(part[1])));
                         break;
                 }
             }

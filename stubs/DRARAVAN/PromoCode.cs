@@ -42,13 +42,12 @@ namespace DRARAVAN
         {
             private const string FileName = "promocodes.sav";
 
-            private readonly SignedInGamer _gamer;
             private readonly SaveDevice _saveDevice;
             private readonly Dictionary<string, PromoCode> _codes = new Dictionary<string, PromoCode>();
 
+            /// <param name="gamer">the gamer whose codes these are; saveDevice is that gamer's own.</param>
             public PromoCodeManager(SignedInGamer gamer, SaveDevice saveDevice)
             {
-                _gamer = gamer;
                 _saveDevice = saveDevice;
             }
 
@@ -78,10 +77,6 @@ namespace DRARAVAN
                     _saveDevice.Load(FileName, delegate(Stream stream)
                     {
                         BinaryReader reader = new BinaryReader(stream);
-                        if (reader.ReadString() != _gamer.Gamertag)
-                        {
-                            return;
-                        }
                         int count = reader.ReadInt32();
                         for (int i = 0; i < count; i++)
                         {
@@ -117,7 +112,6 @@ namespace DRARAVAN
                 _saveDevice.Save(FileName, true, true, delegate(Stream stream)
                 {
                     BinaryWriter writer = new BinaryWriter(stream);
-                    writer.Write(_gamer.Gamertag);
                     writer.Write(redeemed.Count);
                     foreach (string name in redeemed)
                     {

@@ -2,13 +2,12 @@
 namespace Microsoft.Xna.Framework.GamerServices
 {
     /// <summary>
-    /// A bone of the avatar skeleton (AvatarRenderer.BoneCount bones, Root = 0, parents before children).
+    /// A bone of the 71-bone avatar skeleton (the root is 0, parents before children).
     /// Only the bones the game uses are named. The game casts 41 and 48 for the left- and right-hand attach
     /// bones, which are SpecialLeft and SpecialRight.
     /// </summary>
     public enum AvatarBone
     {
-        Root = 0,
         BackLower = 1,
         BackUpper = 4,
         Neck = 7,

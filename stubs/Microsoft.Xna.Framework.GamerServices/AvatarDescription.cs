@@ -17,10 +17,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public AvatarDescription(byte[] data)
         {
-            if (data == null)
-            {
-                throw new ArgumentNullException("data");
-            }
             _description = (byte[])data.Clone();
         }
 
@@ -47,10 +43,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static IAsyncResult BeginGetFromGamer(Gamer gamer, AsyncCallback callback, object state)
         {
-            if (gamer == null)
-            {
-                throw new ArgumentNullException("gamer");
-            }
             return StandInAsyncResult.Start(() =>
             {
                 byte[] data = new byte[DescriptionSize];

@@ -31,7 +31,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public enum AvatarEyebrow
     {
-        Neutral = 0,
         Angry = 2,
     }
 

@@ -63,7 +63,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     /// </summary>
     public sealed class FriendGamer : Gamer
     {
-        internal FriendGamer(string gamertag)
+        private FriendGamer(string gamertag)
             : base(gamertag)
         {
         }

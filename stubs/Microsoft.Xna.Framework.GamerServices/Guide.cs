@@ -113,14 +113,6 @@ namespace Microsoft.Xna.Framework.GamerServices
                 }
             }, callback, state);
         }
-
-        /// <summary>
-        /// Waits for the message box and returns the index of the button chosen.
-        /// </summary>
-        public static int? EndShowMessageBox(IAsyncResult result)
-        {
-            return StandInAsyncResult.End<int?>(result);
-        }
     }
 
     /// <summary>

@@ -26,15 +26,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static event EventHandler<SignedInEventArgs> SignedIn;
 
         /// <summary>
-        /// Raised when a gamer signs out; never raised here, as the local profile stays signed in.
-        /// </summary>
-        public static event EventHandler<SignedOutEventArgs> SignedOut
-        {
-            add { }
-            remove { }
-        }
-
-        /// <summary>
         /// The controller the gamer signed in on.
         /// </summary>
         public PlayerIndex PlayerIndex
@@ -108,19 +99,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     public class SignedInEventArgs : EventArgs
     {
         public SignedInEventArgs(SignedInGamer gamer)
-        {
-            Gamer = gamer;
-        }
-
-        public SignedInGamer Gamer { get; private set; }
-    }
-
-    /// <summary>
-    /// The gamer who signed out.
-    /// </summary>
-    public class SignedOutEventArgs : EventArgs
-    {
-        public SignedOutEventArgs(SignedInGamer gamer)
         {
             Gamer = gamer;
         }

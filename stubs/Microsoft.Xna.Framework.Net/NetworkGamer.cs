@@ -73,20 +73,10 @@ namespace Microsoft.Xna.Framework.Net
     public sealed class LocalNetworkGamer : NetworkGamer
     {
         private readonly Queue<KeyValuePair<NetworkGamer, byte[]>> _received = new Queue<KeyValuePair<NetworkGamer, byte[]>>();
-        private readonly SignedInGamer _signedInGamer;
 
-        internal LocalNetworkGamer(NetworkSession session, byte id, SignedInGamer signedInGamer, bool isHost)
-            : base(session, id, signedInGamer.Gamertag, isHost, true)
+        internal LocalNetworkGamer(NetworkSession session, byte id, string gamertag, bool isHost)
+            : base(session, id, gamertag, isHost, true)
         {
-            _signedInGamer = signedInGamer;
-        }
-
-        /// <summary>
-        /// The signed-in profile playing as this gamer.
-        /// </summary>
-        public SignedInGamer SignedInGamer
-        {
-            get { return _signedInGamer; }
         }
 
         /// <summary>
@@ -117,10 +107,6 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public void SendData(PacketWriter data, SendDataOptions options, NetworkGamer recipient)
         {
-            if (recipient == null)
-            {
-                throw new ArgumentNullException("recipient");
-            }
             Session.Send(this, data.TakePacket(), recipient);
         }
 

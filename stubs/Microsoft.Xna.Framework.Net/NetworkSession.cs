@@ -80,24 +80,6 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// The host, or null if this session object does not know it (yet).
-        /// </summary>
-        public NetworkGamer Host
-        {
-            get
-            {
-                foreach (NetworkGamer gamer in _allGamers)
-                {
-                    if (gamer.IsHost)
-                    {
-                        return gamer;
-                    }
-                }
-                return null;
-            }
-        }
-
-        /// <summary>
         /// True on the host's session object.
         /// </summary>
         public bool IsHost
@@ -114,21 +96,6 @@ namespace Microsoft.Xna.Framework.Net
                 return false;
             }
         }
-
-        public bool IsDisposed
-        {
-            get { return _isDisposed; }
-        }
-
-        /// <summary>
-        /// Kept as set. The stand-in never migrates the host: the host leaving ends the game.
-        /// </summary>
-        public bool AllowHostMigration { get; set; }
-
-        /// <summary>
-        /// Kept as set. The stand-in has no game-in-progress state, so joining is always allowed while there is room.
-        /// </summary>
-        public bool AllowJoinInProgress { get; set; }
 
         /// <summary>
         /// The game's properties, shared by every session object of the game.
@@ -148,11 +115,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public static NetworkSession Create(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers, int maxGamers, int privateGamerSlots, NetworkSessionProperties sessionProperties)
         {
-            List<SignedInGamer> gamers = ToLocalGamerList(localGamers);
-            if (gamers.Count > maxGamers)
-            {
-                throw new ArgumentOutOfRangeException("maxGamers");
-            }
+            List<SignedInGamer> gamers = new List<SignedInGamer>(localGamers);
             lock (NetworkGame.Sync)
             {
                 NetworkGame game = new NetworkGame(sessionType, maxGamers, sessionProperties);
@@ -178,7 +141,7 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public static AvailableNetworkSessionCollection Find(NetworkSessionType sessionType, IEnumerable<SignedInGamer> localGamers, NetworkSessionProperties searchProperties)
         {
-            List<SignedInGamer> gamers = ToLocalGamerList(localGamers);
+            List<SignedInGamer> gamers = new List<SignedInGamer>(localGamers);
             List<AvailableNetworkSession> found = new List<AvailableNetworkSession>();
             lock (NetworkGame.Sync)
             {
@@ -210,10 +173,6 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         public static NetworkSession Join(AvailableNetworkSession availableSession)
         {
-            if (availableSession == null)
-            {
-                throw new ArgumentNullException("availableSession");
-            }
             lock (NetworkGame.Sync)
             {
                 NetworkGame game = availableSession.Game;
@@ -235,24 +194,6 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         public static NetworkSession EndJoin(IAsyncResult result)
-        {
-            return StandInAsyncResult.End<NetworkSession>(result);
-        }
-
-        /// <summary>
-        /// Joins the game of an accepted invitation: fails, as there are no invitations here.
-        /// </summary>
-        public static NetworkSession JoinInvited(IEnumerable<SignedInGamer> localGamers)
-        {
-            throw new InvalidOperationException("There is no invitation to accept.");
-        }
-
-        public static IAsyncResult BeginJoinInvited(IEnumerable<SignedInGamer> localGamers, AsyncCallback callback, object asyncState)
-        {
-            return StandInAsyncResult.Start(() => JoinInvited(localGamers), callback, asyncState);
-        }
-
-        public static NetworkSession EndJoinInvited(IAsyncResult result)
         {
             return StandInAsyncResult.End<NetworkSession>(result);
         }
@@ -389,28 +330,6 @@ namespace Microsoft.Xna.Framework.Net
             return session;
         }
 
-        private static List<SignedInGamer> ToLocalGamerList(IEnumerable<SignedInGamer> localGamers)
-        {
-            if (localGamers == null)
-            {
-                throw new ArgumentNullException("localGamers");
-            }
-            List<SignedInGamer> gamers = new List<SignedInGamer>();
-            foreach (SignedInGamer gamer in localGamers)
-            {
-                if (gamer == null)
-                {
-                    throw new ArgumentException("A local gamer is null.", "localGamers");
-                }
-                gamers.Add(gamer);
-            }
-            if (gamers.Count == 0)
-            {
-                throw new ArgumentException("At least one local gamer is needed.", "localGamers");
-            }
-            return gamers;
-        }
-
         /// <summary>
         /// Queues something for this session object's next Update. The caller holds NetworkGame.Sync.
         /// </summary>
@@ -427,7 +346,7 @@ namespace Microsoft.Xna.Framework.Net
             NetworkGamer gamer;
             if (entry.Owner == this)
             {
-                LocalNetworkGamer local = new LocalNetworkGamer(this, entry.Id, entry.SignedInGamer, entry.IsHost);
+                LocalNetworkGamer local = new LocalNetworkGamer(this, entry.Id, entry.SignedInGamer.Gamertag, entry.IsHost);
                 _localGamers.Add(local);
                 gamer = local;
             }

@@ -76,11 +76,6 @@ namespace Microsoft.Xna.Framework.Net
     /// </summary>
     public class InviteAcceptedEventArgs : EventArgs
     {
-        internal InviteAcceptedEventArgs(SignedInGamer gamer)
-        {
-            Gamer = gamer;
-        }
-
-        public SignedInGamer Gamer { get; private set; }
+        public SignedInGamer Gamer { get; }
     }
 }

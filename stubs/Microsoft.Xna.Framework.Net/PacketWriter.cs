@@ -5,36 +5,13 @@ namespace Microsoft.Xna.Framework.Net
 {
     /// <summary>
     /// Writes one packet. LocalNetworkGamer.SendData sends what was written and empties the writer.
+    /// Vector3 values go through BinaryIOExtensions.
     /// </summary>
     public class PacketWriter : BinaryWriter
     {
         public PacketWriter()
-            : this(0)
+            : base(new MemoryStream())
         {
-        }
-
-        public PacketWriter(int capacity)
-            : base(new MemoryStream(capacity))
-        {
-        }
-
-        public int Length
-        {
-            get { return (int)BaseStream.Length; }
-            set { BaseStream.SetLength(value); }
-        }
-
-        public int Position
-        {
-            get { return (int)BaseStream.Position; }
-            set { BaseStream.Position = value; }
-        }
-
-        public void Write(Vector3 value)
-        {
-            Write(value.X);
-            Write(value.Y);
-            Write(value.Z);
         }
 
         /// <summary>
@@ -50,37 +27,14 @@ namespace Microsoft.Xna.Framework.Net
     }
 
     /// <summary>
-    /// Reads one packet, filled by LocalNetworkGamer.ReceiveData.
+    /// Reads one packet, filled by LocalNetworkGamer.ReceiveData. Vector3 values go through
+    /// BinaryIOExtensions.
     /// </summary>
     public class PacketReader : BinaryReader
     {
         public PacketReader()
-            : this(0)
+            : base(new MemoryStream())
         {
-        }
-
-        public PacketReader(int capacity)
-            : base(new MemoryStream(capacity))
-        {
-        }
-
-        public int Length
-        {
-            get { return (int)BaseStream.Length; }
-        }
-
-        public int Position
-        {
-            get { return (int)BaseStream.Position; }
-            set { BaseStream.Position = value; }
-        }
-
-        public Vector3 ReadVector3()
-        {
-            float x = ReadSingle();
-            float y = ReadSingle();
-            float z = ReadSingle();
-            return new Vector3(x, y, z);
         }
 
         /// <summary>

@@ -232,7 +232,9 @@ namespace Game.Tests
         /// </summary>
         public void InMatch()
         {
-            if (OnGame(() => Game.CurrentGameState == GameState.Playing && Game.GameScreen._uiGroup.CurrentScreen is InGameHUD))
+            for (int i = 0; i < 5 && OnGame(() => Game.CurrentGameState == GameState.Playing && !(Game.GameScreen._uiGroup.CurrentScreen is InGameHUD)); i++)
+                Press(Keys.Escape);
+            if (OnGame(() => Game.CurrentGameState == GameState.Playing))
                 return;
             if (OnGame(() => Game.CurrentGameState == GameState.InMenus))
             {

@@ -5,6 +5,7 @@ using System.Threading;
 using DRARAVAN.AvatarWarfare;
 using DRARAVAN.AvatarWarfare.Net;
 using DRARAVAN.AvatarWarfare.Weapons;
+using DRARAVAN.AvatarWarfare.Weapons.Grenades;
 using DRARAVAN.Net;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -131,6 +132,31 @@ namespace Game.Tests
             _fixture.Click(1);
             _fixture.WaitUntil(() => Pump() && _received.OfType<FireRocketMessage>().Any(), 5, "the launch");
             _fixture.WaitUntil(() => Pump() && _received.OfType<DetonateRocketMessage>().Any(), 10, "the blast");
+        }
+
+        [Theory]
+        [InlineData(GrenadeTypes.Normal)]
+        [InlineData(GrenadeTypes.Flash)]
+        [InlineData(GrenadeTypes.Concussion)]
+        [InlineData(GrenadeTypes.ECM)]
+        public void TheSecondPlayersGrenadeBurstingBesideTheLocalPlayerHitsIt(GrenadeTypes type)
+        {
+            LocalNetworkGamer me = _peer.LocalGamers[0];
+            Vector3 at = _fixture.OnGame(() => _game.LocalPlayer.LocalPosition + new Vector3(1, 1, 0));
+            _fixture.OnGame(() => GrenadeStateMessage.Send(me, 77, at, Vector3.Zero, GrenadeState.Create, type, TimeSpan.Zero));
+            _fixture.WaitUntil(() => Pump() && RemotePlayer().Grenades.Count > 0, 5, "the grenade");
+            _fixture.OnGame(() => GrenadeStateMessage.Send(me, 77, at, Vector3.Zero, GrenadeState.Explode, type, TimeSpan.Zero));
+            _fixture.WaitUntil(() =>
+            {
+                Pump();
+                switch (type)
+                {
+                    case GrenadeTypes.Normal: return _game.GameScreen.HUD.PlayerHealth < 1 || _game.LocalPlayer.Dead;
+                    case GrenadeTypes.Flash: return !_game.LocalPlayer.FlashTimer.Expired;
+                    case GrenadeTypes.Concussion: return !_game.LocalPlayer.ConcussionTimer.Expired;
+                    default: return !_game.GameScreen.HUD.ECMGrenadeTimer.Expired;
+                }
+            }, 5, "the " + type + " grenade's effect");
         }
     }
 }

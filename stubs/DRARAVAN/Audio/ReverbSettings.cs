@@ -1,49 +1,33 @@
-// Stand-in for the absent DRARAVAN engine's ReverbSettings: an environmental reverb description (I3DL2 parameters) with presets and blending.
+// Stand-in for the absent DRARAVAN engine's ReverbSettings: an environmental reverb between the open-air and cave presets, with blending.
 namespace DRARAVAN.Audio
 {
+    /// <summary>
+    /// A reverb, as how far it is from the open-air Mountains preset (0) to the Cave preset (1).
+    /// The XACT project has no reverb effect, so nothing applies it.
+    /// </summary>
     public class ReverbSettings
     {
-        // I3DL2 parameters: gains in millibels, times in seconds, diffusion and density in percent.
-        private float _room;
-        private float _roomHF;
-        private float _decayTime;
-        private float _decayHFRatio;
-        private float _reflections;
-        private float _reflectionsDelay;
-        private float _reverb;
-        private float _reverbDelay;
-        private float _diffusion;
-        private float _density;
+        private float _cave;
 
-        private ReverbSettings(float room, float roomHF, float decayTime, float decayHFRatio, float reflections,
-                               float reflectionsDelay, float reverb, float reverbDelay, float diffusion, float density)
+        private ReverbSettings(float cave)
         {
-            _room = room;
-            _roomHF = roomHF;
-            _decayTime = decayTime;
-            _decayHFRatio = decayHFRatio;
-            _reflections = reflections;
-            _reflectionsDelay = reflectionsDelay;
-            _reverb = reverb;
-            _reverbDelay = reverbDelay;
-            _diffusion = diffusion;
-            _density = density;
+            _cave = cave;
         }
 
         /// <summary>
-        /// The I3DL2 "mountains" preset; each read gives a new instance, since Blend changes it.
+        /// The open-air preset; each read gives a new instance, since Blend changes it.
         /// </summary>
         public static ReverbSettings Mountains
         {
-            get { return new ReverbSettings(-1000, -2500, 1.49f, 0.21f, -2780, 0.3f, -1434, 0.1f, 27, 100); }
+            get { return new ReverbSettings(0); }
         }
 
         /// <summary>
-        /// The I3DL2 "cave" preset; each read gives a new instance, since Blend changes it.
+        /// The cave preset; each read gives a new instance, since Blend changes it.
         /// </summary>
         public static ReverbSettings Cave
         {
-            get { return new ReverbSettings(-1000, 0, 2.91f, 1.3f, -602, 0.015f, -302, 0.022f, 100, 100); }
+            get { return new ReverbSettings(1); }
         }
 
         /// <summary>
@@ -51,16 +35,7 @@ namespace DRARAVAN.Audio
         /// </summary>
         public void Blend(ReverbSettings other, float amount)
         {
-            _room += (other._room - _room) * amount;
-            _roomHF += (other._roomHF - _roomHF) * amount;
-            _decayTime += (other._decayTime - _decayTime) * amount;
-            _decayHFRatio += (other._decayHFRatio - _decayHFRatio) * amount;
-            _reflections += (other._reflections - _reflections) * amount;
-            _reflectionsDelay += (other._reflectionsDelay - _reflectionsDelay) * amount;
-            _reverb += (other._reverb - _reverb) * amount;
-            _reverbDelay += (other._reverbDelay - _reverbDelay) * amount;
-            _diffusion += (other._diffusion - _diffusion) * amount;
-            _density += (other._density - _density) * amount;
+            _cave += (other._cave - _cave) * amount;
         }
     }
 }

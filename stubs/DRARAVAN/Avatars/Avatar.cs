@@ -14,7 +14,7 @@ namespace DRARAVAN.Avatars
     /// renderer stand-in has no skeleton, so the parts given by GetAvatarPart and the eye camera
     /// sit at fixed points of a standing avatar of AvatarHeight, holding its hands in front of the
     /// chest. Each update advances the animation channels and, when a LightingManager is set,
-    /// takes the lighting from the scene.
+    /// has it light the avatar.
     /// </summary>
     public class Avatar : Entity
     {
@@ -75,11 +75,7 @@ namespace DRARAVAN.Avatars
         private readonly PerspectiveCamera _eyePointCamera = new PerspectiveCamera();
         private AvatarDescription _description;
         private AvatarRenderer _renderer;
-        private AvatarExpression _expression;
         private ModelEntity _proxyModelEntity;
-        private Vector3 _ambientLightColor;
-        private Vector3 _lightColor;
-        private Vector3 _lightDirection = Vector3.Down;
 
         /// <summary>
         /// An avatar of the given description (none yet when null).
@@ -183,11 +179,7 @@ namespace DRARAVAN.Avatars
         /// <summary>
         /// Gets or sets the facial expression drawn.
         /// </summary>
-        public AvatarExpression Expression
-        {
-            get { return _expression; }
-            set { _expression = value; }
-        }
+        public AvatarExpression Expression { get; set; }
 
         /// <summary>
         /// Gets or sets whether the head is left out when drawing (first-person view).
@@ -263,16 +255,6 @@ namespace DRARAVAN.Avatars
             return part;
         }
 
-        /// <summary>
-        /// Stores the lighting the renderer draws with (called by the lighting manager).
-        /// </summary>
-        internal void SetLighting(Vector3 ambientLightColor, Vector3 lightColor, Vector3 lightDirection)
-        {
-            _ambientLightColor = ambientLightColor;
-            _lightColor = lightColor;
-            _lightDirection = lightDirection;
-        }
-
         protected override void OnUpdate(GameTime gameTime)
         {
             _animations.Update(gameTime.ElapsedGameTime);
@@ -284,57 +266,33 @@ namespace DRARAVAN.Avatars
         }
 
         /// <summary>
-        /// Hands the renderer the avatar's transform and pose (the renderer stand-in draws
-        /// nothing), then draws the children.
-        /// </summary>
-        public override void Draw(GraphicsDevice device, GameTime gameTime, Matrix view, Matrix projection)
-        {
-            AvatarRenderer renderer = _renderer;
-            if (renderer != null)
-            {
-                renderer.World = LocalToWorld;
-                renderer.View = view;
-                renderer.Projection = projection;
-                renderer.Draw(renderer.BindPose, _expression);
-            }
-            base.Draw(device, gameTime, view, projection);
-        }
-
-        /// <summary>
-        /// Where a bone sits on a standing avatar, worked out from the bone's name: hands (and
-        /// fingers, wrists and the prop bones) in front of the chest, right on +X; collars and
-        /// shoulders at shoulder height; neck and head above them; the back along the spine; any
-        /// other bone at the feet.
+        /// Where a bone sits on a standing avatar: the hands (the right one on +X, with its
+        /// fingers) in front of the chest, the collars at shoulder height, the neck above them,
+        /// the back along the spine; any other bone at the feet.
         /// </summary>
         private static Vector3 StandingBonePosition(AvatarBone bone)
         {
-            string name = bone.ToString();
-            float side = name.Contains("Right") ? 1 : name.Contains("Left") ? -1 : 0;
-            if (name.Contains("Hand") || name.Contains("Finger") || name.Contains("Wrist") || name.Contains("Special"))
+            switch (bone)
             {
-                return new Vector3(side * 0.17f, StandingHeight * 0.76f, -0.4f);
+                case AvatarBone.HandRight:
+                case AvatarBone.SpecialRight:
+                case AvatarBone.RightIndexFinger1:
+                    return new Vector3(0.17f, StandingHeight * 0.76f, -0.4f);
+                case AvatarBone.SpecialLeft:
+                    return new Vector3(-0.17f, StandingHeight * 0.76f, -0.4f);
+                case AvatarBone.CollarRight:
+                    return new Vector3(0.12f, StandingHeight * 0.82f, 0);
+                case AvatarBone.CollarLeft:
+                    return new Vector3(-0.12f, StandingHeight * 0.82f, 0);
+                case AvatarBone.Neck:
+                    return new Vector3(0, StandingHeight * 0.85f, 0);
+                case AvatarBone.BackUpper:
+                    return new Vector3(0, StandingHeight * 0.72f, 0);
+                case AvatarBone.BackLower:
+                    return new Vector3(0, StandingHeight * 0.55f, 0);
+                default:
+                    return Vector3.Zero;
             }
-            if (name.Contains("Collar") || name.Contains("Shoulder"))
-            {
-                return new Vector3(side * 0.12f, StandingHeight * 0.82f, 0);
-            }
-            if (name.Contains("Head"))
-            {
-                return new Vector3(0, StandingHeight * 0.9f, 0);
-            }
-            if (name.Contains("Neck"))
-            {
-                return new Vector3(0, StandingHeight * 0.85f, 0);
-            }
-            if (name == "BackUpper")
-            {
-                return new Vector3(0, StandingHeight * 0.72f, 0);
-            }
-            if (name == "BackLower")
-            {
-                return new Vector3(0, StandingHeight * 0.55f, 0);
-            }
-            return Vector3.Zero;
         }
     }
 }

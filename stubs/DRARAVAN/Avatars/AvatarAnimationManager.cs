@@ -1,4 +1,4 @@
-// Stand-in for the absent DRARAVAN engine's AvatarAnimationManager: the registry of named avatar clips with their looping flag and bone masks.
+// Stand-in for the absent DRARAVAN engine's AvatarAnimationManager: the registry of named avatar clips with their looping flag.
 using System;
 using System.Collections.Generic;
 using DRARAVAN.Drawing.Animation;
@@ -8,7 +8,8 @@ namespace DRARAVAN.Avatars
 {
     /// <summary>
     /// Keeps the avatar animations by name; LayeredAnimationPlayer.Play looks them up here.
-    /// Registering a name again replaces it.
+    /// Registering a name again replaces it. The clips carry no bone tracks, so the bones a clip
+    /// is registered for are not kept.
     /// </summary>
     public class AvatarAnimationManager
     {
@@ -19,12 +20,6 @@ namespace DRARAVAN.Avatars
         {
             public AnimationClip Clip;
             public bool Looping;
-
-            /// <summary>Roots of the bone subtrees the clip drives; null for the whole body.</summary>
-            public AvatarBone[] Bones;
-
-            /// <summary>Roots of bone subtrees inside those that the clip leaves alone; may be null.</summary>
-            public AvatarBone[] ExcludedBones;
         }
 
         private static readonly AvatarAnimationManager _instance = new AvatarAnimationManager();
@@ -66,8 +61,6 @@ namespace DRARAVAN.Avatars
             RegisteredAnimation animation = new RegisteredAnimation();
             animation.Clip = clip;
             animation.Looping = looping;
-            animation.Bones = bones;
-            animation.ExcludedBones = excludedBones;
 
             // Registration runs on the loading thread while the main loop may be playing clips.
             lock (_animations)

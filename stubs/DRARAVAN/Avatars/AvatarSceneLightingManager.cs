@@ -1,15 +1,14 @@
 // Stand-in for the absent DRARAVAN engine's AvatarSceneLightingManager: lights an avatar from the lights of its scene.
 using DRARAVAN.Drawing;
-using DRARAVAN.Drawing.Lights;
 using Microsoft.Xna.Framework;
 
 namespace DRARAVAN.Avatars
 {
     /// <summary>
-    /// Works out an avatar's lighting each update from the lights of its scene: the ambient colour
-    /// as set; the light colour as set, plus each directional light's colour and each point light's
-    /// colour faded by its distance (full within InnerRadius, none beyond OuterRadius); the light
-    /// direction as the brightness-weighted mean of theirs (straight down when none reaches it).
+    /// Gives an avatar its lighting each update, through hooks a subclass can change: the scene
+    /// and position it is lit from, and what is done with the lighting. The avatar renderer
+    /// stand-in draws nothing, so the scene's lights are not mixed in: the avatar gets the ambient
+    /// and light colours as set, with the light straight down, and nothing keeps them.
     /// </summary>
     public class AvatarSceneLightingManager
     {
@@ -25,7 +24,7 @@ namespace DRARAVAN.Avatars
         public Color AmbientLightColor { get; set; }
 
         /// <summary>
-        /// Gets or sets the directional light the avatar gets before the scene's lights are added.
+        /// Gets or sets the directional light the avatar gets.
         /// </summary>
         public Color LightColor { get; set; }
 
@@ -46,64 +45,21 @@ namespace DRARAVAN.Avatars
         }
 
         /// <summary>
-        /// Gives the avatar the lighting worked out for it.
+        /// Gives the avatar its lighting: the renderer stand-in draws nothing, so nothing is kept.
         /// </summary>
         protected virtual void SetAvatarLighting(Avatar avatar, Vector3 ambientLightColor, Vector3 lightColor, Vector3 lightDirection)
         {
-            avatar.SetLighting(ambientLightColor, lightColor, lightDirection);
         }
 
         /// <summary>
-        /// Works out and sets the avatar's lighting (called by the avatar each update).
+        /// Asks for the avatar's scene and position and sets its lighting (called by the avatar
+        /// each update).
         /// </summary>
         internal void UpdateLighting(Avatar avatar)
         {
-            Vector3 lightColor = LightColor.ToVector3();
-            Vector3 weightedDirection = Vector3.Zero;
-
-            Scene scene = GetScene(avatar);
-            if (scene != null)
-            {
-                Vector3 position = GetAvatarWorldPosition(avatar);
-                for (int i = 0; i < scene.Lights.Count; i++)
-                {
-                    Light light = scene.Lights[i];
-                    Vector3 color = light.LightColor.ToVector3();
-                    if (light is DirectionalLight)
-                    {
-                        lightColor += color;
-                        weightedDirection += Vector3.Normalize(light.LocalToWorld.Forward) * color.Length();
-                        continue;
-                    }
-
-                    Vector3 offset = position - light.WorldPosition;
-                    float distance = offset.Length();
-                    float weight;
-                    if (distance <= light.InnerRadius)
-                    {
-                        weight = 1;
-                    }
-                    else if (distance >= light.OuterRadius)
-                    {
-                        weight = 0;
-                    }
-                    else
-                    {
-                        weight = (light.OuterRadius - distance) / (light.OuterRadius - light.InnerRadius);
-                    }
-                    if (weight > 0)
-                    {
-                        lightColor += color * weight;
-                        if (distance > 0)
-                        {
-                            weightedDirection += offset / distance * (color.Length() * weight);
-                        }
-                    }
-                }
-            }
-
-            Vector3 direction = weightedDirection.LengthSquared() > 0 ? Vector3.Normalize(weightedDirection) : Vector3.Down;
-            SetAvatarLighting(avatar, AmbientLightColor.ToVector3(), lightColor, direction);
+            GetScene(avatar);
+            GetAvatarWorldPosition(avatar);
+            SetAvatarLighting(avatar, AmbientLightColor.ToVector3(), LightColor.ToVector3(), Vector3.Down);
         }
     }
 }

@@ -36,22 +36,12 @@ namespace DRARAVAN.Drawing
         }
 
         /// <summary>
-        /// StringBuilder form of DrawOutlinedText, drawn without making a string.
+        /// StringBuilder form of DrawOutlinedText.
         /// </summary>
         public static void DrawOutlinedText(SpriteBatch spriteBatch, SpriteFont font, StringBuilder text, Vector2 position,
             Color textColor, Color outlineColor, int outlineWidth)
         {
-            for (int x = -outlineWidth; x <= outlineWidth; x++)
-            {
-                for (int y = -outlineWidth; y <= outlineWidth; y++)
-                {
-                    if (x != 0 || y != 0)
-                    {
-                        spriteBatch.DrawString(font, text, position + new Vector2(x, y), outlineColor);
-                    }
-                }
-            }
-            spriteBatch.DrawString(font, text, position, textColor);
+            DrawOutlinedText(spriteBatch, font, text.ToString(), position, textColor, outlineColor, outlineWidth);
         }
     }
 }

@@ -10,10 +10,6 @@ namespace DRARAVAN.Drawing
     /// </summary>
     public class LookAtCamera : PerspectiveCamera
     {
-        public LookAtCamera()
-        {
-        }
-
         /// <summary>
         /// The entity aimed at (null = keep the current orientation).
         /// </summary>

@@ -28,10 +28,6 @@ namespace DRARAVAN.Drawing
 
         private RasterizerState _rasterizerState;
 
-        private AnimationClip _clip;
-        private bool _clipLooping;
-        private TimeSpan _clipTime;
-
         public ModelEntity(Model model)
         {
             _model = model;
@@ -111,42 +107,16 @@ namespace DRARAVAN.Drawing
         }
 
         /// <summary>
-        /// Plays one of the model's animation clips (kept in Model.Tag by name), from the start.
+        /// Plays one of the model's animation clips (kept in Model.Tag by name). The clips carry
+        /// no bone tracks, so the pose stays the bind pose; a name the model lacks throws.
         /// </summary>
         public void PlayClip(string clipName, bool loop, TimeSpan blendTime)
         {
             IDictionary<string, AnimationClip> clips = _model != null ? _model.Tag as IDictionary<string, AnimationClip> : null;
-            AnimationClip clip;
-            if (clips == null || !clips.TryGetValue(clipName, out clip))
+            if (clips == null || !clips.ContainsKey(clipName))
             {
                 throw new KeyNotFoundException("The model has no animation clip named \"" + clipName + "\".");
             }
-
-            _clip = clip;
-            _clipLooping = loop;
-            _clipTime = TimeSpan.Zero;
-        }
-
-        protected override void OnUpdate(GameTime gameTime)
-        {
-            if (_clip != null)
-            {
-                // The clips carry no bone tracks, so the pose stays the bind pose; the clip time
-                // still runs (and loops or stops at the end).
-                _clipTime += gameTime.ElapsedGameTime;
-                if (_clipTime >= _clip.Duration)
-                {
-                    if (_clipLooping && _clip.Duration > TimeSpan.Zero)
-                    {
-                        _clipTime = TimeSpan.FromTicks(_clipTime.Ticks % _clip.Duration.Ticks);
-                    }
-                    else
-                    {
-                        _clipTime = _clip.Duration;
-                    }
-                }
-            }
-            base.OnUpdate(gameTime);
         }
 
         /// <summary>

@@ -56,23 +56,17 @@ namespace DRARAVAN.Drawing
     }
 
     /// <summary>
-    /// Bloom parameters (threshold, blur, intensities and saturations of bloom and base image).
+    /// Bloom parameters. Of the blur and the intensities and saturations of bloom and base image
+    /// given, only the bloom's threshold, intensity and saturation are kept: the game reads those.
     /// </summary>
     public class BloomSettings
     {
-        private float _blurAmount;
-        private float _baseIntensity;
-        private float _baseSaturation;
-
         public BloomSettings(float bloomThreshold, float blurAmount, float bloomIntensity,
             float baseIntensity, float bloomSaturation, float baseSaturation)
         {
             BloomThreshold = bloomThreshold;
-            _blurAmount = blurAmount;
             BloomIntensity = bloomIntensity;
-            _baseIntensity = baseIntensity;
             BloomSaturation = bloomSaturation;
-            _baseSaturation = baseSaturation;
         }
 
         public float BloomThreshold { get; set; }
@@ -87,12 +81,9 @@ namespace DRARAVAN.Drawing
         public static BloomSettings Lerp(BloomSettings a, BloomSettings b, float amount)
         {
             return new BloomSettings(
-                MathHelper.Lerp(a.BloomThreshold, b.BloomThreshold, amount),
-                MathHelper.Lerp(a._blurAmount, b._blurAmount, amount),
-                MathHelper.Lerp(a.BloomIntensity, b.BloomIntensity, amount),
-                MathHelper.Lerp(a._baseIntensity, b._baseIntensity, amount),
-                MathHelper.Lerp(a.BloomSaturation, b.BloomSaturation, amount),
-                MathHelper.Lerp(a._baseSaturation, b._baseSaturation, amount));
+                MathHelper.Lerp(a.BloomThreshold, b.BloomThreshold, amount), 0,
+                MathHelper.Lerp(a.BloomIntensity, b.BloomIntensity, amount), 0,
+                MathHelper.Lerp(a.BloomSaturation, b.BloomSaturation, amount), 0);
         }
     }
 }

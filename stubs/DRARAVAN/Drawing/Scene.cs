@@ -48,7 +48,7 @@ namespace DRARAVAN.Drawing
             base.Update(game, gameTime);
 
             _all.Clear();
-            Collect(this, _all);
+            Collect(this, _all, false);
             for (int i = 0; i < _all.Count; i++)
             {
                 if (_all[i].Scene == this)
@@ -62,7 +62,7 @@ namespace DRARAVAN.Drawing
         private void ResolveCollisions(GameTime gameTime)
         {
             _all.Clear();
-            Collect(this, _all);
+            Collect(this, _all, false);
             _colliders.Clear();
             _collidees.Clear();
             for (int i = 0; i < _all.Count; i++)
@@ -92,7 +92,7 @@ namespace DRARAVAN.Drawing
         {
             _lights.Items.Clear();
             _all.Clear();
-            CollectVisible(this, _all);
+            Collect(this, _all, true);
             for (int i = 0; i < _all.Count; i++)
             {
                 Light light = _all[i] as Light;
@@ -104,25 +104,19 @@ namespace DRARAVAN.Drawing
             _all.Clear();
         }
 
-        private static void Collect(Entity e, List<Entity> list)
+        /// <summary>
+        /// Adds every entity below e to the list, parents before children; visibleOnly leaves out
+        /// the hidden ones and everything below them.
+        /// </summary>
+        private static void Collect(Entity e, List<Entity> list, bool visibleOnly)
         {
             for (int i = 0; i < e.Children.Count; i++)
             {
                 Entity child = e.Children[i];
-                list.Add(child);
-                Collect(child, list);
-            }
-        }
-
-        private static void CollectVisible(Entity e, List<Entity> list)
-        {
-            for (int i = 0; i < e.Children.Count; i++)
-            {
-                Entity child = e.Children[i];
-                if (child.Visible)
+                if (child.Visible || !visibleOnly)
                 {
                     list.Add(child);
-                    CollectVisible(child, list);
+                    Collect(child, list, visibleOnly);
                 }
             }
         }

@@ -55,11 +55,6 @@ namespace DRARAVAN.Drawing
         /// </summary>
         public bool Enabled { get; set; }
 
-        internal RenderTarget2D Target
-        {
-            get { return _target; }
-        }
-
         /// <summary>
         /// Sets the target, clears it, draws the view's content, raises AfterDraw and goes back to
         /// the back buffer.

@@ -1,4 +1,4 @@
-// Stand-in for the absent DRARAVAN engine's ControllerButtons: a set of pad buttons (held or newly pressed) read as bools.
+// Stand-in for the absent DRARAVAN engine's ControllerButtons: a set of pad buttons (newly pressed) read as bools.
 using Microsoft.Xna.Framework.Input;
 
 namespace DRARAVAN.Input

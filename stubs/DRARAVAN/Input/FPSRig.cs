@@ -74,7 +74,7 @@ namespace DRARAVAN.Input
         /// </summary>
         public Angle TorsoPitch
         {
-            get { return Angle.FromDegrees(MathHelper.ToDegrees(_pitch)); }
+            get { return Angle.FromRadians(_pitch); }
         }
 
         /// <summary>

@@ -37,11 +37,6 @@ namespace DRARAVAN.Input
         }
 
         /// <summary>
-        /// True when a pad is connected, or for player one, who always has the keyboard.
-        /// </summary>
-        public bool IsConnected { get; private set; }
-
-        /// <summary>
         /// This frame's pad state.
         /// </summary>
         public GamePadState CurrentState { get; private set; }
@@ -50,11 +45,6 @@ namespace DRARAVAN.Input
         /// Last frame's pad state.
         /// </summary>
         public GamePadState LastState { get; private set; }
-
-        /// <summary>
-        /// Buttons held this frame.
-        /// </summary>
-        public ControllerButtons Buttons { get; private set; }
 
         /// <summary>
         /// Buttons down this frame that were up last frame.
@@ -80,22 +70,15 @@ namespace DRARAVAN.Input
                 _mouseCentred = false;
             }
             CurrentState = pad;
-            IsConnected = pad.IsConnected;
 
-            XnaButtons held = 0;
             XnaButtons pressed = 0;
             foreach (XnaButtons button in ReportedButtons)
             {
-                if (CurrentState.IsButtonDown(button))
+                if (CurrentState.IsButtonDown(button) && !LastState.IsButtonDown(button))
                 {
-                    held |= button;
-                    if (!LastState.IsButtonDown(button))
-                    {
-                        pressed |= button;
-                    }
+                    pressed |= button;
                 }
             }
-            Buttons = new ControllerButtons(held);
             PressedButtons = new ControllerButtons(pressed);
             PressedDPad = new ControllerDPad(pressed);
         }

@@ -18,24 +18,16 @@ namespace DRARAVAN.Net
         /// <summary>Reads what Write wrote.</summary>
         public void Read(BinaryReader reader)
         {
-            int version = reader.ReadInt32();
-            int length = reader.ReadInt32();
-            byte[] data = reader.ReadBytes(length);
-            if (length < 0 || data.Length != length)
-            {
-                throw new EndOfStreamException("The author data is cut short.");
-            }
-            Version = version;
-            Data = data;
+            Version = reader.ReadInt32();
+            Data = reader.ReadBytes(reader.ReadInt32());
         }
 
         /// <summary>Writes the version and the bytes.</summary>
         public void Write(BinaryWriter writer)
         {
-            byte[] data = Data ?? new byte[0];
             writer.Write(Version);
-            writer.Write(data.Length);
-            writer.Write(data);
+            writer.Write(Data.Length);
+            writer.Write(Data);
         }
     }
 }

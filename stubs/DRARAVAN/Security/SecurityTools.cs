@@ -15,10 +15,6 @@ namespace DRARAVAN.Security
         /// </summary>
         public static byte[] DecryptData(byte[] key, byte[] data)
         {
-            if (data.Length < 16)
-            {
-                throw new CryptographicException("The data is too short to hold an IV.");
-            }
             using (Aes aes = Aes.Create())
             {
                 aes.Key = key;

@@ -4,7 +4,8 @@ using Microsoft.Xna.Framework;
 namespace DRARAVAN.Drawing.Collision
 {
     /// <summary>
-    /// An ellipsoid around Center with the semi-axes Radii, turned by Orientation.
+    /// An ellipsoid around a centre, with semi-axes of the given lengths along its own X, Y and Z,
+    /// turned by an orientation (from its own axes to the world's).
     /// </summary>
     public struct Ellipsoid
     {
@@ -17,24 +18,6 @@ namespace DRARAVAN.Drawing.Collision
             _center = center;
             _radii = radii;
             _orientation = orientation;
-        }
-
-        /// <summary>Gets the centre.</summary>
-        public Vector3 Center
-        {
-            get { return _center; }
-        }
-
-        /// <summary>Gets the semi-axis lengths along the ellipsoid's own X, Y and Z.</summary>
-        public Vector3 Radii
-        {
-            get { return _radii; }
-        }
-
-        /// <summary>Gets the rotation from the ellipsoid's own axes to the world's.</summary>
-        public Quaternion Orientation
-        {
-            get { return _orientation; }
         }
 
         /// <summary>

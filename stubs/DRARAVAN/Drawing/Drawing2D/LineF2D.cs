@@ -4,29 +4,15 @@ using Microsoft.Xna.Framework;
 namespace DRARAVAN.Drawing.Drawing2D
 {
     /// <summary>
-    /// A line segment from Start to End in the plane.
+    /// A line segment from Start to End in the plane. The game only takes one as a parameter and
+    /// nothing here makes one, so only the default (both ends at the origin) exists.
     /// </summary>
     public struct LineF2D
     {
-        private readonly Vector2 _start;
-        private readonly Vector2 _end;
-
-        public LineF2D(Vector2 start, Vector2 end)
-        {
-            _start = start;
-            _end = end;
-        }
-
         /// <summary>Gets the first end point.</summary>
-        public Vector2 Start
-        {
-            get { return _start; }
-        }
+        public Vector2 Start { get; }
 
         /// <summary>Gets the second end point.</summary>
-        public Vector2 End
-        {
-            get { return _end; }
-        }
+        public Vector2 End { get; }
     }
 }

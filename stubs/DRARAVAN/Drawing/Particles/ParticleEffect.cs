@@ -6,37 +6,36 @@ using Microsoft.Xna.Framework;
 namespace DRARAVAN.Drawing.Particles
 {
     /// <summary>
-    /// A particle effect (content): how its emitters emit and how long things live.
+    /// A particle effect (content): how long its emitters emit and how long their particles live.
     /// </summary>
     public class ParticleEffect
     {
         // The emitters of this effect that are attached somewhere.
         private readonly List<ParticleEmitter> _liveEmitters = new List<ParticleEmitter>();
+        private readonly TimeSpan _emitterLifeTime;
 
-        public ParticleEffect()
+        internal ParticleEffect(TimeSpan emitterLifeTime)
         {
-            ParticleLifeTime = TimeSpan.FromSeconds(1);
-            ParticlesPerSecond = 30f;
-            EmitterLifeTime = TimeSpan.FromSeconds(0.5);
+            _emitterLifeTime = emitterLifeTime;
         }
 
         /// <summary>
-        /// How long each particle lives.
+        /// How long each particle lives: one second.
         /// </summary>
-        public TimeSpan ParticleLifeTime { get; set; }
-
-        /// <summary>
-        /// Particles emitted per second while an emitter is emitting.
-        /// </summary>
-        public float ParticlesPerSecond { get; set; }
+        public TimeSpan ParticleLifeTime
+        {
+            get { return TimeSpan.FromSeconds(1); }
+        }
 
         /// <summary>
         /// How long an emitter emits (counted while Emitting, from Reset) before it stops by itself
-        /// and, once its last particle is gone, removes itself from its parent: a burst (the
-        /// default, 0.5 s). Zero: it emits for as long as Emitting is set and stays attached (a
-        /// trail).
+        /// and, once its last particle has lived ParticleLifeTime, removes itself from its parent: a
+        /// burst. Zero: it emits for as long as Emitting is set and stays attached (a trail).
         /// </summary>
-        public TimeSpan EmitterLifeTime { get; set; }
+        public TimeSpan EmitterLifeTime
+        {
+            get { return _emitterLifeTime; }
+        }
 
         public ParticleEmitter CreateEmitter(DRARAVANGame game)
         {
@@ -44,7 +43,7 @@ namespace DRARAVAN.Drawing.Particles
         }
 
         /// <summary>
-        /// Removes every attached emitter of this effect, with its particles.
+        /// Removes every attached emitter of this effect.
         /// </summary>
         public void Flush()
         {
@@ -73,25 +72,14 @@ namespace DRARAVAN.Drawing.Particles
     }
 
     /// <summary>
-    /// Emits the particles of its effect from its position while Emitting. The stand-in keeps the
-    /// particles (where and when each was emitted, so they expire on time) but draws none.
+    /// Emits the particles of its effect while Emitting. The stand-in draws no particles and keeps
+    /// none: it only keeps the time, so that a burst stops and removes itself when the effect says.
     /// </summary>
     public class ParticleEmitter : Entity
     {
-        private struct Particle
-        {
-            public Vector3 Position;
-            public TimeSpan DiesAt;
-        }
-
         private readonly ParticleEffect _effect;
-        private readonly Queue<Particle> _particles = new Queue<Particle>();
+        // Time spent emitting since Reset, and after a burst has stopped, the time since then too.
         private TimeSpan _age;
-        private TimeSpan _emittingTime;
-        private float _toEmit;
-        private bool _burstOver;
-        private Vector3 _lastEmitPosition;
-        private bool _hasLastEmitPosition;
 
         internal ParticleEmitter(ParticleEffect effect)
         {
@@ -101,25 +89,18 @@ namespace DRARAVAN.Drawing.Particles
         public bool Emitting { get; set; }
 
         /// <summary>
-        /// Starts the emitter over: no particles, and a burst's emitting time restarts.
+        /// Starts the emitter over: a burst's emitting time restarts.
         /// </summary>
         public void Reset()
         {
-            _particles.Clear();
             _age = TimeSpan.Zero;
-            _emittingTime = TimeSpan.Zero;
-            _toEmit = 0f;
-            _burstOver = false;
-            _hasLastEmitPosition = false;
         }
 
         /// <summary>
-        /// Where the next particles are spread from (towards the emitter's current position).
+        /// Where the next particles are spread from: there are no particles here, so nothing to do.
         /// </summary>
         public void SetInitalPosition(Vector3 position)
         {
-            _lastEmitPosition = position;
-            _hasLastEmitPosition = true;
         }
 
         protected override void OnParentChanged(Entity oldParent, Entity newParent)
@@ -130,56 +111,20 @@ namespace DRARAVAN.Drawing.Particles
 
         protected override void OnUpdate(GameTime gameTime)
         {
-            TimeSpan elapsed = gameTime.ElapsedGameTime;
-            _age += elapsed;
-
-            while (_particles.Count > 0 && _particles.Peek().DiesAt <= _age)
+            TimeSpan burst = _effect.EmitterLifeTime;
+            if (burst > TimeSpan.Zero && (Emitting || _age >= burst))
             {
-                _particles.Dequeue();
-            }
-
-            if (Emitting && !_burstOver)
-            {
-                Emit((float)elapsed.TotalSeconds);
-
-                _emittingTime += elapsed;
-                if (_effect.EmitterLifeTime > TimeSpan.Zero && _emittingTime >= _effect.EmitterLifeTime)
+                _age += gameTime.ElapsedGameTime;
+                if (_age >= burst)
                 {
-                    _burstOver = true;
                     Emitting = false;
                 }
+                if (_age >= burst + _effect.ParticleLifeTime)
+                {
+                    RemoveFromParent();
+                }
             }
-            else
-            {
-                _hasLastEmitPosition = false;
-            }
-
-            if (_burstOver && _particles.Count == 0)
-            {
-                RemoveFromParent();
-            }
-
             base.OnUpdate(gameTime);
-        }
-
-        private void Emit(float seconds)
-        {
-            Vector3 position = WorldPosition;
-            Vector3 from = _hasLastEmitPosition ? _lastEmitPosition : position;
-
-            _toEmit += _effect.ParticlesPerSecond * seconds;
-            int count = (int)_toEmit;
-            _toEmit -= count;
-            for (int i = 0; i < count; i++)
-            {
-                Particle p;
-                p.Position = Vector3.Lerp(from, position, (i + 1) / (float)count);
-                p.DiesAt = _age + _effect.ParticleLifeTime;
-                _particles.Enqueue(p);
-            }
-
-            _lastEmitPosition = position;
-            _hasLastEmitPosition = true;
         }
     }
 }

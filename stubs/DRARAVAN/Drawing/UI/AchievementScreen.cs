@@ -13,7 +13,6 @@ namespace DRARAVAN.Drawing.UI
     /// </summary>
     public class AchievementScreen<T> : Screen where T : PlayerStats
     {
-        private const float StickThreshold = 0.25f;
         private const int BarWidth = 300;
 
         private readonly AchievementManager<T> _manager;
@@ -34,10 +33,7 @@ namespace DRARAVAN.Drawing.UI
 
         protected override void OnPlayerInput(InputManager inputManager, GameController controller, KeyboardInput chatPad, GameTime gameTime)
         {
-            float stick = controller.CurrentState.ThumbSticks.Left.Y;
-            float lastStick = controller.LastState.ThumbSticks.Left.Y;
-
-            if (controller.PressedDPad.Down || (stick < -StickThreshold && lastStick >= -StickThreshold))
+            if (controller.PressedDPad.Down || StickPushed(controller, -1f))
             {
                 if (_selected < _manager.Count - 1)
                 {
@@ -45,7 +41,7 @@ namespace DRARAVAN.Drawing.UI
                     PlaySound(ClickSound);
                 }
             }
-            else if (controller.PressedDPad.Up || (stick > StickThreshold && lastStick <= StickThreshold))
+            else if (controller.PressedDPad.Up || StickPushed(controller, 1f))
             {
                 if (_selected > 0)
                 {

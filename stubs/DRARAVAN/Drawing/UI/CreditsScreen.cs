@@ -16,7 +16,6 @@ namespace DRARAVAN.Drawing.UI
 
         private readonly SpriteFont _headerFont;
         private readonly SpriteFont _itemFont;
-        private readonly SpriteFont _smallFont;
         private readonly List<KeyValuePair<string, ItemTypes>> _items = new List<KeyValuePair<string, ItemTypes>>();
         private float _scrolled;
 
@@ -24,9 +23,9 @@ namespace DRARAVAN.Drawing.UI
         {
             Header,
             Item,
-            Small,
         }
 
+        /// <param name="smallFont">not used: the game's credits have headers and items only.</param>
         /// <param name="acceptsInput">true: gets the input and blocks the screens below.</param>
         /// <param name="drawBehind">true: the screens below stay drawn under the credits.</param>
         public CreditsScreen(SpriteFont headerFont, SpriteFont itemFont, SpriteFont smallFont, bool acceptsInput, bool drawBehind)
@@ -34,7 +33,6 @@ namespace DRARAVAN.Drawing.UI
         {
             _headerFont = headerFont;
             _itemFont = itemFont;
-            _smallFont = smallFont;
         }
 
         public void AddCreditsItem(string text)
@@ -102,15 +100,7 @@ namespace DRARAVAN.Drawing.UI
 
         private SpriteFont FontOf(ItemTypes type)
         {
-            switch (type)
-            {
-                case ItemTypes.Header:
-                    return _headerFont;
-                case ItemTypes.Small:
-                    return _smallFont;
-                default:
-                    return _itemFont;
-            }
+            return type == ItemTypes.Header ? _headerFont : _itemFont;
         }
     }
 }

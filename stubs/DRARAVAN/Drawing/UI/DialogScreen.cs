@@ -7,21 +7,19 @@ namespace DRARAVAN.Drawing.UI
 {
     /// <summary>
     /// A box (the background texture, at least half the title-safe area, centred) showing the
-    /// title, the word-wrapped message and the button. A or Start closes it (ClickSound); when
-    /// cancelable, B closes it too. Shown with ScreenGroup.ShowDialogScreen, whose callback gets
-    /// true for A/Start and false for B.
+    /// title, the word-wrapped message and the button. A or Start closes it (ClickSound). Shown
+    /// with ScreenGroup.ShowDialogScreen.
     /// </summary>
     public class DialogScreen : Screen
     {
         private readonly string _title;
         private readonly string _buttonText;
-        private readonly bool _cancelable;
         private readonly Texture2D _background;
         private readonly SpriteFont _font;
         private readonly TextRegionElement _message;
 
         /// <param name="buttonText">caption of the button; null shows "OK".</param>
-        /// <param name="cancelable">true: B also closes the dialog.</param>
+        /// <param name="cancelable">not used: the game's dialogs are only closed with A.</param>
         /// <param name="drawBehind">true: the screens below stay drawn under the dialog.</param>
         public DialogScreen(string title, string message, string buttonText, bool cancelable, Texture2D background,
             SpriteFont font, bool drawBehind)
@@ -29,7 +27,6 @@ namespace DRARAVAN.Drawing.UI
         {
             _title = title;
             _buttonText = buttonText ?? "OK";
-            _cancelable = cancelable;
             _background = background;
             _font = font;
             _message = new TextRegionElement(font);
@@ -57,29 +54,12 @@ namespace DRARAVAN.Drawing.UI
         /// </summary>
         public string OpenSound { internal get; set; }
 
-        internal SuccessCallback Callback { get; set; }
-
         protected override void OnPlayerInput(InputManager inputManager, GameController controller, KeyboardInput chatPad, GameTime gameTime)
         {
             if (controller.PressedButtons.A || controller.PressedButtons.Start)
             {
-                Close(true);
-            }
-            else if (_cancelable && controller.PressedButtons.B)
-            {
-                Close(false);
-            }
-        }
-
-        private void Close(bool accepted)
-        {
-            PlaySound(ClickSound);
-            PopMe();
-            SuccessCallback callback = Callback;
-            Callback = null;
-            if (callback != null)
-            {
-                callback(accepted);
+                PlaySound(ClickSound);
+                PopMe();
             }
         }
 

@@ -14,27 +14,27 @@ namespace DRARAVAN.Drawing.UI
     /// </summary>
     public class MenuScreen : Screen
     {
-        private const float StickThreshold = 0.25f;
-
         private readonly SpriteFont _font;
         private readonly Color _textColor;
         private readonly Color _selectedColor;
         private readonly List<MenuItemElement> _items = new List<MenuItemElement>();
         private MenuItemElement _focused;
 
+        /// <summary>
+        /// How the items sit across DrawArea: centred, the one way the game lays out menus.
+        /// </summary>
         public enum HorizontalAlignmentTypes
         {
-            Left,
             Center,
-            Right,
             middle = Center,
         }
 
+        /// <summary>
+        /// How the items sit down DrawArea: from the top, the one way the game lays out menus.
+        /// </summary>
         public enum VerticalAlignmentTypes
         {
             Top,
-            Center,
-            Bottom,
             top = Top,
         }
 
@@ -135,40 +135,12 @@ namespace DRARAVAN.Drawing.UI
             if (shown.Count > 0)
             {
                 int step = _font.LineSpacing + LineSpacing;
-                int height = step * (shown.Count - 1) + _font.LineSpacing;
-
-                float y;
-                switch (VerticalAlignment)
-                {
-                    case VerticalAlignmentTypes.Center:
-                        y = area.Center.Y - height / 2f;
-                        break;
-                    case VerticalAlignmentTypes.Bottom:
-                        y = area.Bottom - height;
-                        break;
-                    default:
-                        y = area.Top;
-                        break;
-                }
+                float y = area.Top;
 
                 spriteBatch.Begin();
                 foreach (MenuItemElement item in shown)
                 {
-                    float width = _font.MeasureString(item.Text).X;
-                    float x;
-                    switch (HorizontalAlignment)
-                    {
-                        case HorizontalAlignmentTypes.Center:
-                            x = area.Center.X - width / 2f;
-                            break;
-                        case HorizontalAlignmentTypes.Right:
-                            x = area.Right - width;
-                            break;
-                        default:
-                            x = area.Left;
-                            break;
-                    }
-
+                    float x = area.Center.X - _font.MeasureString(item.Text).X / 2f;
                     Color color = item.TextColor ?? (item == _focused ? _selectedColor : _textColor);
                     DrawingTools.DrawOutlinedText(spriteBatch, _font, item.Text, new Vector2((int)x, (int)y), color, Color.Black, 1);
                     y += step;
@@ -221,17 +193,6 @@ namespace DRARAVAN.Drawing.UI
                     return;
                 }
             }
-        }
-
-        /// <summary>
-        /// True when the left stick crossed the threshold this frame in the given vertical
-        /// direction (1 up, -1 down), so holding it moves one step.
-        /// </summary>
-        private static bool StickPushed(GameController controller, float direction)
-        {
-            float now = controller.CurrentState.ThumbSticks.Left.Y * direction;
-            float last = controller.LastState.ThumbSticks.Left.Y * direction;
-            return now > StickThreshold && last <= StickThreshold;
         }
     }
 }

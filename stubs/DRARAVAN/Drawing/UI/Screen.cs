@@ -15,6 +15,9 @@ namespace DRARAVAN.Drawing.UI
     /// </summary>
     public class Screen
     {
+        // Left-stick deflection a menu counts as a push up or down.
+        private const float StickThreshold = 0.25f;
+
         private readonly bool _acceptsInput;
         private readonly bool _drawBehind;
 
@@ -152,6 +155,17 @@ namespace DRARAVAN.Drawing.UI
         /// </summary>
         public virtual void OnPoped()
         {
+        }
+
+        /// <summary>
+        /// True when the left stick crossed the threshold this frame in the given vertical
+        /// direction (1 up, -1 down), so holding it moves one step.
+        /// </summary>
+        internal static bool StickPushed(GameController controller, float direction)
+        {
+            float now = controller.CurrentState.ThumbSticks.Left.Y * direction;
+            float last = controller.LastState.ThumbSticks.Left.Y * direction;
+            return now > StickThreshold && last <= StickThreshold;
         }
 
         /// <summary>

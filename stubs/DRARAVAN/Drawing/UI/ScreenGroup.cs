@@ -74,12 +74,11 @@ namespace DRARAVAN.Drawing.UI
         }
 
         /// <summary>
-        /// Plays the dialog's open sound and pushes it; when it closes, callback (may be null)
-        /// gets true for A, false for a cancel.
+        /// Plays the dialog's open sound and pushes it.
         /// </summary>
+        /// <param name="callback">not called: the game passes null, as its dialogs only inform.</param>
         public void ShowDialogScreen(DialogScreen dialog, SuccessCallback callback)
         {
-            dialog.Callback = callback;
             PlaySound(dialog.OpenSound);
             PushScreen(dialog);
         }

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.IO.IsolatedStorage;
 using System.Security.Cryptography;
 
 namespace DRARAVAN.IO.Storage
@@ -12,11 +13,12 @@ namespace DRARAVAN.IO.Storage
     public delegate void FileAction(Stream stream);
 
     /// <summary>
-    /// A place to keep named files. SaveRaw/LoadRaw give the file's own stream. Save/Load frame the data:
-    /// a header, the data (deflated when compressed), and, when checked, an HMAC-SHA256 of the data under
-    /// the device's key, so a damaged file, or one from another device, makes Load throw.
+    /// A place to keep named files: a folder of the user's isolated storage (see IsolatedStorageSaveDevice).
+    /// SaveRaw/LoadRaw give the file's own stream. Save/Load frame the data: a header, the data (deflated
+    /// when compressed), and, when checked, an HMAC-SHA256 of the data under the device's key, so a damaged
+    /// file, or one from another device, makes Load throw.
     /// </summary>
-    public abstract class SaveDevice : IDisposable
+    public class SaveDevice : IDisposable
     {
         private static readonly byte[] Magic = { (byte)'D', (byte)'S', (byte)'A', (byte)'V' };
         private const int HeaderLength = 10;
@@ -24,10 +26,28 @@ namespace DRARAVAN.IO.Storage
 
         private readonly byte[] _key;
         private readonly object _sync = new object();
+        private readonly IsolatedStorageFile _store;
+        private readonly string _folder;
 
-        protected SaveDevice(byte[] key)
+        /// <summary>Opens the device on the folder of the user's isolated storage, making the folder if needed.</summary>
+        internal SaveDevice(byte[] key, string folder)
         {
             _key = key;
+            _folder = folder;
+            _store = IsolatedStorageFile.GetUserStoreForApplication();
+            _store.CreateDirectory(folder);
+        }
+
+        /// <summary>Gets the device's folder in the store.</summary>
+        internal string Folder
+        {
+            get { return _folder; }
+        }
+
+        /// <summary>Gets the user's isolated storage the device is in.</summary>
+        internal IsolatedStorageFile Store
+        {
+            get { return _store; }
         }
 
         /// <summary>Writes a file through action; checked adds the integrity check, compressed deflates the data.</summary>
@@ -117,7 +137,7 @@ namespace DRARAVAN.IO.Storage
         {
             lock (_sync)
             {
-                return StoreFileExists(fileName);
+                return _store.FileExists(PathOf(fileName));
             }
         }
 
@@ -126,38 +146,38 @@ namespace DRARAVAN.IO.Storage
         {
             lock (_sync)
             {
-                if (StoreFileExists(fileName))
+                if (_store.FileExists(PathOf(fileName)))
                 {
-                    StoreDelete(fileName);
+                    _store.DeleteFile(PathOf(fileName));
                 }
             }
         }
 
         /// <summary>Commits written files. Every Save writes and closes its file, so nothing is left pending.</summary>
-        public virtual void Flush()
+        public void Flush()
         {
         }
 
         /// <summary>Closes the device.</summary>
-        public abstract void Dispose();
+        public void Dispose()
+        {
+            _store.Dispose();
+        }
 
-        protected abstract bool StoreFileExists(string fileName);
-
-        protected abstract void StoreDelete(string fileName);
-
-        protected abstract Stream StoreOpenRead(string fileName);
-
-        protected abstract Stream StoreCreate(string fileName);
+        private string PathOf(string fileName)
+        {
+            return _folder + "/" + fileName;
+        }
 
         private byte[] ReadAll(string fileName)
         {
             lock (_sync)
             {
-                if (!StoreFileExists(fileName))
+                if (!_store.FileExists(PathOf(fileName)))
                 {
                     throw new FileNotFoundException(fileName + " does not exist.", fileName);
                 }
-                using (Stream stream = StoreOpenRead(fileName))
+                using (Stream stream = _store.OpenFile(PathOf(fileName), FileMode.Open, FileAccess.Read))
                 {
                     MemoryStream copy = new MemoryStream();
                     stream.CopyTo(copy);
@@ -170,7 +190,7 @@ namespace DRARAVAN.IO.Storage
         {
             lock (_sync)
             {
-                using (Stream stream = StoreCreate(fileName))
+                using (Stream stream = _store.OpenFile(PathOf(fileName), FileMode.Create, FileAccess.Write))
                 {
                     stream.Write(contents, 0, contents.Length);
                 }
