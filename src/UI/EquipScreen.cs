@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.GamerServices;
 using DRARAVAN.Audio;
 using DRARAVAN.Input;
 using DRARAVAN.Drawing;
@@ -26,23 +27,67 @@ namespace DRARAVAN.AvatarWarfare.UI
             _game = game;
         }
 
-        protected override void OnPlayerInput(InputManager inputManager, GameController controller, KeyboardInput chatPad, GameTime gameTime)
+        /// <summary>
+        /// Moves a loadout list's selection one row with the D-pad, the shoulder buttons or the
+        /// left stick, wrapping at both ends.
+        /// </summary>
+        internal static void Scroll(GameController controller, ref int selectedIndex, int count)
         {
             const float stickOffThreshhold = 0.25f;
-
-            if (controller.PressedDPad.Down ||
+            int step = 0;
+            if (controller.PressedDPad.Down || controller.PressedButtons.RightShoulder ||
                 (controller.CurrentState.ThumbSticks.Left.Y < -stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y > -stickOffThreshhold))
+                step = 1;
+            else if (controller.PressedDPad.Up || controller.PressedButtons.LeftShoulder ||
+                (controller.CurrentState.ThumbSticks.Left.Y > stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y < stickOffThreshhold))
+                step = -1;
+
+            if (step != 0)
             {
                 SoundManager.Instance.PlayInstance("Click");
-                selectedIndex = (selectedIndex + 1) % Entries.Length;
+                selectedIndex = (selectedIndex + count + step) % count;
+            }
+        }
+
+        /// <summary>
+        /// A locked choice: the trial offers the purchase, the full game says how it unlocks.
+        /// </summary>
+        internal static void ShowLocked(AvatarWarfareGame game, string message)
+        {
+            SoundManager.Instance.PlayInstance("MenuError");
+            if (Guide.IsTrialMode)
+                game.ShowMarketPlace();
+            else
+                game.GameScreen.ShowUIDialog("Locked", message, true);
+        }
+
+        /// <summary>
+        /// Draws one row of a loadout list and moves down a line: orange when equipped, turquoise
+        /// when unlocked, grey behind a lock when locked, with a bar behind the selected row.
+        /// </summary>
+        internal static void DrawRow(SpriteBatch spriteBatch, AvatarWarfareGame game, string text, ref Vector2 position, bool selected, bool equipped, bool unlocked)
+        {
+            Color color;
+            if (equipped)
+                color = selected ? AWColors.MenuBurntOrange : AWColors.MenuDarkBurntOrange;
+            else if (unlocked)
+                color = selected ? AWColors.MenuLightTurquoise : AWColors.MenuDarkTurquoise;
+            else
+            {
+                color = selected ? Color.DarkGray : Color.DimGray;
+                spriteBatch.Draw(game._uiSprites["Lock"], new Vector2(position.X - 20, position.Y + 5), Color.White);
             }
 
-            if (controller.PressedDPad.Up ||
-                (controller.CurrentState.ThumbSticks.Left.Y > stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y < stickOffThreshhold))
-            {
-                SoundManager.Instance.PlayInstance("Click");
-                selectedIndex = (selectedIndex + Entries.Length - 1) % Entries.Length;
-            }
+            if (selected)
+                spriteBatch.Draw(game.DummyTexture, new Rectangle((int)position.X - 45, (int)position.Y + 2, 374, 25), new Color(0.3f, 0.3f, 0.3f, 0.3f));
+
+            DrawingTools.DrawOutlinedText(spriteBatch, game._smallFont, text, position, color, Color.Black, 1);
+            position.Y += game._smallFont.LineSpacing;
+        }
+
+        protected override void OnPlayerInput(InputManager inputManager, GameController controller, KeyboardInput chatPad, GameTime gameTime)
+        {
+            Scroll(controller, ref selectedIndex, Entries.Length);
 
             if (controller.PressedButtons.B || controller.PressedButtons.Back)
             {

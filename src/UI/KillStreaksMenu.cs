@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.GamerServices;
 using DRARAVAN.Audio;
 using DRARAVAN.Input;
 using DRARAVAN.Drawing;
@@ -63,22 +62,7 @@ namespace DRARAVAN.AvatarWarfare.UI
 
         protected override void OnPlayerInput(InputManager inputManager, GameController controller, KeyboardInput chatPad, GameTime gameTime)
         {
-            const float stickOffThreshhold = 0.25f;
-            int count = (int)KillStreaks.Count;
-
-            if (controller.PressedDPad.Down || controller.PressedButtons.RightShoulder ||
-                (controller.CurrentState.ThumbSticks.Left.Y < -stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y > -stickOffThreshhold))
-            {
-                SoundManager.Instance.PlayInstance("Click");
-                selectedIndex = (selectedIndex + 1) % count;
-            }
-
-            if (controller.PressedDPad.Up || controller.PressedButtons.LeftShoulder ||
-                (controller.CurrentState.ThumbSticks.Left.Y > stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y < stickOffThreshhold))
-            {
-                SoundManager.Instance.PlayInstance("Click");
-                selectedIndex = (selectedIndex + count - 1) % count;
-            }
+            EquipScreen.Scroll(controller, ref selectedIndex, (int)KillStreaks.Count);
 
             if (controller.PressedButtons.B || controller.PressedButtons.Back)
             {
@@ -104,12 +88,8 @@ namespace DRARAVAN.AvatarWarfare.UI
             }
             else
             {
-                SoundManager.Instance.PlayInstance("MenuError");
-                if (Guide.IsTrialMode)
-                    _game.ShowMarketPlace();
-                else
-                    _game.GameScreen.ShowUIDialog("Locked", "The " + KillStreakName(killStreak) + " Tagstreak Is Locked.\nUnlock At: " +
-                        ((int)UnlockRanks[(int)killStreak] + 1) + " - " + RankManager.RankString(UnlockRanks[(int)killStreak]), true);
+                EquipScreen.ShowLocked(_game, "The " + KillStreakName(killStreak) + " Tagstreak Is Locked.\nUnlock At: " +
+                    ((int)UnlockRanks[(int)killStreak] + 1) + " - " + RankManager.RankString(UnlockRanks[(int)killStreak]));
             }
         }
 
@@ -126,22 +106,8 @@ namespace DRARAVAN.AvatarWarfare.UI
             for (int i = 0; i < (int)KillStreaks.Count; i++)
             {
                 KillStreaks killStreak = (KillStreaks)i;
-                Color color;
-                if (_game.PlayerStats.KillstreaksList.Contains(killStreak))
-                    color = selectedIndex == i ? AWColors.MenuBurntOrange : AWColors.MenuDarkBurntOrange;
-                else if (KillStreakUnlocked(killStreak))
-                    color = selectedIndex == i ? AWColors.MenuLightTurquoise : AWColors.MenuDarkTurquoise;
-                else
-                {
-                    color = selectedIndex == i ? Color.DarkGray : Color.DimGray;
-                    spriteBatch.Draw(_game._uiSprites["Lock"], new Vector2(position.X - 20, position.Y + 5), Color.White);
-                }
-
-                if (selectedIndex == i)
-                    spriteBatch.Draw(_game.DummyTexture, new Rectangle(455, (int)position.Y + 2, 374, 25), new Color(0.3f, 0.3f, 0.3f, 0.3f));
-
-                DrawingTools.DrawOutlinedText(spriteBatch, _game._smallFont, KillsRequired[i] + "  " + Names[i], position, color, Color.Black, 1);
-                position.Y += _game._smallFont.LineSpacing;
+                EquipScreen.DrawRow(spriteBatch, _game, KillsRequired[i] + "  " + Names[i], ref position, selectedIndex == i,
+                    _game.PlayerStats.KillstreaksList.Contains(killStreak), KillStreakUnlocked(killStreak));
             }
             spriteBatch.End();
 
