@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using DRARAVAN.AvatarWarfare;
 using DRARAVAN.AvatarWarfare.Net;
 using DRARAVAN.AvatarWarfare.UI;
@@ -81,6 +82,34 @@ namespace Game.Tests
             finally
             {
                 _fixture.OnGame(() => host.Dispose());
+            }
+        }
+
+        [Fact]
+        public void EightPlayersOnlineTurnTheMatchIntoATeamMatch()
+        {
+            PlayOnline();
+            List<NetworkSession> peers = new List<NetworkSession>();
+            try
+            {
+                NetworkSessionProperties search = new NetworkSessionProperties();
+                search[(int)AvatarWarfareGame.NetworkProps.Version] = 4;
+                for (int i = 0; i < 7; i++)
+                {
+                    NetworkSession peer = _fixture.OnGame(() => NetworkSession.Join(NetworkSession.Find(NetworkSessionType.PlayerMatch, Gamer.SignedInGamers, search)[0]));
+                    peers.Add(peer);
+                    _fixture.OnGame(() => PlayerExistsMessage.Send(peer.LocalGamers[0], AvatarDescription.CreateRandom(), true));
+                }
+                _fixture.WaitUntil(() =>
+                {
+                    peers.ForEach(peer => peer.Update());
+                    return _game.GameMode == GameMode.TeamDeathmatch;
+                }, 10, "the team match");
+                Assert.Equal((int)GameMode.TeamDeathmatch, _fixture.OnGame(() => _game.CurrentNetworkSession.SessionProperties[(int)AvatarWarfareGame.NetworkProps.GameMode].Value));
+            }
+            finally
+            {
+                _fixture.OnGame(() => peers.ForEach(peer => peer.Dispose()));
             }
         }
     }
