@@ -98,11 +98,21 @@ namespace DRARAVAN
         internal IAchievementTracker ActiveAchievements { get; set; }
 
         /// <summary>
-        /// Starts listening to the gamer services: there is nothing to hear, as the stand-in profile never
-        /// signs out (so OnPlayerSignedOut is never called).
+        /// Starts listening to the gamer services: when the selected gamer signs out, OnPlayerSignedOut is
+        /// called on the game thread.
         /// </summary>
         protected void StartGamerServices()
         {
+            SignedInGamer.SignedOut += delegate(object sender, SignedOutEventArgs e)
+            {
+                RunOnGameThread(delegate
+                {
+                    if (Screen.SelectedPlayerIndex == e.Gamer.PlayerIndex)
+                    {
+                        OnPlayerSignedOut(e.Gamer);
+                    }
+                });
+            };
         }
 
         /// <summary>Reports the error and closes the game.</summary>
@@ -122,14 +132,19 @@ namespace DRARAVAN
         /// <summary>
         /// Creates a session and makes it the current one; callback gets whether that worked.
         /// </summary>
-        /// <param name="allowHostMigration">not used: the stand-in never migrates the host (the host leaving ends the game).</param>
+        /// <param name="allowHostMigration">true: when the host leaves, another gamer becomes the host and the game goes on.</param>
         /// <param name="allowJoinInProgress">not used: the stand-in lets gamers join whenever there is room.</param>
         public void HostGame(NetworkSessionType sessionType, NetworkSessionProperties properties, IEnumerable<SignedInGamer> localGamers,
             int maxGamers, bool allowHostMigration, bool allowJoinInProgress, SuccessCallback callback)
         {
             LeaveGame();
             NetworkSession.BeginCreate(sessionType, localGamers, maxGamers, 0, properties,
-                EnterWhenDone(NetworkSession.EndCreate, "Could not create a network session: ", callback), null);
+                EnterWhenDone(delegate(IAsyncResult result)
+                {
+                    NetworkSession session = NetworkSession.EndCreate(result);
+                    session.AllowHostMigration = allowHostMigration;
+                    return session;
+                }, "Could not create a network session: ", callback), null);
         }
 
         /// <summary>Joins a session found by NetworkSession.Find; callback gets whether that worked.</summary>
@@ -141,13 +156,13 @@ namespace DRARAVAN
         }
 
         /// <summary>
-        /// Joins the session the gamers were invited to: there are no invitations here, so callback gets
-        /// false (on the game thread, as for a join that failed).
+        /// Joins the session whose invitation was accepted; callback gets whether that worked.
         /// </summary>
         public void JoinInvitedGame(IEnumerable<SignedInGamer> localGamers, SuccessCallback callback)
         {
             LeaveGame();
-            RunOnGameThread(delegate { callback(false); });
+            NetworkSession.BeginJoinInvited(localGamers,
+                EnterWhenDone(NetworkSession.EndJoinInvited, "Could not join the network session: ", callback), null);
         }
 
         /// <summary>Leaves the current session, if any.</summary>

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Microsoft.Xna.Framework.GamerServices
 {
     /// <summary>
-    /// The local profile, signed in for PlayerIndex.One by Guide.ShowSignIn: not a guest, with online sessions
+    /// The local profile, signed in for PlayerIndex.One by Guide.ShowSignIn (and out by SignOutLocalProfile): not a guest, with online sessions
     /// and communication allowed. Its gamertag comes from the GAMERTAG environment variable (default Player1).
     /// </summary>
     public sealed class SignedInGamer : Gamer
@@ -24,6 +24,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// Raised when a gamer signs in.
         /// </summary>
         public static event EventHandler<SignedInEventArgs> SignedIn;
+
+        /// <summary>
+        /// Raised when a gamer signs out.
+        /// </summary>
+        public static event EventHandler<SignedOutEventArgs> SignedOut;
 
         /// <summary>
         /// The controller the gamer signed in on.
@@ -91,6 +96,29 @@ namespace Microsoft.Xna.Framework.GamerServices
                 handler(null, new SignedInEventArgs(gamer));
             }
         }
+
+        /// <summary>
+        /// Plays the console's sign-out: the local profile, if signed in, leaves SignedInGamers and SignedOut
+        /// is raised.
+        /// </summary>
+        public static void SignOutLocalProfile()
+        {
+            SignedInGamer gamer;
+            lock (SignedInList)
+            {
+                if (SignedInList.Count == 0)
+                {
+                    return;
+                }
+                gamer = SignedInList[0];
+                SignedInList.RemoveAt(0);
+            }
+            EventHandler<SignedOutEventArgs> handler = SignedOut;
+            if (handler != null)
+            {
+                handler(null, new SignedOutEventArgs(gamer));
+            }
+        }
     }
 
     /// <summary>
@@ -99,6 +127,19 @@ namespace Microsoft.Xna.Framework.GamerServices
     public class SignedInEventArgs : EventArgs
     {
         public SignedInEventArgs(SignedInGamer gamer)
+        {
+            Gamer = gamer;
+        }
+
+        public SignedInGamer Gamer { get; private set; }
+    }
+
+    /// <summary>
+    /// The gamer who signed out.
+    /// </summary>
+    public class SignedOutEventArgs : EventArgs
+    {
+        public SignedOutEventArgs(SignedInGamer gamer)
         {
             Gamer = gamer;
         }

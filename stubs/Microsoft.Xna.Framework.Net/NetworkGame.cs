@@ -44,7 +44,7 @@ namespace Microsoft.Xna.Framework.Net
         internal NetworkSessionProperties Properties { get; private set; }
 
         /// <summary>
-        /// The session objects taking part, the host's first.
+        /// The session objects taking part, in the order they entered (the host's first).
         /// </summary>
         internal List<NetworkSession> Members { get; private set; }
 
@@ -54,6 +54,8 @@ namespace Microsoft.Xna.Framework.Net
         internal List<GamerEntry> Gamers { get; private set; }
 
         internal bool Ended { get; private set; }
+
+        internal bool AllowHostMigration { get; set; }
 
         internal GamerEntry Host
         {
@@ -71,7 +73,7 @@ namespace Microsoft.Xna.Framework.Net
                 id = (byte)_nextId++;
             }
             while (Gamers.Exists(g => g.Id == id));
-            GamerEntry entry = new GamerEntry(id, gamer, owner, Gamers.Count == 0);
+            GamerEntry entry = new GamerEntry(id, gamer, owner);
             Gamers.Add(entry);
             return entry;
         }
@@ -90,12 +92,11 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         internal sealed class GamerEntry
         {
-            internal GamerEntry(byte id, SignedInGamer signedInGamer, NetworkSession owner, bool isHost)
+            internal GamerEntry(byte id, SignedInGamer signedInGamer, NetworkSession owner)
             {
                 Id = id;
                 SignedInGamer = signedInGamer;
                 Owner = owner;
-                IsHost = isHost;
             }
 
             internal byte Id { get; private set; }
@@ -106,8 +107,6 @@ namespace Microsoft.Xna.Framework.Net
             /// The session object to which this gamer is local.
             /// </summary>
             internal NetworkSession Owner { get; private set; }
-
-            internal bool IsHost { get; private set; }
         }
     }
 }

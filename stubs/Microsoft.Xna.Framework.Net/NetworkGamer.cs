@@ -12,7 +12,7 @@ namespace Microsoft.Xna.Framework.Net
     {
         private readonly NetworkSession _session;
         private readonly byte _id;
-        private readonly bool _isHost;
+        private bool _isHost;
         private readonly bool _isLocal;
 
         internal NetworkGamer(NetworkSession session, byte id, string gamertag, bool isHost, bool isLocal)
@@ -33,11 +33,12 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// True for the session's host (the first gamer).
+        /// True for the session's host (the first gamer, until the host migrates).
         /// </summary>
         public bool IsHost
         {
             get { return _isHost; }
+            internal set { _isHost = value; }
         }
 
         /// <summary>

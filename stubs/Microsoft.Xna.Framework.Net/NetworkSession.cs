@@ -8,11 +8,15 @@ namespace Microsoft.Xna.Framework.Net
     /// <summary>
     /// One machine's view of a network game. Create hosts a game in this process; Find lists the hosted games
     /// of a kind whose properties match and that have room; Join gives a new session object on the same game,
-    /// in which the host's gamers are remote and the joiner's local. Gamer arrivals and departures, packets and
+    /// in which the host's gamers are remote and the joiner's local. AcceptInvitation plays a gamer accepting an
+    /// invitation to a game, which JoinInvited joins. Gamer arrivals and departures, packets, a new host and
     /// the end of the game reach a session object in order at its Update.
     /// </summary>
     public sealed class NetworkSession : IDisposable
     {
+        // The game of the invitation last accepted (guarded by NetworkGame.Sync).
+        private static NetworkGame _invitedGame;
+
         private readonly NetworkGame _game;
         private readonly List<NetworkGamer> _allGamers = new List<NetworkGamer>();
         private readonly List<LocalNetworkGamer> _localGamers = new List<LocalNetworkGamer>();
@@ -47,13 +51,9 @@ namespace Microsoft.Xna.Framework.Net
         public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
 
         /// <summary>
-        /// Raised when a gamer accepts an invitation: never, as there are no invitations here.
+        /// Raised when a gamer accepts an invitation (AcceptInvitation).
         /// </summary>
-        public static event EventHandler<InviteAcceptedEventArgs> InviteAccepted
-        {
-            add { }
-            remove { }
-        }
+        public static event EventHandler<InviteAcceptedEventArgs> InviteAccepted;
 
         /// <summary>
         /// Every gamer in the session, the host first.
@@ -108,6 +108,16 @@ namespace Microsoft.Xna.Framework.Net
         public NetworkSessionType SessionType
         {
             get { return _game.SessionType; }
+        }
+
+        /// <summary>
+        /// True: when the host leaves, the gamer who joined first among those left becomes the host and the
+        /// game goes on; false: the game ends for all. Shared by every session object of the game.
+        /// </summary>
+        public bool AllowHostMigration
+        {
+            get { return _game.AllowHostMigration; }
+            set { _game.AllowHostMigration = value; }
         }
 
         /// <summary>
@@ -175,16 +185,7 @@ namespace Microsoft.Xna.Framework.Net
         {
             lock (NetworkGame.Sync)
             {
-                NetworkGame game = availableSession.Game;
-                if (game.Ended)
-                {
-                    throw new InvalidOperationException("The session is no longer available.");
-                }
-                if (game.Gamers.Count + availableSession.LocalGamers.Count > game.MaxGamers)
-                {
-                    throw new InvalidOperationException("The session is full.");
-                }
-                return Enter(game, availableSession.LocalGamers);
+                return JoinGame(availableSession.Game, availableSession.LocalGamers);
             }
         }
 
@@ -194,6 +195,49 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         public static NetworkSession EndJoin(IAsyncResult result)
+        {
+            return StandInAsyncResult.End<NetworkSession>(result);
+        }
+
+        /// <summary>
+        /// Plays the console's part of an invitation: the gamer accepts an invitation to the game of the given
+        /// session object, and InviteAccepted is raised on the caller's thread (the game's, as the console does).
+        /// </summary>
+        public static void AcceptInvitation(SignedInGamer gamer, NetworkSession session)
+        {
+            bool isCurrentSession;
+            lock (NetworkGame.Sync)
+            {
+                _invitedGame = session._game;
+                isCurrentSession = _invitedGame.Gamers.Exists(entry => entry.SignedInGamer == gamer && entry.Owner != session);
+            }
+            EventHandler<InviteAcceptedEventArgs> handler = InviteAccepted;
+            if (handler != null)
+            {
+                handler(null, new InviteAcceptedEventArgs(gamer, isCurrentSession));
+            }
+        }
+
+        /// <summary>
+        /// Starts joining the game of the invitation last accepted with the local gamers.
+        /// </summary>
+        public static IAsyncResult BeginJoinInvited(IEnumerable<SignedInGamer> localGamers, AsyncCallback callback, object asyncState)
+        {
+            List<SignedInGamer> gamers = new List<SignedInGamer>(localGamers);
+            return StandInAsyncResult.Start(() =>
+            {
+                lock (NetworkGame.Sync)
+                {
+                    if (_invitedGame == null)
+                    {
+                        throw new InvalidOperationException("No invitation has been accepted.");
+                    }
+                    return JoinGame(_invitedGame, gamers);
+                }
+            }, callback, asyncState);
+        }
+
+        public static NetworkSession EndJoinInvited(IAsyncResult result)
         {
             return StandInAsyncResult.End<NetworkSession>(result);
         }
@@ -222,7 +266,8 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>
-        /// Leaves the game. The others see this object's gamers leave; if it is the host's, the game ends for all.
+        /// Leaves the game. The others see this object's gamers leave; if it is the host's, the host migrates
+        /// when the game allows it and others are left, else the game ends for all.
         /// </summary>
         public void Dispose()
         {
@@ -239,7 +284,7 @@ namespace Microsoft.Xna.Framework.Net
                 {
                     // Already ended by the host: nobody is left to tell.
                 }
-                else if (_game.Host.Owner == this)
+                else if (_game.Host.Owner == this && !(_game.AllowHostMigration && _game.Gamers.Exists(entry => entry.Owner != this)))
                 {
                     _game.End();
                     foreach (NetworkSession member in _game.Members)
@@ -250,6 +295,7 @@ namespace Microsoft.Xna.Framework.Net
                 }
                 else
                 {
+                    bool hostLeaves = _game.Host.Owner == this;
                     List<byte> leaving = new List<byte>();
                     _game.Gamers.RemoveAll(entry =>
                     {
@@ -260,6 +306,7 @@ namespace Microsoft.Xna.Framework.Net
                         }
                         return false;
                     });
+                    byte hostId = _game.Host.Id;
                     foreach (NetworkSession member in _game.Members)
                     {
                         NetworkSession session = member;
@@ -267,6 +314,10 @@ namespace Microsoft.Xna.Framework.Net
                         {
                             byte leavingId = id;
                             session.Post(() => session.RemoveGamer(leavingId));
+                        }
+                        if (hostLeaves)
+                        {
+                            session.Post(() => session.SetHost(hostId));
                         }
                     }
                 }
@@ -303,6 +354,22 @@ namespace Microsoft.Xna.Framework.Net
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Joins a game with the local gamers, if it goes on and has room. The caller holds NetworkGame.Sync.
+        /// </summary>
+        private static NetworkSession JoinGame(NetworkGame game, IList<SignedInGamer> localGamers)
+        {
+            if (game.Ended)
+            {
+                throw new InvalidOperationException("The session is no longer available.");
+            }
+            if (game.Gamers.Count + localGamers.Count > game.MaxGamers)
+            {
+                throw new InvalidOperationException("The session is full.");
+            }
+            return Enter(game, localGamers);
         }
 
         /// <summary>
@@ -346,13 +413,13 @@ namespace Microsoft.Xna.Framework.Net
             NetworkGamer gamer;
             if (entry.Owner == this)
             {
-                LocalNetworkGamer local = new LocalNetworkGamer(this, entry.Id, entry.SignedInGamer.Gamertag, entry.IsHost);
+                LocalNetworkGamer local = new LocalNetworkGamer(this, entry.Id, entry.SignedInGamer.Gamertag, entry == _game.Host);
                 _localGamers.Add(local);
                 gamer = local;
             }
             else
             {
-                gamer = new NetworkGamer(this, entry.Id, entry.SignedInGamer.Gamertag, entry.IsHost, false);
+                gamer = new NetworkGamer(this, entry.Id, entry.SignedInGamer.Gamertag, entry == _game.Host, false);
                 _remoteGamers.Add(gamer);
             }
             _allGamers.Add(gamer);
@@ -386,6 +453,17 @@ namespace Microsoft.Xna.Framework.Net
             if (handler != null)
             {
                 handler(this, new GamerLeftEventArgs(gamer));
+            }
+        }
+
+        /// <summary>
+        /// Makes the gamer with the id the host (after the host left a game that allows host migration).
+        /// </summary>
+        private void SetHost(byte hostId)
+        {
+            foreach (NetworkGamer gamer in _allGamers)
+            {
+                gamer.IsHost = gamer.Id == hostId;
             }
         }
 

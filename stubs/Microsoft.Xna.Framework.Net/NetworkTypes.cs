@@ -72,10 +72,18 @@ namespace Microsoft.Xna.Framework.Net
     }
 
     /// <summary>
-    /// The gamer who accepted an invitation (never made: there are no invitations here).
+    /// The gamer who accepted an invitation, and whether it is to the game the gamer is in already.
     /// </summary>
     public class InviteAcceptedEventArgs : EventArgs
     {
-        public SignedInGamer Gamer { get; }
+        public InviteAcceptedEventArgs(SignedInGamer gamer, bool isCurrentSession)
+        {
+            Gamer = gamer;
+            IsCurrentSession = isCurrentSession;
+        }
+
+        public SignedInGamer Gamer { get; private set; }
+
+        public bool IsCurrentSession { get; private set; }
     }
 }

@@ -50,14 +50,19 @@ namespace Game.Tests
             Assert.True(_fixture.OnGame(() => _game.CurrentNetworkSession.IsHost));
         }
 
+        NetworkSession HostOnAnotherMachine()
+        {
+            NetworkSessionProperties properties = new NetworkSessionProperties();
+            properties[(int)AvatarWarfareGame.NetworkProps.Version] = 4;
+            properties[(int)AvatarWarfareGame.NetworkProps.GameMode] = (int)GameMode.FreeForAll;
+            return _fixture.OnGame(() => NetworkSession.Create(NetworkSessionType.PlayerMatch, Gamer.SignedInGamers, 16, 0, properties));
+        }
+
         [Fact]
         public void PlayOnlineJoinsAFoundSession()
         {
             _fixture.ToMainMenu();
-            NetworkSessionProperties properties = new NetworkSessionProperties();
-            properties[(int)AvatarWarfareGame.NetworkProps.Version] = 4;
-            properties[(int)AvatarWarfareGame.NetworkProps.GameMode] = (int)GameMode.FreeForAll;
-            NetworkSession host = _fixture.OnGame(() => NetworkSession.Create(NetworkSessionType.PlayerMatch, Gamer.SignedInGamers, 16, 0, properties));
+            NetworkSession host = HostOnAnotherMachine();
             try
             {
                 PlayOnline();
@@ -83,6 +88,46 @@ namespace Game.Tests
             {
                 _fixture.OnGame(() => host.Dispose());
             }
+        }
+
+        [Fact]
+        public void AcceptingAnInvitationInABoughtGameJoinsTheInvitingSession()
+        {
+            _fixture.ToMainMenu();
+            NetworkSession host = HostOnAnotherMachine();
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                _fixture.OnGame(() => NetworkSession.AcceptInvitation(Gamer.SignedInGamers[0], host));
+                _fixture.WaitUntil(() => _game.CurrentGameState == GameState.ReadyToRespawn, 20, "the invited match");
+                Assert.False(_fixture.OnGame(() => _game.CurrentNetworkSession.IsHost));
+                _fixture.WaitUntil(() => { host.Update(); return host.RemoteGamers.Count == 1; }, 5, "the joiner at the host");
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+                _fixture.OnGame(() => host.Dispose());
+            }
+        }
+
+        [Fact]
+        public void WhenTheHostLeavesTheGameBecomesTheHostAndPlaysOn()
+        {
+            _fixture.ToMainMenu();
+            NetworkSession host = HostOnAnotherMachine();
+            host.AllowHostMigration = true;
+            try
+            {
+                PlayOnline();
+                Assert.False(_fixture.OnGame(() => _game.CurrentNetworkSession.IsHost));
+            }
+            finally
+            {
+                _fixture.OnGame(() => host.Dispose());
+            }
+            _fixture.WaitUntil(() => _game.CurrentNetworkSession != null && _game.CurrentNetworkSession.IsHost, 5, "the host's migration");
+            _fixture.Frames(10);
+            Assert.Equal(GameState.ReadyToRespawn, _fixture.OnGame(() => _game.CurrentGameState));
         }
 
         [Fact]

@@ -1,4 +1,6 @@
 using DRARAVAN.AvatarWarfare;
+using DRARAVAN.AvatarWarfare.UI;
+using DRARAVAN.Drawing.UI;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -21,6 +23,16 @@ namespace Game.Tests
             // opens the main menu.
             _fixture.ToMainMenu();
             Assert.Equal(Gamer.SignedInGamers[0].Gamertag, _fixture.OnGame(() => _fixture.Game.PlayerStats.GamerTag));
+        }
+
+        [Fact]
+        public void SigningOutDuringAMatchEndsItAndShowsTheStartScreen()
+        {
+            _fixture.InMatch();
+            _fixture.OnGame(() => SignedInGamer.SignOutLocalProfile());
+            _fixture.WaitUntil(() => _fixture.Game.CurrentGameState == GameState.InMenus && _fixture.Game.FrontEnd._uiGroup.CurrentScreen is StartScreen, 10, "the start screen");
+            Assert.Null(_fixture.OnGame(() => Screen.SelectedPlayerIndex));
+            Assert.Null(_fixture.OnGame(() => _fixture.Game.CurrentNetworkSession));
         }
     }
 }
