@@ -751,6 +751,10 @@ namespace DRARAVAN.AvatarWarfare
                     SendPlayerStatsTimer.Reset();
                 }
             }
+            else if (CurrentGameState == GameState.Review)
+            {
+                GameScreen.SummaryScreen.UpdateReview(gameTime);
+            }
 
             base.Update(gameTime);
         }

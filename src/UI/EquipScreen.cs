@@ -28,18 +28,15 @@ namespace DRARAVAN.AvatarWarfare.UI
         }
 
         /// <summary>
-        /// Moves a loadout list's selection one row with the D-pad, the shoulder buttons or the
-        /// left stick, wrapping at both ends.
+        /// Moves a loadout list's selection one row with the D-pad, the shoulder buttons or either
+        /// stick, wrapping at both ends.
         /// </summary>
         internal static void Scroll(GameController controller, ref int selectedIndex, int count)
         {
-            const float stickOffThreshhold = 0.25f;
             int step = 0;
-            if (controller.PressedDPad.Down || controller.PressedButtons.RightShoulder ||
-                (controller.CurrentState.ThumbSticks.Left.Y < -stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y > -stickOffThreshhold))
+            if (controller.PressedDPad.Down || controller.PressedButtons.RightShoulder || StickPushed(controller, -Vector2.UnitY))
                 step = 1;
-            else if (controller.PressedDPad.Up || controller.PressedButtons.LeftShoulder ||
-                (controller.CurrentState.ThumbSticks.Left.Y > stickOffThreshhold && controller.LastState.ThumbSticks.Left.Y < stickOffThreshhold))
+            else if (controller.PressedDPad.Up || controller.PressedButtons.LeftShoulder || StickPushed(controller, Vector2.UnitY))
                 step = -1;
 
             if (step != 0)
@@ -47,6 +44,22 @@ namespace DRARAVAN.AvatarWarfare.UI
                 SoundManager.Instance.PlayInstance("Click");
                 selectedIndex = (selectedIndex + count + step) % count;
             }
+        }
+
+        /// <summary>
+        /// True on the frame either stick is pushed past the threshold toward direction (Vector2.UnitY
+        /// is up).
+        /// </summary>
+        internal static bool StickPushed(GameController controller, Vector2 direction)
+        {
+            return StickPushed(controller.CurrentState.ThumbSticks.Left, controller.LastState.ThumbSticks.Left, direction) ||
+                StickPushed(controller.CurrentState.ThumbSticks.Right, controller.LastState.ThumbSticks.Right, direction);
+        }
+
+        static bool StickPushed(Vector2 current, Vector2 last, Vector2 direction)
+        {
+            const float stickOffThreshhold = 0.25f;
+            return Vector2.Dot(current, direction) > stickOffThreshhold && Vector2.Dot(last, direction) < stickOffThreshhold;
         }
 
         /// <summary>

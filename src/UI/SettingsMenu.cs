@@ -27,19 +27,10 @@ namespace DRARAVAN.AvatarWarfare.UI
 
         protected override void OnPlayerInput(InputManager inputManager, GameController controller, KeyboardInput chatPad, GameTime gameTime)
         {
-            if (controller.PressedDPad.Down)
-            {
-                SoundManager.Instance.PlayInstance("Click");
-                selectedIndex = (selectedIndex + 1) % Entries.Length;
-            }
+            EquipScreen.Scroll(controller, ref selectedIndex, Entries.Length);
 
-            if (controller.PressedDPad.Up)
-            {
-                SoundManager.Instance.PlayInstance("Click");
-                selectedIndex = (selectedIndex + Entries.Length - 1) % Entries.Length;
-            }
-
-            int step = (controller.PressedDPad.Right ? 1 : 0) - (controller.PressedDPad.Left ? 1 : 0);
+            int step = (controller.PressedDPad.Right || EquipScreen.StickPushed(controller, Vector2.UnitX) ? 1 : 0) -
+                (controller.PressedDPad.Left || EquipScreen.StickPushed(controller, -Vector2.UnitX) ? 1 : 0);
             if (step != 0 || controller.PressedButtons.A)
             {
                 SoundManager.Instance.PlayInstance("Click");

@@ -14,8 +14,8 @@ namespace DRARAVAN.AvatarWarfare.UI
 {
     /// <summary>
     /// The scoreboard. While waiting to respawn (after joining or a death) A respawns the player;
-    /// during the review between rounds it stays until its timer runs out and the host starts the
-    /// next round; while playing, B closes it. X opens the loadout.
+    /// during the review between rounds it stays until the next round starts (UpdateReview);
+    /// while playing, B closes it. X opens the loadout.
     /// </summary>
     public class SummaryScreen : Screen
     {
@@ -81,23 +81,31 @@ namespace DRARAVAN.AvatarWarfare.UI
             _scores.Sort(delegate(Score a, Score b) { return b.Points.CompareTo(a.Points); });
         }
 
-        protected override void OnUpdate(DRARAVANGame game, GameTime gameTime)
+        /// <summary>
+        /// Counts down the review between rounds; once it is over the host starts the next round
+        /// and the others follow its state message. The game calls it every frame of the review,
+        /// whatever screen is open.
+        /// </summary>
+        public void UpdateReview(GameTime gameTime)
         {
             if (_timer != null)
                 _timer.Update(gameTime.ElapsedGameTime);
+            if (_timer != null && _timer.Expired && _game.LocalPlayer.Gamer.IsHost)
+            {
+                _game.GameTimeTimer = new OneShotTimer(AvatarWarfareGame.GameTimeLength);
+                _game.GameScreen.HUD.StartRound();
+                _game.GameScreen.HUD.RespawnPlayer();
+                GameStateMessage.Send(_game.MyNetworkGamer);
+            }
+        }
+
+        protected override void OnUpdate(DRARAVANGame game, GameTime gameTime)
+        {
             PopulatePlayerScores();
 
             if (_game.CurrentGameState == GameState.Review)
             {
                 _reviewing = true;
-                // The host starts the next round; the others follow its state message.
-                if (_timer != null && _timer.Expired && _game.LocalPlayer.Gamer.IsHost)
-                {
-                    _game.GameTimeTimer = new OneShotTimer(AvatarWarfareGame.GameTimeLength);
-                    _game.GameScreen.HUD.StartRound();
-                    _game.GameScreen.HUD.RespawnPlayer();
-                    GameStateMessage.Send(_game.MyNetworkGamer);
-                }
             }
             else if (_reviewing && _game.CurrentGameState == GameState.Playing)
             {

@@ -167,18 +167,20 @@ namespace DRARAVAN
         }
 
         /// <summary>
-        /// Printable ASCII, each glyph a box outline half as wide as the line is high (space
-        /// blank), so text shows its layout; other characters draw as '?'.
+        /// Printable ASCII, each glyph a box outline half as wide as the line is high and, like a
+        /// capital letter, three fifths as tall (space blank), so text shows its layout; other
+        /// characters draw as '?'.
         /// </summary>
         private SpriteFont MakeFont(int lineSpacing)
         {
             int width = Math.Max(4, lineSpacing / 2);
+            int height = Math.Max(4, lineSpacing * 3 / 5);
             Color[] pixels = new Color[2 * width * lineSpacing];
-            for (int y = 1; y < lineSpacing - 1; y++)
+            for (int y = 1; y < height - 1; y++)
             {
                 for (int x = 1; x < width - 1; x++)
                 {
-                    if (x == 1 || x == width - 2 || y == 1 || y == lineSpacing - 2)
+                    if (x == 1 || x == width - 2 || y == 1 || y == height - 2)
                     {
                         pixels[y * 2 * width + x] = Color.White;
                     }

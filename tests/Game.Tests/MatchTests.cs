@@ -76,13 +76,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheRoundEndsInAReviewAndTheHostStartsTheNextRound()
+        public void TheRoundEndsInAReviewAndTheHostStartsTheNextRoundWithTheLoadoutOpen()
         {
             _fixture.InMatch();
             _fixture.OnGame(() => _game.GameTimeTimer.Update(_game.GameTimeTimer.MaxTime));
             _fixture.WaitUntil(() => _game.CurrentGameState == GameState.Review && _game.GameScreen._uiGroup.CurrentScreen is SummaryScreen, 5, "the review");
+            _fixture.Press(Keys.R);
+            _fixture.WaitUntil(() => _game.GameScreen._uiGroup.CurrentScreen is EquipScreenGroup, 5, "the loadout");
             _fixture.OnGame(() => _game.GameScreen.SummaryScreen.Timer = new DRARAVAN.Timers.OneShotTimer(TimeSpan.FromSeconds(0.5)));
-            _fixture.WaitUntil(() => _game.CurrentGameState == GameState.Playing && _game.GameScreen._uiGroup.CurrentScreen is InGameHUD, 5, "the next round");
+            _fixture.WaitUntil(() => _game.CurrentGameState == GameState.Playing, 5, "the next round");
+            _fixture.Press(Keys.Escape);
+            _fixture.WaitUntil(() => _game.GameScreen._uiGroup.CurrentScreen is InGameHUD, 5, "the HUD");
             Assert.True(_fixture.OnGame(() => _game.GameTimeLeft) > TimeSpan.FromMinutes(10));
         }
 

@@ -66,9 +66,9 @@ namespace Game.Tests
             _fixture.Choose(options, OptionsMenuItems.Settings);
             Assert.IsType<SettingsMenu>(Top());
             float volume = _fixture.OnGame(() => _game.PlayerStats.musicVolume = 0.5f);
-            _fixture.Press(Keys.Down);
-            _fixture.Press(Keys.Down);
-            _fixture.Press(Keys.Left);
+            _fixture.Press(Keys.S);
+            _fixture.Press(Keys.S);
+            _fixture.Press(Keys.A);
             Assert.Equal(0.4f, _fixture.OnGame(() => _game.PlayerStats.musicVolume), 3);
             _fixture.Press(Keys.Escape);
             Assert.Same(options, Top());
@@ -136,8 +136,9 @@ namespace Game.Tests
             _fixture.Press(Keys.Tab);
             _fixture.Press(Keys.R);
             _fixture.WaitUntil(() => _game.GameScreen._uiGroup.CurrentScreen is EquipScreenGroup, 5, "the loadout");
+            // K pushes the right stick down.
             for (int i = 0; i < downs; i++)
-                _fixture.Press(Keys.Down);
+                _fixture.Press(Keys.K);
             _fixture.Press(Keys.Enter);
         }
 
