@@ -18,9 +18,9 @@ namespace DRARAVAN.AvatarWarfare
 
         /// <summary>
         /// Merges scores into the list by gamertag. An entry received for a gamer already listed
-        /// replaces it only when it carries at least as many points (points only grow, so that is
-        /// the newer one). The local gamer's entry is always its current stats, whatever was
-        /// received for it. The list is then sorted and cut to MaxScores.
+        /// replaces it only when it carries at least as many high-score points. The local gamer's
+        /// entry is always its current stats, whatever was received for it. The list is then
+        /// sorted and cut to MaxScores.
         /// </summary>
         public void UpdateScores(List<AWPlayerStats> scores, AWPlayerStats localStats)
         {

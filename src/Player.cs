@@ -69,11 +69,6 @@ namespace DRARAVAN.AvatarWarfare {
 
         public Team Team;
 
-        /// <summary>
-        /// The lethal and tactical grenade types this player threw last, as its grenade messages carry them.
-        /// </summary>
-        public GrenadeTypes LethalGrenadeType = GrenadeTypes.Normal, TacticalGrenadeType = GrenadeTypes.Flash;
-
         private ShieldBubble ShieldBubble;
 
         public bool IsThrowingLethalGrenade {
@@ -762,7 +757,6 @@ namespace DRARAVAN.AvatarWarfare {
                 LeftHand.Children.Clear();
                 Avatar.Animations.Play("Grenade_Reset", (int)AnimChannels.LeftArm, TimeSpan.Zero);
                 Grenade g = Grenade.Create(this, msg.Type);
-                if (msg.Type == GrenadeTypes.Normal || msg.Type == GrenadeTypes.Sticky) LethalGrenadeType = msg.Type; else TacticalGrenadeType = msg.Type;
                 g.UpdateCookTime(msg.CookTime);
                 Scene.Children.Add(g);
                 g.LocalPosition = msg.Location;

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 namespace DRARAVAN.AvatarWarfare.Achievements
 {
     /// <summary>
-    /// Unlocks once tags on stunned opponents reach the target; the description does not show the count.
+    /// Unlocks once tags on stunned opponents reach the target.
     /// </summary>
     public class TagStunnedOpponentAchievement : AWAchievement
     {

@@ -60,8 +60,8 @@ namespace DRARAVAN.AvatarWarfare.Net
             // messages do not add more grenades.
             if (!player.PlayGrenadeAnim && ThrowingGrenade)
             {
-                // The sender's own lethal or tactical grenade type, as its grenade messages carried them.
-                Grenade grenade = Grenade.Create(player, ThrowLethalGrenade ? player.LethalGrenadeType : player.TacticalGrenadeType);
+                // Only normal or sticky are chosen here, whatever grenade type the sender holds.
+                Grenade grenade = Grenade.Create(player, ThrowLethalGrenade ? GrenadeTypes.Normal : GrenadeTypes.Sticky);
                 grenade.InHand = true;
                 player.LeftHand.Children.Add(grenade);
                 grenade.GrenadePhysics.LocalVelocity = Vector3.Zero;

@@ -65,7 +65,10 @@ namespace DRARAVAN
                 return new PromoCode(code, rewardText);
             }
 
-            /// <summary>Marks the registered codes this gamer has redeemed, from the save device.</summary>
+            /// <summary>
+            /// Marks the registered codes this gamer has redeemed, from the save device. Only a file whose
+            /// integrity check is present and holds counts; any other counts as no code redeemed.
+            /// </summary>
             public void LoadCodes()
             {
                 if (!_saveDevice.FileExists(FileName))
@@ -74,7 +77,7 @@ namespace DRARAVAN
                 }
                 try
                 {
-                    _saveDevice.Load(FileName, delegate(Stream stream)
+                    _saveDevice.Load(FileName, true, delegate(Stream stream)
                     {
                         BinaryReader reader = new BinaryReader(stream);
                         int count = reader.ReadInt32();
@@ -90,7 +93,7 @@ namespace DRARAVAN
                 }
                 catch (InvalidDataException)
                 {
-                    // A damaged file counts as no code redeemed.
+                    // A damaged or unchecked file counts as no code redeemed.
                 }
                 catch (EndOfStreamException)
                 {

@@ -195,5 +195,24 @@ namespace Game.Tests
             }));
             Assert.Equal(gamerTag, _fixture.OnGame(() => _game.PlayerStats.GamerTag));
         }
+
+        [Fact]
+        public void APromoCodeFileSavedWithoutTheIntegrityCheckRedeemsNoCode()
+        {
+            _fixture.ToMainMenu();
+            Assert.False(_fixture.OnGame(() =>
+            {
+                _game.SaveDevice.Save("promocodes.sav", false, false, stream =>
+                {
+                    BinaryWriter writer = new BinaryWriter(stream);
+                    writer.Write(1);
+                    writer.Write(_game.FrontEnd.PromoCodes[(int)PromoCodeIds.UnlockAll].FriendlyUserCode);
+                    writer.Flush();
+                });
+                _game.FrontEnd.InitPromoCodes(Screen.CurrentGamer, _game.SaveDevice);
+                _game.SaveDevice.Delete("promocodes.sav");
+                return _game.FrontEnd.PromoCodes[(int)PromoCodeIds.UnlockAll].Redeemed;
+            }));
+        }
     }
 }

@@ -84,6 +84,12 @@ namespace DRARAVAN.IO.Storage
         /// <summary>Reads a file written by Save; throws FileNotFoundException or InvalidDataException when missing or damaged.</summary>
         public void Load(string fileName, FileAction action)
         {
+            Load(fileName, false, action);
+        }
+
+        /// <summary>As Load; requireIntegrity: a file written without the integrity check counts as damaged too.</summary>
+        internal void Load(string fileName, bool requireIntegrity, FileAction action)
+        {
             byte[] file = ReadAll(fileName);
             if (file.Length < HeaderLength || file[0] != Magic[0] || file[1] != Magic[1] || file[2] != Magic[2] || file[3] != Magic[3])
             {
@@ -92,7 +98,7 @@ namespace DRARAVAN.IO.Storage
             bool checkIntegrity = file[4] == 1;
             bool compressed = file[5] == 1;
             int length = BitConverter.ToInt32(file, 6);
-            if (length < 0 || file.Length != HeaderLength + length + (checkIntegrity ? CheckLength : 0))
+            if ((requireIntegrity && !checkIntegrity) || length < 0 || file.Length != HeaderLength + length + (checkIntegrity ? CheckLength : 0))
             {
                 throw new InvalidDataException(fileName + " is damaged.");
             }
