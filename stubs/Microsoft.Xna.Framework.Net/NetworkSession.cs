@@ -280,11 +280,12 @@ namespace Microsoft.Xna.Framework.Net
                 _isDisposed = true;
                 _incoming.Clear();
                 _game.Members.Remove(this);
+                bool hostLeaves = _game.Host.Owner == this;
                 if (_game.Ended)
                 {
                     // Already ended by the host: nobody is left to tell.
                 }
-                else if (_game.Host.Owner == this && !(_game.AllowHostMigration && _game.Gamers.Exists(entry => entry.Owner != this)))
+                else if (hostLeaves && !(_game.AllowHostMigration && _game.Gamers.Exists(entry => entry.Owner != this)))
                 {
                     _game.End();
                     foreach (NetworkSession member in _game.Members)
@@ -295,7 +296,6 @@ namespace Microsoft.Xna.Framework.Net
                 }
                 else
                 {
-                    bool hostLeaves = _game.Host.Owner == this;
                     List<byte> leaving = new List<byte>();
                     _game.Gamers.RemoveAll(entry =>
                     {
