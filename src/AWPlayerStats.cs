@@ -240,8 +240,8 @@ namespace DRARAVAN.AvatarWarfare
             TacticalGrenade = (Grenades.GrenadeTypes)reader.ReadByte();
             Perk = (Perks)reader.ReadByte();
 
-            // The kill streak list carries a 16-bit count; loading appends to the existing list
-            // instead of clearing it.
+            // The kill streak list carries a 16-bit count; loading replaces the existing list.
+            KillstreaksList.Clear();
             short count = reader.ReadInt16();
             for (int i = 0; i < count; i++)
             {

@@ -139,6 +139,7 @@ namespace DRARAVAN.AvatarWarfare
         {
             _helicopter.StopSound();
             AttractBullet.Flush();
+            _renderTargetPreDistortNoHands.Dispose();
             base.OnPoped();
         }
         /// <summary>

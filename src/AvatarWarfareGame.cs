@@ -1070,18 +1070,18 @@ namespace DRARAVAN.AvatarWarfare
                                                 }
                                             }
                                         }
-
-                                        if (t1 > t2)
-                                        {
-                                            player.Team = Team.Two;
-                                        }
-                                        else
-                                        {
-                                            player.Team = Team.One;
-                                        }
-
-                                        TeamAssignmentMessage.Send(MyNetworkGamer, CurrentNetworkSession.AllGamers, false);
                                     }
+
+                                    if (t1 > t2)
+                                    {
+                                        player.Team = Team.Two;
+                                    }
+                                    else
+                                    {
+                                        player.Team = Team.One;
+                                    }
+
+                                    TeamAssignmentMessage.Send(MyNetworkGamer, CurrentNetworkSession.AllGamers, false);
                                 }
                             }
 

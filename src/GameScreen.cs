@@ -892,9 +892,9 @@ namespace DRARAVAN.AvatarWarfare
                                 {
                                     c = Color.LightGreen;
                                     // Teammate tags stay fully visible for the first quarter, then
-                                    // fade. At 0.5 complete, alpha = 1 - 0.5/0.75 ≈ 0.33. Past
-                                    // 0.75 the value goes negative.
-                                    alpha = driver.NameTagTimer.PercentComplete <= 0.25f ? 1.0f : 1.0f - (driver.NameTagTimer.PercentComplete / 0.75f);
+                                    // fade to zero at the end. At 0.5 complete, alpha = 1 -
+                                    // 0.25/0.75 ≈ 0.67.
+                                    alpha = driver.NameTagTimer.PercentComplete <= 0.25f ? 1.0f : 1.0f - ((driver.NameTagTimer.PercentComplete - 0.25f) / 0.75f);
                                 }
                                 else
                                 {

@@ -353,8 +353,9 @@ namespace DRARAVAN.AvatarWarfare {
             Gamer.BeginGetProfile(delegate(IAsyncResult result) {
                 try {
                     Profile = Gamer.EndGetProfile(result);
-                    Stream pictureStream = Profile.GetGamerPicture();
-                    GamerPicture = Texture2D.FromStream(AvatarWarfareGame.Instance.GraphicsDevice, pictureStream);
+                    using (Stream pictureStream = Profile.GetGamerPicture()) {
+                        GamerPicture = Texture2D.FromStream(AvatarWarfareGame.Instance.GraphicsDevice, pictureStream);
+                    }
                 } catch {
                 }
             }, null);

@@ -28,10 +28,9 @@ namespace DRARAVAN.AvatarWarfare
         {
             AvatarWarfareGame.Instance.DrawingReflection = true;
 
-            RasterizerState rs = Scene.RasterizerState;
             // A reflection reverses triangle winding, so the opposite faces are culled. The
             // earlier state is restored after drawing.
-            Scene.RasterizerState = RasterizerState.CullClockwise;
+            RasterizerState rs = Scene.RasterizerState;
 
             if (_view.Camera is PerspectiveCamera)
             {
@@ -51,6 +50,7 @@ namespace DRARAVAN.AvatarWarfare
                 {
                     Plane plane = new Plane(0, 1, 0, -_waterPlane.WorldPosition.Y);
                     LocalToParent *= Matrix.CreateReflection(plane);
+                    Scene.RasterizerState = RasterizerState.CullClockwise;
                 }
             }
 

@@ -198,6 +198,7 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             seatedAvatar.LightingManager = _lightingManager;
             seatedAvatar.Animations.Play("AttractSitPose", 0, TimeSpan.Zero);
             seatedAvatar.Animations.Play("AttractFidget", 1, TimeSpan.Zero);
+            seatedAvatar.Animations[1].Looping = true;
             _helicopter.Children.Add(seatedAvatar);
             seatedAvatar.LocalToParent = seatedAvatarLocalToParent;
             seatedAvatar.LocalScale = Vector3.One;
@@ -229,12 +230,11 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
                 // update the first camera to the chase camera
                 Quaternion rot1 = cameras[_startCameraIndex].LocalRotation;
                 Quaternion rot2 = cameras[_insideCameraIndex].LocalRotation; 
-                // Component-wise lerp of the quaternions. The result is not renormalized before
-                // use.
-                _startCamera.LocalRotation = new Quaternion(MathHelper.Lerp(rot1.X, rot2.X, _startCameraMovement.PercentComplete),
+                // Component-wise lerp of the quaternions, renormalized before use.
+                _startCamera.LocalRotation = Quaternion.Normalize(new Quaternion(MathHelper.Lerp(rot1.X, rot2.X, _startCameraMovement.PercentComplete),
                                                            MathHelper.Lerp(rot1.Y, rot2.Y, _startCameraMovement.PercentComplete),
                                                            MathHelper.Lerp(rot1.Z, rot2.Z, _startCameraMovement.PercentComplete),
-                                                           MathHelper.Lerp(rot1.W, rot2.W, _startCameraMovement.PercentComplete));
+                                                           MathHelper.Lerp(rot1.W, rot2.W, _startCameraMovement.PercentComplete)));
 
                 if (_startCameraMovement.Expired)
                 {
@@ -266,8 +266,9 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
 
                     // get a new camera!
                     int newCam = _rand.Next(cameras.Count);
-                    // Rerolls until a different camera from the current one is chosen.
-                    while (newCam == _cameraIndex)
+                    // Rerolls until a different camera from the current one is chosen, when there
+                    // is another.
+                    while (newCam == _cameraIndex && cameras.Count > 1)
                     {
                         newCam = _rand.Next(cameras.Count);
                     }

@@ -189,7 +189,7 @@ namespace DRARAVAN.AvatarWarfare.UI
                         }
                     }
 
-                    spriteBatch.Draw(_blipPlayerIndicator, pos, c, Angle.Zero, new Vector2(_playerIndicator.Width / 2, _playerIndicator.Height / 2), 1, SpriteEffects.None, 0);
+                    spriteBatch.Draw(_blipPlayerIndicator, pos, c, Angle.Zero, new Vector2(_blipPlayerIndicator.Width / 2, _blipPlayerIndicator.Height / 2), 1, SpriteEffects.None, 0);
                 }
             }
             spriteBatch.End();

@@ -76,8 +76,8 @@ namespace DRARAVAN.AvatarWarfare.UI
 
             // Negative spacing draws menu lines closer together than the font's own line height.
             this.LineSpacing = -20;
-            this.VerticalAlignment = VerticalAlignmentTypes.top;
-            this.HorizontalAlignment = HorizontalAlignmentTypes.middle;
+            this.VerticalAlignment = VerticalAlignmentTypes.Top;
+            this.HorizontalAlignment = HorizontalAlignmentTypes.Center;
             this.DrawArea = new Rectangle(0, 120, 525, 460);
         }
 

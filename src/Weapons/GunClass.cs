@@ -437,6 +437,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                         if (canReload)
                         {
                             hud.LocalPlayer.Reloading = true;
+                            AvatarWarfareGame.Instance.SendStateMessage = true;
                         }
                     }
                 }

@@ -96,7 +96,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                 if(EnvironementMap != null)
                     draravan.ReflectionMap = EnvironementMap;
                 else if (_useWorldEnv && AvatarWarfareGame.Instance.GameScreen != null && AvatarWarfareGame.Instance.GameScreen.WorldEnvMap != null)
-                    draravan.ReflectionMap = AvatarWarfareGame.Instance.GameScreen.postProcessView.LastFrame;
+                    draravan.ReflectionMap = AvatarWarfareGame.Instance.GameScreen.WorldEnvMap;
                 else
                     draravan.ReflectionMap = _defaultReflectionMap;
 

@@ -181,10 +181,21 @@ namespace Game.Tests
             Assert.Equal(4321, _fixture.OnGame(() =>
             {
                 _game.PlayerStats.M16ShotsFired = 4321;
+                _game.PlayerStats.KillstreaksList.Clear();
+                _game.PlayerStats.KillstreaksList.Add(KillStreaks.UAV);
                 _game.SavePlayerStats(_game.PlayerStats);
                 _game.PlayerStats = new AWPlayerStats();
                 _game.LoadPlayerData();
                 return _game.PlayerStats.M16ShotsFired;
+            }));
+
+            // Loading the same save twice into one object keeps one copy of its tagstreaks.
+            Assert.Single(_fixture.OnGame(() =>
+            {
+                AWPlayerStats stats = new AWPlayerStats();
+                for (int i = 0; i < 2; i++)
+                    _game.SaveDevice.Load("stats.sav", stream => stats.Load(new BinaryReader(stream)));
+                return stats.KillstreaksList;
             }));
 
             Assert.Equal(0, _fixture.OnGame(() =>

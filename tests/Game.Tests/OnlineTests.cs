@@ -139,11 +139,15 @@ namespace Game.Tests
             {
                 NetworkSessionProperties search = new NetworkSessionProperties();
                 search[(int)AvatarWarfareGame.NetworkProps.Version] = 4;
-                for (int i = 0; i < 7; i++)
+                Action join = () =>
                 {
                     NetworkSession peer = _fixture.OnGame(() => NetworkSession.Join(NetworkSession.Find(NetworkSessionType.PlayerMatch, Gamer.SignedInGamers, search)[0]));
                     peers.Add(peer);
                     _fixture.OnGame(() => PlayerExistsMessage.Send(peer.LocalGamers[0], AvatarDescription.CreateRandom(), true));
+                };
+                for (int i = 0; i < 7; i++)
+                {
+                    join();
                 }
                 _fixture.WaitUntil(() =>
                 {
@@ -151,6 +155,33 @@ namespace Game.Tests
                     return _game.GameMode == GameMode.TeamDeathmatch;
                 }, 10, "the team match");
                 Assert.Equal((int)GameMode.TeamDeathmatch, _fixture.OnGame(() => _game.CurrentNetworkSession.SessionProperties[(int)AvatarWarfareGame.NetworkProps.GameMode].Value));
+
+                // After two players leave, a player joining the team match is given its team in
+                // one assignment.
+                _fixture.OnGame(() => { peers[0].Dispose(); peers[1].Dispose(); });
+                _fixture.WaitUntil(() => _game.CurrentNetworkSession.AllGamers.Count == 6, 5, "the leaves");
+                _fixture.Frames(30);
+                join();
+                NetworkSession joiner = peers[7];
+                int assignments = 0;
+                Func<bool> receive = () =>
+                {
+                    joiner.Update();
+                    LocalNetworkGamer me = joiner.LocalGamers[0];
+                    while (me.IsDataAvailable)
+                    {
+                        PacketReader reader = new PacketReader();
+                        NetworkGamer sender;
+                        me.ReceiveData(reader, out sender);
+                        if (Message.ReadMessage(reader, sender) is TeamAssignmentMessage)
+                            assignments++;
+                    }
+                    return assignments > 0;
+                };
+                _fixture.WaitUntil(receive, 10, "the team assignment");
+                _fixture.Frames(10);
+                _fixture.OnGame(receive);
+                Assert.Equal(1, assignments);
             }
             finally
             {

@@ -5,7 +5,9 @@ using DRARAVAN.AvatarWarfare;
 using DRARAVAN.AvatarWarfare.AttractMode;
 using DRARAVAN.AvatarWarfare.Environment;
 using DRARAVAN.AvatarWarfare.Weapons;
+using DRARAVAN.AvatarWarfare.Weapons.Grenades;
 using DRARAVAN.Drawing;
+using DRARAVAN.Drawing.Particles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -79,6 +81,30 @@ namespace Game.Tests
                 return bullet.LocalPosition;
             });
             Assert.Equal(World.GroundLevel, stop.Y, 2);
+        }
+
+        [Fact]
+        public void AStickyGrenadeOnTheFloorBurstsUpward()
+        {
+            _fixture.InMatch();
+            Vector3 burst = _fixture.OnGame(() =>
+            {
+                World world = _game.GameScreen._environment;
+                Grenade grenade = Grenade.Create(_game.LocalPlayer, GrenadeTypes.Sticky);
+                world.Children.Add(grenade);
+                grenade.SetInitalPosition(_game.LocalPlayer.LocalPosition + new Vector3(30, 0, 0));
+                grenade.GrenadePhysics.LocalVelocity = Vector3.Down;
+                grenade.OnCollisionWith(world, new Plane(Vector3.Up, -World.GroundLevel));
+                grenade.Explode();
+                Entity burst = null;
+                for (int i = 0; i < world.Children.Count; i++)
+                {
+                    if (world.Children[i] is ParticleEmitter)
+                        burst = world.Children[i];
+                }
+                return burst.LocalToParent.Forward;
+            });
+            Assert.Equal(1, burst.Y, 3);
         }
     }
 }

@@ -159,8 +159,10 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
             smokeParticles.Reset();
             smokeParticles.Emitting = true;
 
-            // The particle effects face away along the normal of the surface the grenade stuck to.
-            Matrix matrix = Matrix.CreateWorld(this.WorldPosition, explodingPlane.Normal, Vector3.Up);
+            // The particle effects face away along the normal of the surface the grenade stuck to;
+            // on a floor or ceiling the normal is parallel to up, so forward stands in for it.
+            Matrix matrix = Matrix.CreateWorld(this.WorldPosition, explodingPlane.Normal,
+                Math.Abs(explodingPlane.Normal.Y) > 0.99f ? Vector3.Forward : Vector3.Up);
             spashParticles.LocalToParent = matrix;
             sparkParticles.LocalToParent = matrix;
             smokeParticles.LocalToParent = matrix;

@@ -26,7 +26,6 @@ namespace DRARAVAN.Drawing.UI
         public enum HorizontalAlignmentTypes
         {
             Center,
-            middle = Center,
         }
 
         /// <summary>
@@ -35,7 +34,6 @@ namespace DRARAVAN.Drawing.UI
         public enum VerticalAlignmentTypes
         {
             Top,
-            top = Top,
         }
 
         /// <param name="drawBehind">true: the screens below stay drawn under the menu.</param>
