@@ -58,6 +58,26 @@ namespace Game.Tests
             return _fixture.OnGame(() => NetworkSession.Create(NetworkSessionType.PlayerMatch, Gamer.SignedInGamers, 16, 0, properties));
         }
 
+        /// <summary>
+        /// Another machine's frame: its session update, then how many of the messages it
+        /// received are of type T.
+        /// </summary>
+        static int Receive<T>(NetworkSession session) where T : Message
+        {
+            session.Update();
+            LocalNetworkGamer me = session.LocalGamers[0];
+            int count = 0;
+            while (me.IsDataAvailable)
+            {
+                PacketReader reader = new PacketReader();
+                NetworkGamer sender;
+                me.ReceiveData(reader, out sender);
+                if (Message.ReadMessage(reader, sender) is T)
+                    count++;
+            }
+            return count;
+        }
+
         [Fact]
         public void PlayOnlineJoinsAFoundSession()
         {
@@ -69,20 +89,7 @@ namespace Game.Tests
                 Assert.False(_fixture.OnGame(() => _game.CurrentNetworkSession.IsHost));
 
                 // The joiner announces its player to the host.
-                bool announced = false;
-                _fixture.WaitUntil(() =>
-                {
-                    host.Update();
-                    LocalNetworkGamer me = host.LocalGamers[0];
-                    while (me.IsDataAvailable)
-                    {
-                        PacketReader reader = new PacketReader();
-                        NetworkGamer sender;
-                        me.ReceiveData(reader, out sender);
-                        announced |= Message.ReadMessage(reader, sender) is PlayerExistsMessage;
-                    }
-                    return announced;
-                }, 10, "the joiner's player");
+                _fixture.WaitUntil(() => Receive<PlayerExistsMessage>(host) > 0, 10, "the joiner's player");
             }
             finally
             {
@@ -164,23 +171,9 @@ namespace Game.Tests
                 join();
                 NetworkSession joiner = peers[7];
                 int assignments = 0;
-                Func<bool> receive = () =>
-                {
-                    joiner.Update();
-                    LocalNetworkGamer me = joiner.LocalGamers[0];
-                    while (me.IsDataAvailable)
-                    {
-                        PacketReader reader = new PacketReader();
-                        NetworkGamer sender;
-                        me.ReceiveData(reader, out sender);
-                        if (Message.ReadMessage(reader, sender) is TeamAssignmentMessage)
-                            assignments++;
-                    }
-                    return assignments > 0;
-                };
-                _fixture.WaitUntil(receive, 10, "the team assignment");
+                _fixture.WaitUntil(() => (assignments += Receive<TeamAssignmentMessage>(joiner)) > 0, 10, "the team assignment");
                 _fixture.Frames(10);
-                _fixture.OnGame(receive);
+                assignments += _fixture.OnGame(() => Receive<TeamAssignmentMessage>(joiner));
                 Assert.Equal(1, assignments);
             }
             finally
