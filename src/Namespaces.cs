@@ -49,5 +49,4 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Pistols { }
 namespace DRARAVAN.AvatarWarfare.Weapons.Projectiles { }
 namespace DRARAVAN.AvatarWarfare.Weapons.Rifles { }
 namespace DRARAVAN.AvatarWarfare.Weapons.Upgrades { }
-namespace Microsoft.Xna.Framework.Xact { }
 namespace WCIW360 { }

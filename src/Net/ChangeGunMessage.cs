@@ -25,13 +25,13 @@ namespace DRARAVAN.AvatarWarfare.Net
             msg.DoSend(from);
         }
 
-        protected override void RecieveData(System.IO.BinaryReader reader)
+        protected override void RecieveData(BinaryReader reader)
         {
             // Must mirror SendData: one byte cast back to GunID.
             gunID = (GunID)reader.ReadByte();
         }
 
-        protected override void SendData(System.IO.BinaryWriter writer)
+        protected override void SendData(BinaryWriter writer)
         {
             writer.Write((byte)gunID);
         }

@@ -25,7 +25,7 @@ namespace DRARAVAN.AvatarWarfare.Net
         {
         }
 
-        new public static void Send(LocalNetworkGamer from, int id, Vector3 location, Vector3 velocity, GrenadeState state, GrenadeTypes type, TimeSpan cookTime)
+        public static void Send(LocalNetworkGamer from, int id, Vector3 location, Vector3 velocity, GrenadeState state, GrenadeTypes type, TimeSpan cookTime)
         {
             GrenadeStateMessage msg = GetSendInstance<GrenadeStateMessage>();
             msg.ID = id;
@@ -45,12 +45,12 @@ namespace DRARAVAN.AvatarWarfare.Net
         {
             // The read order must match SendData exactly, field for field, or everything after the
             // first mismatch is misread.
-            ID = (int) reader.ReadByte();
+            ID = reader.ReadByte();
             State = (GrenadeState) reader.ReadByte();
             Location = reader.ReadVector3();
             Velocity = reader.ReadVector3();
             Type = (GrenadeTypes) reader.ReadByte();
-            CookTime = TimeSpan.FromSeconds((double) reader.ReadSingle());
+            CookTime = TimeSpan.FromSeconds(reader.ReadSingle());
         }
 
         protected override void SendData(BinaryWriter writer)

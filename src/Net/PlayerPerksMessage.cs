@@ -28,14 +28,14 @@ namespace DRARAVAN.AvatarWarfare.Net
             get { return SendDataOptions.Reliable | SendDataOptions.InOrder; }
         }
 
-        protected override void RecieveData(System.IO.BinaryReader reader)
+        protected override void RecieveData(BinaryReader reader)
         {
             // The perk travels as one byte, so Perks values must fit in 0 to 255. Any received
             // byte is cast straight back to Perks.
             Perk = (Perks)reader.ReadByte();
         }
 
-        protected override void SendData(System.IO.BinaryWriter writer)
+        protected override void SendData(BinaryWriter writer)
         {
             writer.Write((byte)Perk);
         }

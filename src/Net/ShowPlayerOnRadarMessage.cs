@@ -19,7 +19,7 @@ namespace DRARAVAN.AvatarWarfare.Net
         {
         }
 
-        new public static void Send(LocalNetworkGamer from, byte gamerID)
+        public static void Send(LocalNetworkGamer from, byte gamerID)
         {
             ShowPlayerOnRadarMessage msg = GetSendInstance<ShowPlayerOnRadarMessage>();
             msg.GamerID = gamerID;

@@ -28,11 +28,11 @@ namespace DRARAVAN.AvatarWarfare.Net
             msg.DoSend(from);
         }
 
-        protected override void RecieveData(System.IO.BinaryReader reader)
+        protected override void RecieveData(BinaryReader reader)
         {
         }
 
-        protected override void SendData(System.IO.BinaryWriter writer)
+        protected override void SendData(BinaryWriter writer)
         {
         }
 

@@ -89,7 +89,7 @@ namespace DRARAVAN.AvatarWarfare.UI
             }
         }
 
-        System.Random rand = new Random();
+        Random rand = new Random();
 
         public EquipScreenGroup(AvatarWarfareGame game) : base(false)
         {

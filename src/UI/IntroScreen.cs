@@ -42,7 +42,7 @@ namespace DRARAVAN.AvatarWarfare.UI
         int toShow2 = 0;
         int toShow3 = 0;
 
-        System.Text.StringBuilder _builder = new System.Text.StringBuilder();
+        StringBuilder _builder = new StringBuilder();
 
         public IntroScreen():base(false,true)
         {
@@ -120,13 +120,13 @@ namespace DRARAVAN.AvatarWarfare.UI
 
         protected override void OnDraw(GraphicsDevice device, SpriteBatch spriteBatch, GameTime gameTime)
         {
-            Microsoft.Xna.Framework.Rectangle titleSafe = device.Viewport.TitleSafeArea;
+            Rectangle titleSafe = device.Viewport.TitleSafeArea;
 
             spriteBatch.Begin();
             // The three lines are stacked upward from the bottom of the title-safe area.
             float y = titleSafe.Bottom - _largeFont.LineSpacing * 3;
 
-            spriteBatch.Draw(_game.DummyTexture, new Microsoft.Xna.Framework.Rectangle(0, 0, 1280, 720), Color.Black);
+            spriteBatch.Draw(_game.DummyTexture, new Rectangle(0, 0, 1280, 720), Color.Black);
 
             // Clearing and reusing one builder avoids a new string every frame. toShow never
             // exceeds the message length, so Append stays in range.

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Xact;
 using DRARAVAN;
 using DRARAVAN.Audio;
 using DRARAVAN.Input;
@@ -158,21 +157,21 @@ namespace DRARAVAN.AvatarWarfare.UI
             Vector2 textPos = new Vector2(500, 165);
             for (int i = 0; i < grenades.Count; i++)
             {
-                Color items = AWColors.MenuDarkTurquoise;
+                Color drawColor = AWColors.MenuDarkTurquoise;
                 // Being equipped takes priority over lock state when choosing the row colour.
                 if ((_game.PlayerStats.LethalGrenade == grenades[i]))
                 {
-                    items = (selectedIndex == i) ? AWColors.MenuBurntOrange : AWColors.MenuDarkBurntOrange;
+                    drawColor = (selectedIndex == i) ? AWColors.MenuBurntOrange : AWColors.MenuDarkBurntOrange;
                 }
                 else
                 {
                     if (GrenadeUnlocked(grenades[i]))
                     {
-                        items = (selectedIndex == i) ? AWColors.MenuLightTurquoise : AWColors.MenuDarkTurquoise;                        
+                        drawColor = (selectedIndex == i) ? AWColors.MenuLightTurquoise : AWColors.MenuDarkTurquoise;                        
                     }
                     else
                     {
-                        items = (selectedIndex == i) ? Color.DarkGray : Color.DimGray;
+                        drawColor = (selectedIndex == i) ? Color.DarkGray : Color.DimGray;
                         // This padlock is drawn at full scale, 20 pixels left of the name.
                         spriteBatch.Draw(Lock, new Vector2(textPos.X - 20, textPos.Y + 5), Color.White);
                     }
@@ -189,7 +188,7 @@ namespace DRARAVAN.AvatarWarfare.UI
                 }
 
                 DrawingTools.DrawOutlinedText(spriteBatch, _game._medFont, Grenade.GrenadeName(grenades[i]), textPos,
-                items, Color.Black, 1);
+                drawColor, Color.Black, 1);
 
                 // Each row advances by the measured height of its name.
                 textPos.Y += _game._medFont.MeasureString(Grenade.GrenadeName(grenades[i])).Y;

@@ -51,15 +51,15 @@ namespace DRARAVAN.AvatarWarfare.UI
 
             _descriptionText = new TextRegionElement(_game._menuDescriptionFont);
 
-            Rectangle viewportRect = _game.GraphicsDevice.Viewport.TitleSafeArea;
+            Rectangle titleSafeArea = _game.GraphicsDevice.Viewport.TitleSafeArea;
             // The logo fills the title-safe width to the right of x=640; e.g. a right edge of 1216
             // gives a 576-pixel-wide logo, and its height keeps the texture's aspect ratio.
-            float logoWidth = viewportRect.Right - 640;
+            float logoWidth = titleSafeArea.Right - 640;
             float logoHeight = _game.Logo.Height * logoWidth / _game.Logo.Width;
             // The description sits 20 pixels below the logo, which starts at y=130, and takes the
             // rest of the safe-area height.
             _descriptionText.Location = new Vector2(640 + 20, 130 + logoHeight + 20);
-            _descriptionText.Size = new Vector2(logoWidth - 50, viewportRect.Height - (130 + logoHeight + 20));
+            _descriptionText.Size = new Vector2(logoWidth - 50, titleSafeArea.Height - (130 + logoHeight + 20));
 
 
             // Negative spacing pulls the large-font menu lines closer together so all eight items
@@ -149,12 +149,12 @@ namespace DRARAVAN.AvatarWarfare.UI
             else
                 sbuilder.Append(AvatarWarfareGame.Instance.FrontEnd.CMZPromoCode.FriendlyUserCode);
 
-            Vector2 size1 = _game._myriadMed.MeasureString("CastleMiner Z Promo Code:");
+            Vector2 textSize = _game._myriadMed.MeasureString("CastleMiner Z Promo Code:");
             // Two lines are stacked upward from the panel bottom: the label one line-height above
             // the code, each centred on the panel.
-            DrawingTools.DrawOutlinedText(spriteBatch, _game._myriadMed, "CastleMiner Z Promo Code:", new Vector2(descRect.Center.X - size1.X / 2, descRect.Bottom - size1.Y * 2), Color.White, Color.Black, 1);
-            size1 = _game._myriadMed.MeasureString(sbuilder);
-            DrawingTools.DrawOutlinedText(spriteBatch, _game._myriadMed, sbuilder, new Vector2(descRect.Center.X - size1.X / 2, descRect.Bottom - size1.Y), Color.White, Color.Black, 1);
+            DrawingTools.DrawOutlinedText(spriteBatch, _game._myriadMed, "CastleMiner Z Promo Code:", new Vector2(descRect.Center.X - textSize.X / 2, descRect.Bottom - textSize.Y * 2), Color.White, Color.Black, 1);
+            textSize = _game._myriadMed.MeasureString(sbuilder);
+            DrawingTools.DrawOutlinedText(spriteBatch, _game._myriadMed, sbuilder, new Vector2(descRect.Center.X - textSize.X / 2, descRect.Bottom - textSize.Y), Color.White, Color.Black, 1);
 
             spriteBatch.End();
 

@@ -38,7 +38,6 @@ namespace DRARAVAN.AvatarWarfare.UI
             false)
         {
             SpriteBatch = spriteBatch;
-            SpriteFont sf = game._largeFont;
             _uiGroup = uiGroup;
 
             _game = game;
@@ -51,13 +50,13 @@ namespace DRARAVAN.AvatarWarfare.UI
             Rectangle titleSafeArea = _game.GraphicsDevice.Viewport.TitleSafeArea;
             // Width of the area right of x = 640 in the title-safe region, used to size the logo
             // and text box.
-            float right = titleSafeArea.Right - 640;
-            // Logo height scaled to that width: for a 584x131 logo and 584 units of width, ratio
+            float logoWidth = titleSafeArea.Right - 640;
+            // Logo height scaled to that width: for a 584x131 logo and 584 units of width, the height
             // is 131.
-            float ratio = _game.Logo.Height * right / _game.Logo.Width;
+            float logoHeight = _game.Logo.Height * logoWidth / _game.Logo.Width;
             // Description sits 20 units below the logo's scaled height, which starts at y = 130.
-            _descriptionText.Location = new Vector2(660, 130 + ratio + 20);
-            _descriptionText.Size = new Vector2(right - 100, (titleSafeArea.Height - (ratio + 20)));
+            _descriptionText.Location = new Vector2(660, 130 + logoHeight + 20);
+            _descriptionText.Size = new Vector2(logoWidth - 100, (titleSafeArea.Height - (logoHeight + 20)));
 
 
 
@@ -121,7 +120,7 @@ namespace DRARAVAN.AvatarWarfare.UI
             }
         }
 
-        protected override void OnDraw(Microsoft.Xna.Framework.Graphics.GraphicsDevice device, Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, Microsoft.Xna.Framework.GameTime gameTime)
+        protected override void OnDraw(GraphicsDevice device, SpriteBatch spriteBatch, GameTime gameTime)
         {
             // Made for our Title Safe area of the screen
             Rectangle titleSafeArea = device.Viewport.TitleSafeArea;
@@ -134,7 +133,7 @@ namespace DRARAVAN.AvatarWarfare.UI
             spriteBatch.Draw(_background, device.Viewport.Bounds, Color.White);
 
             // Draw our UI Logo
-            spriteBatch.Draw(_game.Logo, new Rectangle(titleSafeArea.Right - 584, 130, (int)titleWidth, (int)titleHeight), Microsoft.Xna.Framework.Color.White);
+            spriteBatch.Draw(_game.Logo, new Rectangle(titleSafeArea.Right - 584, 130, (int)titleWidth, (int)titleHeight), Color.White);
 
             // Drawn inside this batch before the base draws the menu items, so the items sit on
             // top.

@@ -102,7 +102,7 @@ namespace DRARAVAN.AvatarWarfare.UI
 
         public override void Draw(GraphicsDevice device, SpriteBatch spriteBatch, GameTime gameTime)          
         {
-        	DRARAVAN.Drawing.Sprite lockSprite = _game._uiSprites["Lock"];
+        	Sprite lockSprite = _game._uiSprites["Lock"];
             Rectangle titleSafeArea = device.Viewport.TitleSafeArea;
             Rectangle leftPanel = new Rectangle(
                 titleSafeArea.Left,

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Xact;
 using DRARAVAN;
 using DRARAVAN.Audio;
 using DRARAVAN.Input;
@@ -175,23 +174,23 @@ namespace DRARAVAN.AvatarWarfare.UI
 
             for (int i = 0; i < Guns.Count; i++)
             {
-                Color items = AWColors.MenuDarkTurquoise;
+                Color drawColor = AWColors.MenuDarkTurquoise;
                 // Being equipped takes priority over lock state. Equipped rows are orange,
                 // unlocked rows turquoise, and locked rows gray with a padlock. The brighter shade
                 // marks the selected row.
                 if (InGameHUD.Instance.PlayersGuns[0] == Guns[i])
                 {
-                    items = (selectedIndex == i) ? AWColors.MenuBurntOrange : AWColors.MenuDarkBurntOrange;
+                    drawColor = (selectedIndex == i) ? AWColors.MenuBurntOrange : AWColors.MenuDarkBurntOrange;
                 }
                 else    
                 {
                     if (GunUnlocked(Guns[i]))
                     {
-                        items = (selectedIndex == i) ? AWColors.MenuLightTurquoise : AWColors.MenuDarkTurquoise;
+                        drawColor = (selectedIndex == i) ? AWColors.MenuLightTurquoise : AWColors.MenuDarkTurquoise;
                     }
                     else
                     {
-                        items = (selectedIndex == i) ? Color.DarkGray : Color.DimGray;
+                        drawColor = (selectedIndex == i) ? Color.DarkGray : Color.DimGray;
                         // The padlock is drawn at half scale, 22 pixels left of the name.
                         spriteBatch.Draw(Lock, new Vector2(textPos.X - 22, textPos.Y + 6), 0.5f, Color.White);
                     }
@@ -210,7 +209,7 @@ namespace DRARAVAN.AvatarWarfare.UI
                 }
 
                 DrawingTools.DrawOutlinedText(spriteBatch, _game._medFont, Guns[i].GunName, textPos,
-                items, Color.Black, 1);
+                drawColor, Color.Black, 1);
 
                 // Row spacing follows the measured height of each name, so changing the font moves
                 // every row below.

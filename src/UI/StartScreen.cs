@@ -36,12 +36,12 @@ namespace DRARAVAN.AvatarWarfare.UI
             
             Vector2 size;
             
-            string ssString = "www.arena-shooter.example";
-            size = _game._myriadMed.MeasureString(ssString);
+            string addressText = "www.arena-shooter.example";
+            size = _game._myriadMed.MeasureString(addressText);
             DRARAVAN.Drawing.DrawingTools.DrawOutlinedText(
                 spriteBatch,
                 _game._myriadMed,
-                ssString,
+                addressText,
                 new Vector2(safeArea.Center.X - (size.X / 2), safeArea.Bottom - size.Y),
                 Color.White,
                 Color.Black,

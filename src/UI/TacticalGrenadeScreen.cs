@@ -81,7 +81,7 @@ namespace DRARAVAN.AvatarWarfare.UI
             if (controller.PressedButtons.B || controller.PressedButtons.Back)
             {
                 SoundManager.Instance.PlayInstance("Click");
-                this.PopMe();
+                PopMe();
             }
 
             if (controller.PressedButtons.A || controller.PressedButtons.Start)
@@ -127,19 +127,19 @@ namespace DRARAVAN.AvatarWarfare.UI
             DrawingTools.DrawOutlinedText(spriteBatch, _game._largeSpaceFont, str, pos, AWColors.MenuLightTurquoise, Color.Black, 1);
 
             pos = new Vector2(500, 165);
-            Color boxcolor;
+            Color drawColor;
             for (int i = 0; i < grenades.Count; i++)
             {
                 // The equipped grenade uses orange shades, unlocked ones turquoise and locked ones
                 // gray with a lock icon; the brighter shade marks the current selection.
                 if (_game.PlayerStats.TacticalGrenade == grenades[i])
-                    boxcolor = selectedIndex == i ? AWColors.MenuBurntOrange : AWColors.MenuDarkBurntOrange;
+                    drawColor = selectedIndex == i ? AWColors.MenuBurntOrange : AWColors.MenuDarkBurntOrange;
                 else
                     if (GrenadeUnlocked(grenades[i]))
-                        boxcolor = selectedIndex == i ? AWColors.MenuLightTurquoise : AWColors.MenuDarkTurquoise;
+                        drawColor = selectedIndex == i ? AWColors.MenuLightTurquoise : AWColors.MenuDarkTurquoise;
                     else
                     {
-                        boxcolor = selectedIndex == i ? Color.DarkGray : Color.DimGray;
+                        drawColor = selectedIndex == i ? Color.DarkGray : Color.DimGray;
                         spriteBatch.Draw(lockSprite, new Vector2(pos.X - 20, pos.Y + 5), Color.White);
                     }
 
@@ -153,7 +153,7 @@ namespace DRARAVAN.AvatarWarfare.UI
                     spriteBatch.DrawString(_game._medFont, "<<", new Vector2(pos.X + _game._medFont.MeasureString(Grenade.GrenadeName(grenades[i])).X + 5, pos.Y-5), AWColors.MenuBurntOrange);
                 }
 
-                DrawingTools.DrawOutlinedText(spriteBatch, _game._medFont, Grenade.GrenadeName(grenades[i]), pos, boxcolor, Color.Black, 1);
+                DrawingTools.DrawOutlinedText(spriteBatch, _game._medFont, Grenade.GrenadeName(grenades[i]), pos, drawColor, Color.Black, 1);
      
                 // Rows advance by the measured height of each name, so row spacing follows the
                 // font.
@@ -172,9 +172,9 @@ namespace DRARAVAN.AvatarWarfare.UI
             str = Grenade.GrenadeName(grenades[selectedIndex]);
             DrawingTools.DrawOutlinedText(spriteBatch, _game._medFont, str, pos, AWColors.MenuLightTurquoise, Color.Black, 1);
 
-            Vector2 size1 = _game._medFont.MeasureString(str);
+            Vector2 nameSize = _game._medFont.MeasureString(str);
 
-            pos.Y += size1.Y + 8;
+            pos.Y += nameSize.Y + 8;
 
             str = GrenadeDefinition(grenades[selectedIndex]);
 
