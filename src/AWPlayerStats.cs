@@ -130,8 +130,7 @@ namespace DRARAVAN.AvatarWarfare
         protected override void LoadData(BinaryReader reader, int version)
         {
             
-            // The write order is volume then brightness? No: both sides put brightness before
-            // musicVolume, and the two must stay matched.
+            // Both sides put brightness before musicVolume, and the two must stay matched.
             InvertYAxis = reader.ReadBoolean();
             brightness = reader.ReadSingle();
             musicVolume = reader.ReadSingle();
@@ -383,7 +382,7 @@ namespace DRARAVAN.AvatarWarfare
         /// </summary>
         public int TotalKills
         {
-            get { return this.Ak47Kills + this.M16Kills + this.M294Kills + this.L86Kills + this.ASPKills + this.Mag44Kills + this.MSC870Kills + this.OlympiaKills + this.PSG1Kills + this.FNP90Kills + this.MP5kKills + this.MK11Kills + this.GrenadeKills + this.MeleeKills + this.RPGKills; }
+            get { return Ak47Kills + M16Kills + M294Kills + L86Kills + ASPKills + Mag44Kills + MSC870Kills + OlympiaKills + PSG1Kills + FNP90Kills + MP5kKills + MK11Kills + GrenadeKills + MeleeKills + RPGKills; }
         }
 
         public int HighScoresListPoints;

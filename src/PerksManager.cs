@@ -14,7 +14,7 @@ namespace DRARAVAN.AvatarWarfare
         /// <summary>
         /// Sprites for the Icons of the perks.
         /// </summary>
-        public static DRARAVAN.Drawing.Sprite[] Sprites = new Sprite[(int)Perks.Count];
+        public static Sprite[] Sprites = new Sprite[(int)Perks.Count];
 
         /// <summary>
         /// The static constructor runs on first use of PerksManager, so AvatarWarfareGame.Instance

@@ -108,7 +108,7 @@ namespace DRARAVAN.AvatarWarfare {
             new Vector3(-0.35f, 0f, -0.35f),
             new Vector3(0.35f, 1.7f, 0.35f));
 
-        public DRARAVAN.Drawing.ModelEntity _shadow;
+        public ModelEntity _shadow;
         static Model _shadowModel;
         #endregion
 
@@ -144,7 +144,7 @@ namespace DRARAVAN.AvatarWarfare {
         #endregion
 
         #region Gameplay Camera's
-        public DRARAVAN.Drawing.BoundedLookAtCamera _frontCamera;
+        public BoundedLookAtCamera _frontCamera;
         public PerspectiveCamera AvatarHandsCamera = new PerspectiveCamera();
         #endregion
 
@@ -226,7 +226,7 @@ namespace DRARAVAN.AvatarWarfare {
 
         public bool UAVJammerEnabled {
             get {
-                return !UAVJammerTimer.Expired || Perk == DRARAVAN.AvatarWarfare.Perks.BlindEye;
+                return !UAVJammerTimer.Expired || Perk == Perks.BlindEye;
             }
         }
         public bool drawUAVlocation {
@@ -245,15 +245,15 @@ namespace DRARAVAN.AvatarWarfare {
 
         #region Animation Trackers
         private AnimationPlayer LowerAnimation {
-            get { return ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower]; }
+            get { return Avatar.Animations[(int)AnimChannels.Lower]; }
         }
 
         private AnimationPlayer UpperAnimation {
-            get { return ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper]; }
+            get { return Avatar.Animations[(int)AnimChannels.Upper]; }
         }
 
         private AnimationPlayer HeadAnimation {
-            get { return ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Head]; }
+            get { return Avatar.Animations[(int)AnimChannels.Head]; }
         }
         #endregion
 
@@ -270,7 +270,7 @@ namespace DRARAVAN.AvatarWarfare {
             // the nametag stays off until the next visible update.
             set {
                 if (playerUpdateMessageRecieved) {
-                    if (value == true) { // If Draw It...
+                    if (value) { // If Draw It...
                         NameTagTimer.Reset(); // then reset the timer as well.
                         if (AvatarWarfareGame.Instance.GameMode == GameMode.TeamDeathmatch) {
                             ShowPlayerOnRadarMessage.Send(AvatarWarfareGame.Instance.MyNetworkGamer, Gamer.Id);
@@ -315,15 +315,15 @@ namespace DRARAVAN.AvatarWarfare {
             Gamer = gamer;
             Avatar = new DRARAVAN.Avatars.Avatar(description);
             Avatar.Tag = this;
-            RightHand = Avatar.GetAvatarPart((AvatarBone)48);
-            LeftHand = Avatar.GetAvatarPart((AvatarBone)41);
+            RightHand = Avatar.GetAvatarPart(AvatarBone.SpecialRight);
+            LeftHand = Avatar.GetAvatarPart(AvatarBone.SpecialLeft);
             Avatar.EyePointCamera.FieldOfView = Angle.FromDegrees(90.0f);
             AvatarHandsCamera.FieldOfView = Angle.FromDegrees(90.0f);
             Children.Add(Avatar);
 
             // Light shown briefly when the gun fires in first person
             _muzzleFlashLight = new PointLight();
-            _muzzleFlashLight.FallOff = (FallOffType)1;
+            _muzzleFlashLight.FallOff = FallOffType.Linear;
             _muzzleFlashLight.InnerRadius = 0.25f;
             _muzzleFlashLight.OuterRadius = 2.0f;
             _muzzleFlashLight.LightColor = new Color(255, 255, 190);
@@ -543,7 +543,7 @@ namespace DRARAVAN.AvatarWarfare {
 
             this.ShieldBubble.LocalPosition = new Vector3(0, 1, 0);
             this.ShieldBubble.LocalRotation =
-                Quaternion.CreateFromAxisAngle(Vector3.Left, (float)Angle.FromDegrees(4.0).Radians);
+                Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(4.0).Radians);
             this.ShieldBubble.LocalScale = new Vector3(1.5f, 1.5f, 1.5f);
             Children.Add(this.ShieldBubble);
         }
@@ -584,16 +584,16 @@ namespace DRARAVAN.AvatarWarfare {
         #region Animation Stuff
         public void SetupAnimation() {
 
-            Avatar.Animations.Play("Stand", (int)Player.AnimChannels.Lower, TimeSpan.Zero);
-            _torsoPitchAnimation = Avatar.Animations.Play("Tilt", (int)Player.AnimChannels.Tilt, TimeSpan.Zero);
+            Avatar.Animations.Play("Stand", (int)AnimChannels.Lower, TimeSpan.Zero);
+            _torsoPitchAnimation = Avatar.Animations.Play("Tilt", (int)AnimChannels.Tilt, TimeSpan.Zero);
             _torsoPitchAnimation.Pause();
-            Avatar.Animations.Play("GenericIdle", (int)Player.AnimChannels.Upper, TimeSpan.Zero);
-            Avatar.Animations.Play("IdleHead", (int)Player.AnimChannels.Head, TimeSpan.Zero);
+            Avatar.Animations.Play("GenericIdle", (int)AnimChannels.Upper, TimeSpan.Zero);
+            Avatar.Animations.Play("IdleHead", (int)AnimChannels.Head, TimeSpan.Zero);
             HeadAnimation.PingPong = true;
 
         }
 
-        private void ProcessFireRocketMessage(DRARAVAN.Net.Message message) {
+        private void ProcessFireRocketMessage(Message message) {
             if (Scene != null && message.Sender.Tag != null) {
                 Player sendingPlayer = (Player)message.Sender.Tag;
                 FireRocketMessage recievedMessage = (FireRocketMessage)message;
@@ -606,7 +606,7 @@ namespace DRARAVAN.AvatarWarfare {
             }
         }
 
-        private void _processPlayerUpdateMessage(DRARAVAN.Net.Message message) {
+        private void _processPlayerUpdateMessage(Message message) {
             if (!Gamer.IsLocal) {
                 PlayerUpdateMessage msg = ((PlayerUpdateMessage)message);
 
@@ -619,13 +619,13 @@ namespace DRARAVAN.AvatarWarfare {
             }
         }
 
-        private void _processPlayerTeamMessage(DRARAVAN.Net.Message message) {
+        private void _processPlayerTeamMessage(Message message) {
             PlayerTeamMessage msg = ((PlayerTeamMessage)message);
             
             Team = msg.Team;
         }
 
-        private void _processPlayerStateMessage(DRARAVAN.Net.Message message) {
+        private void _processPlayerStateMessage(Message message) {
             PlayerStateMessage msg = (PlayerStateMessage)message;
             // Hides the nametag when a hidden player becomes visible.
             if (!Visible && msg.Visible) { // We just became visible
@@ -636,7 +636,7 @@ namespace DRARAVAN.AvatarWarfare {
             }
         }
 
-        private void _processPlayerPointsMessage(DRARAVAN.Net.Message message) {
+        private void _processPlayerPointsMessage(Message message) {
             if (!Gamer.IsLocal) { // Ignore if this is the local players own message!
                 PlayerPointsMessage msg = (PlayerPointsMessage)message;
 
@@ -648,7 +648,7 @@ namespace DRARAVAN.AvatarWarfare {
             }
         }
 
-        private void _processGunShotMessage(DRARAVAN.Net.Message message) {
+        private void _processGunShotMessage(Message message) {
             GunShotMessage msg = (GunShotMessage)message;
             if (Scene == null) {
                 // Can't add bullets to a scene that doesn't exist
@@ -699,7 +699,7 @@ namespace DRARAVAN.AvatarWarfare {
             }
         }
 
-        private void _processShotgunShotMessage(DRARAVAN.Net.Message message) {
+        private void _processShotgunShotMessage(Message message) {
             ShotgunShotMessage msg = (ShotgunShotMessage)message;
             if (Scene == null) {
                 // Can't add bullets to a scene that doesn't exist
@@ -720,7 +720,7 @@ namespace DRARAVAN.AvatarWarfare {
             // Five pellets are fired. msg.ShootingAt must hold at least 5 targets. Only the first
             // pellet gets true for the flag passed to Bullet.Create.
             for(int i = 0; i < 5; i++) {
-                Bullet b = Bullet.Create(this, msg.Bounces, (i == 0) ? true : false);
+                Bullet b = Bullet.Create(this, msg.Bounces, i == 0);
 
                 Vector3 shootingDirection = msg.ShootingAt[i] - bulletPos;
                 shootingDirection.Normalize();
@@ -746,12 +746,12 @@ namespace DRARAVAN.AvatarWarfare {
             }
         }
 
-        private void _processChangeGunMessage(DRARAVAN.Net.Message message) {
+        private void _processChangeGunMessage(Message message) {
             ChangeGunMessage msg = (ChangeGunMessage)message;
             PutItemInHand(msg.gunID);
         }
 
-        private void _processGrenadeStateMessage(DRARAVAN.Net.Message message) {
+        private void _processGrenadeStateMessage(Message message) {
             GrenadeStateMessage msg = (GrenadeStateMessage)message;
 
             if (msg.State == GrenadeState.Create) { // Create the grenade...
@@ -803,7 +803,7 @@ namespace DRARAVAN.AvatarWarfare {
             }
         }
 
-        private void _processGrenadeUpdateMessage(DRARAVAN.Net.Message message) {
+        private void _processGrenadeUpdateMessage(Message message) {
             GrenadeUpdateMessage msg = (GrenadeUpdateMessage)message;
             for (int i = 0; i < Grenades.Count; i++) {
                 if (Grenades[i].ID == msg.ID) { // message for this grenade...
@@ -813,12 +813,12 @@ namespace DRARAVAN.AvatarWarfare {
                 }
             }
         }
-        private void _processPlayerPerksMessage(DRARAVAN.Net.Message message) {
+        private void _processPlayerPerksMessage(Message message) {
             PlayerPerksMessage msg = (PlayerPerksMessage)message;
 
             Perk = msg.Perk;
         }
-        public virtual void ProcessMessage(DRARAVAN.Net.Message message) {
+        public virtual void ProcessMessage(Message message) {
             if (message is PlayerUpdateMessage) {
                 _processPlayerUpdateMessage(message);
             } else
@@ -924,10 +924,10 @@ namespace DRARAVAN.AvatarWarfare {
         Angle recoilDecay = Angle.FromDegrees(30);
         public void ApplyRecoil(Angle amount) {
             Quaternion leftRight = Quaternion.CreateFromAxisAngle(Vector3.UnitY,
-                (float)(_fastRand.GetNextValue(-0.25f, 0.25f) * amount.Radians));
+                _fastRand.GetNextValue(-0.25f, 0.25f) * amount.Radians);
 
             Quaternion rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitX,
-                (float)(_fastRand.GetNextValue(.5f, 1f) * amount.Radians));
+                _fastRand.GetNextValue(.5f, 1f) * amount.Radians);
 
             // Each shot adds pitch of 0.5 to 1 times the amount and yaw of ±0.25 times it.
             RecoilRotation = RecoilRotation * rotation * leftRight;
@@ -1117,30 +1117,30 @@ namespace DRARAVAN.AvatarWarfare {
                 this.gunFiredUAVtimer.Reset();
                 RadarScan();
             } else {
-                if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.UpperUse] != null) { 
-                    ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.UpperUse].Looping =
+                if (Avatar.Animations[(int)AnimChannels.UpperUse] != null) { 
+                    Avatar.Animations[(int)AnimChannels.UpperUse].Looping =
                         false;
-                    if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.UpperUse].Finished) {
-                        ((LayeredAnimationPlayer)Avatar.Animations).ClearAnimation((int)AnimChannels.UpperUse, TimeSpan.Zero);
+                    if (Avatar.Animations[(int)AnimChannels.UpperUse].Finished) {
+                        Avatar.Animations.ClearAnimation((int)AnimChannels.UpperUse, TimeSpan.Zero);
                         usingAnimationPlaying = false;
                     }
                 }
             }
 
             #region Right Hand Animation
-            if (PlayMeleeAnim && ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.LeftArm] == null) {
+            if (PlayMeleeAnim && Avatar.Animations[(int)AnimChannels.LeftArm] == null) {
                 Avatar.Animations.Play("GenericUse", (int)AnimChannels.LeftArm, TimeSpan.Zero);
-            } else if (PlayGrenadeAnim && ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.LeftArm] == null) {
+            } else if (PlayGrenadeAnim && Avatar.Animations[(int)AnimChannels.LeftArm] == null) {
                 SoundManager.Instance.PlayInstance("GrenadeArm", SoundEmitter);
                 Avatar.Animations.Play("Grenade_Cook", (int)AnimChannels.LeftArm, TimeSpan.FromSeconds(0.25));
-            } else if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.LeftArm] != null) {
-                ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.LeftArm].Looping =
+            } else if (Avatar.Animations[(int)AnimChannels.LeftArm] != null) {
+                Avatar.Animations[(int)AnimChannels.LeftArm].Looping =
                     false;
-                if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.LeftArm].Finished) {
+                if (Avatar.Animations[(int)AnimChannels.LeftArm].Finished) {
                     PlayMeleeAnim = false;
 
                     if (PlayGrenadeAnim) {
-                        if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.LeftArm].Name ==
+                        if (Avatar.Animations[(int)AnimChannels.LeftArm].Name ==
                             "Grenade_Throw") {
 
                             if (IsLocal) {
@@ -1181,19 +1181,19 @@ namespace DRARAVAN.AvatarWarfare {
                             }
                         }
                     } else {
-                        ((LayeredAnimationPlayer)Avatar.Animations).ClearAnimation((int)AnimChannels.LeftArm, TimeSpan.FromSeconds(0.25));
+                        Avatar.Animations.ClearAnimation((int)AnimChannels.LeftArm, TimeSpan.FromSeconds(0.25));
                     }
                 }
             }
             #endregion
             #region DEATH ANIMATION
             if (Dead) {
-                if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Death] == null) {
+                if (Avatar.Animations[(int)AnimChannels.Death] == null) {
                     Avatar.Animations.Play("Die", (int)AnimChannels.Death, TimeSpan.FromSeconds(0.25));
                 }
             } else {
-                if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Death] != null) {
-                    ((LayeredAnimationPlayer)Avatar.Animations).ClearAnimation((int)AnimChannels.Death, TimeSpan.FromSeconds(0.25));
+                if (Avatar.Animations[(int)AnimChannels.Death] != null) {
+                    Avatar.Animations.ClearAnimation((int)AnimChannels.Death, TimeSpan.FromSeconds(0.25));
                 }
             }
             #endregion
@@ -1201,14 +1201,14 @@ namespace DRARAVAN.AvatarWarfare {
             // A reload finishes when the Upper clip ends. FinishReload asks the gun to reload, and
             // a true result leaves Reloading set so another cycle starts.
             if (currentAnimState == AnimationState.Reloading &&
-                ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Finished) {
+                Avatar.Animations[(int)AnimChannels.Upper].Finished) {
                 currentAnimState = AnimationState.Unshouldered;
                 FinishReload();
             }
             #endregion
             #region BoltGuning
             if (currentAnimState == AnimationState.Bolting &&
-                ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Finished) {
+                Avatar.Animations[(int)AnimChannels.Upper].Finished) {
                 currentAnimState = AnimationState.Unshouldered;
                 BoltAnimationPlaying = false;
 
@@ -1224,8 +1224,8 @@ namespace DRARAVAN.AvatarWarfare {
                         // Example: a 2 s clip with a 0.5 s BoltTime plays at speed 4.
                         AnimationPlayer  _boltPlayer = Avatar.Animations.Play(CurrentGun._boltAnimation,
                             (int)AnimChannels.Upper, TimeSpan.FromSeconds(0.25));
-                        float diff = (float)CurrentGun.BoltTime.TotalSeconds;
-                        _boltPlayer.Speed = (float)(_boltPlayer.Duration.TotalSeconds / diff);
+                        float boltTime = (float)CurrentGun.BoltTime.TotalSeconds;
+                        _boltPlayer.Speed = (float)(_boltPlayer.Duration.TotalSeconds / boltTime);
                         if (CurrentGun.BoltSound != null)
                         {
                             SoundManager.Instance.PlayInstance(
@@ -1246,15 +1246,15 @@ namespace DRARAVAN.AvatarWarfare {
                         currentAnimState = AnimationState.Reloading;
                         AnimationPlayer _reloadPlayer = Avatar.Animations.Play(CurrentGun._reloadAnimation,
                             (int)AnimChannels.Upper, TimeSpan.FromSeconds(0.25));
-                        float diff = (float)CurrentGun.ReloadTime.TotalSeconds;
+                        float reloadTime = (float)CurrentGun.ReloadTime.TotalSeconds;
 
                         // The SleightOfHand perk halves the reload time. Example: a 2 s reload with a
                         // 1 s clip gives speed 1 at the normal time and speed 2 with the perk.
                         if (this.Perk == Perks.SleightOfHand) {
-                            diff /= 2.0f;
+                            reloadTime /= 2.0f;
                         }
 
-                        _reloadPlayer.Speed = (float)(_reloadPlayer.Duration.TotalSeconds / diff);
+                        _reloadPlayer.Speed = (float)(_reloadPlayer.Duration.TotalSeconds / reloadTime);
                         if (CurrentGun.ReloadSound == null) {
                             _reloadCue = SoundManager.Instance.PlayInstance("AssaultReload", SoundEmitter);
                         } else {
@@ -1296,18 +1296,18 @@ namespace DRARAVAN.AvatarWarfare {
                     // The drop plays the take-out clip backwards at a speed set so it lasts
                     // DropTime.
                     player.Reversed = true;
-                    float speedRatio = (float)CurrentGun.DropTime.TotalSeconds;
-                    player.Speed = (float)(player.Duration.TotalSeconds / speedRatio);
+                    float dropTime = (float)CurrentGun.DropTime.TotalSeconds;
+                    player.Speed = (float)(player.Duration.TotalSeconds / dropTime);
                 } else if (currentAnimState == AnimationState.Unshouldered && !usingAnimationPlaying) {
                     gunAtSwitchGunStart = CurrentGun;
                     currentAnimState = AnimationState.Dropping;
                     AnimationPlayer player = Avatar.Animations.Play(CurrentGun._takeOutAnimation,
                         (int)AnimChannels.Upper, TimeSpan.FromSeconds(0.25));
                     player.Reversed = true;
-                    float speedRatio = (float)CurrentGun.DropTime.TotalSeconds;
-                    player.Speed = (float)(player.Duration.TotalSeconds / speedRatio);
+                    float dropTime = (float)CurrentGun.DropTime.TotalSeconds;
+                    player.Speed = (float)(player.Duration.TotalSeconds / dropTime);
                 } else if (currentAnimState == AnimationState.Dropping &&
-                    ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Finished) {
+                    Avatar.Animations[(int)AnimChannels.Upper].Finished) {
 
                     // Ok, after the gun is dropped, we're going to actually switch guns
                     if (IsLocal) {
@@ -1319,11 +1319,11 @@ namespace DRARAVAN.AvatarWarfare {
                         currentAnimState = AnimationState.Raising;
                         AnimationPlayer player = Avatar.Animations.Play(CurrentGun._takeOutAnimation,
                             (int)AnimChannels.Upper, TimeSpan.FromSeconds(0.25));
-                        float speedRatio = (float)CurrentGun.RaiseTime.TotalSeconds;
-                        player.Speed = (float)(player.Duration.TotalSeconds / speedRatio);
+                        float raiseTime = (float)CurrentGun.RaiseTime.TotalSeconds;
+                        player.Speed = (float)(player.Duration.TotalSeconds / raiseTime);
                     }
                 } else if (currentAnimState == AnimationState.Raising &&
-                    ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Finished) {
+                    Avatar.Animations[(int)AnimChannels.Upper].Finished) {
                     currentAnimState = AnimationState.Unshouldered;
                     SwitchGuns = false;
                 }
@@ -1369,11 +1369,11 @@ namespace DRARAVAN.AvatarWarfare {
                 }
             }
             if (currentAnimState == AnimationState.Shouldering &&
-                ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Finished) {
+                Avatar.Animations[(int)AnimChannels.Upper].Finished) {
                 currentAnimState = AnimationState.Shouldered;
             }
             if (currentAnimState == AnimationState.UnShouldering &&
-                ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Finished) {
+                Avatar.Animations[(int)AnimChannels.Upper].Finished) {
                 currentAnimState = AnimationState.Unshouldered;
             }
             #endregion
@@ -1386,23 +1386,23 @@ namespace DRARAVAN.AvatarWarfare {
                 (currentAnimState == AnimationState.Unshouldered ||
                 currentAnimState == AnimationState.Shouldered)) {
                 if (_isMoveing) {
-                    if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper] == null ||
-                            ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Name != CurrentGun.UpperWalk(Shouldering)) {
+                    if (Avatar.Animations[(int)AnimChannels.Upper] == null ||
+                            Avatar.Animations[(int)AnimChannels.Upper].Name != CurrentGun.UpperWalk(Shouldering)) {
                         if (Shouldering) {
                             Avatar.Animations.Play(CurrentGun.UpperWalk(Shouldering), (int)AnimChannels.Upper, TimeSpan.FromSeconds(0.10));
                         } else {
                             Avatar.Animations.Play(CurrentGun.UpperWalk(Shouldering), (int)AnimChannels.Upper, TimeSpan.FromSeconds(0.25));
                         }
                     }
-                    if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper] != null &&
-                            ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Name ==
+                    if (Avatar.Animations[(int)AnimChannels.Upper] != null &&
+                            Avatar.Animations[(int)AnimChannels.Upper].Name ==
                             CurrentGun.UpperWalk(Shouldering)) {
-                        ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Speed =
+                        Avatar.Animations[(int)AnimChannels.Upper].Speed =
                              Math.Max(absWalkAmount, absStrafeAmount);
                     }
 
-                } else if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper] == null ||
-                        ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Name != CurrentGun.UpperIdle(Shouldering)) {
+                } else if (Avatar.Animations[(int)AnimChannels.Upper] == null ||
+                        Avatar.Animations[(int)AnimChannels.Upper].Name != CurrentGun.UpperIdle(Shouldering)) {
                     if (Shouldering) {
                         Avatar.Animations.Play(CurrentGun.UpperIdle(Shouldering), (int)AnimChannels.Upper, TimeSpan.FromSeconds(0.10));
                     } else {
@@ -1417,8 +1417,8 @@ namespace DRARAVAN.AvatarWarfare {
             if (maxAmount < 0.1f) {
                 Sprint = false;
                 if (!FPSMode) {
-                    if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower] == null ||
-                        ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Name != "Stand") {
+                    if (Avatar.Animations[(int)AnimChannels.Lower] == null ||
+                        Avatar.Animations[(int)AnimChannels.Lower].Name != "Stand") {
                         Avatar.Animations.Play("Stand", (int)AnimChannels.Lower, TimeSpan.FromSeconds(0.25));
                     }
                 }
@@ -1461,10 +1461,10 @@ namespace DRARAVAN.AvatarWarfare {
                     walkSpeedFactor /= 2f;
                 }
                 if (LocalPosition.Y < -1.5f) { // We're below the fallDeath level, we want to slow down
-                    float f = -1.5f - LocalPosition.Y;
+                    float depth = -1.5f - LocalPosition.Y;
                     // Below Y -1.5, speed fades linearly to half by Y -2.5 and then stays at half.
-                    s *= (1 - Math.Min(f, 1)) * 0.5f + 0.5f;
-                    walkSpeedFactor *= (1 - Math.Min(f, 1)) * 0.5f + 0.5f;
+                    s *= (1 - Math.Min(depth, 1)) * 0.5f + 0.5f;
+                    walkSpeedFactor *= (1 - Math.Min(depth, 1)) * 0.5f + 0.5f;
                 }
 
                 // s is positive when walking backwards, since forward is -Z. Backward and sideways
@@ -1489,8 +1489,8 @@ namespace DRARAVAN.AvatarWarfare {
                 } else if (!_flyMode) {
                     if (absWalkAmount > absStrafeAmount) {
                         if (absWalkAmount < 0.8f) {
-                            if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower] == null ||
-                                ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Name != "Walk") {
+                            if (Avatar.Animations[(int)AnimChannels.Lower] == null ||
+                                Avatar.Animations[(int)AnimChannels.Lower].Name != "Walk") {
                                 Avatar.Animations.Play("Walk", (int)AnimChannels.Lower, TimeSpan.FromSeconds(0.25));
                             }
 
@@ -1498,38 +1498,38 @@ namespace DRARAVAN.AvatarWarfare {
                             if(Shouldering && Perk != Perks.Stalker) {
                                 t /= 2;
                             }
-                            _walkSpeed = ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Speed = 
+                            _walkSpeed = Avatar.Animations[(int)AnimChannels.Lower].Speed = 
                                  t;
                         } else {
-                            if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower] == null ||
-                                ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Name != "Run") {
+                            if (Avatar.Animations[(int)AnimChannels.Lower] == null ||
+                                Avatar.Animations[(int)AnimChannels.Lower].Name != "Run") {
                                 Avatar.Animations.Play("Run", (int)AnimChannels.Lower, TimeSpan.FromSeconds(0.25));
                             }
                             float t = 0.8f + (absWalkAmount - 0.8f);
                             if (Shouldering && Perk != Perks.Stalker) {
                                 t /= 2;
                             }
-                            _walkSpeed = ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Speed = t;
+                            _walkSpeed = Avatar.Animations[(int)AnimChannels.Lower].Speed = t;
                         }
                     } else {
                         if (absStrafeAmount > 0.1f) {
                             if (maxAmount > 0.8f) {
                                 // Running
-                                if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower] == null ||
-                                    ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Name != "Run") {
+                                if (Avatar.Animations[(int)AnimChannels.Lower] == null ||
+                                    Avatar.Animations[(int)AnimChannels.Lower].Name != "Run") {
                                     Avatar.Animations.Play("Run", (int)AnimChannels.Lower, TimeSpan.FromSeconds(0.25));
                                 }
                             } else {
                                 // Walking
-                                if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower] == null ||
-                                    ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Name != "Walk") {
+                                if (Avatar.Animations[(int)AnimChannels.Lower] == null ||
+                                    Avatar.Animations[(int)AnimChannels.Lower].Name != "Walk") {
                                     Avatar.Animations.Play("Walk", (int)AnimChannels.Lower, TimeSpan.FromSeconds(0.25));
                                 }
                             }
                         }
-                        ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Speed = absStrafeAmount;
+                        Avatar.Animations[(int)AnimChannels.Lower].Speed = absStrafeAmount;
                     }
-                    ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Reversed = walkAmount < 0.0f;
+                    Avatar.Animations[(int)AnimChannels.Lower].Reversed = walkAmount < 0.0f;
                 }
             }
             #endregion
@@ -1549,35 +1549,34 @@ namespace DRARAVAN.AvatarWarfare {
                         FPSCamera.FieldOfView = DefaultFOV / shoulderedMultiplier;
                         Avatar.EyePointCamera.FieldOfView = ShoulderedAvatarFOV;
                         AvatarHandsCamera.FieldOfView = ShoulderedAvatarFOV;
-                        // CollisionRadius is used here only as the value 0.25. Aim sensitivity
-                        // drops to a quarter while the gun is shouldered or moving between states.
-                        ControlSensitivity = CollisionRadius; 
+                        // Aim sensitivity drops to a quarter while the gun is shouldered or moving
+                        // between states.
+                        ControlSensitivity = 0.25f; 
                         break;
                     case AnimationState.UnShouldering:
                         FPSCamera.FieldOfView = Angle.Lerp(DefaultFOV / shoulderedMultiplier, DefaultFOV,
-                            ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Progress);
+                            Avatar.Animations[(int)AnimChannels.Upper].Progress);
                         Avatar.EyePointCamera.FieldOfView = Angle.Lerp(ShoulderedAvatarFOV, DefaultAvatarFOV,
-                            ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Progress);
+                            Avatar.Animations[(int)AnimChannels.Upper].Progress);
                         AvatarHandsCamera.FieldOfView = Avatar.EyePointCamera.FieldOfView;
-                        ControlSensitivity = CollisionRadius; 
+                        ControlSensitivity = 0.25f; 
                         break;
                     case AnimationState.Shouldering:
                         FPSCamera.FieldOfView = Angle.Lerp(DefaultFOV, DefaultFOV / shoulderedMultiplier,
-                            ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Progress);
+                            Avatar.Animations[(int)AnimChannels.Upper].Progress);
                         Avatar.EyePointCamera.FieldOfView = Angle.Lerp(DefaultAvatarFOV, ShoulderedAvatarFOV,
-                            ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Upper].Progress);
+                            Avatar.Animations[(int)AnimChannels.Upper].Progress);
                         AvatarHandsCamera.FieldOfView = Avatar.EyePointCamera.FieldOfView;
-                        ControlSensitivity = CollisionRadius; 
+                        ControlSensitivity = 0.25f; 
                         break;
                 }
             } 
-            // This is the speed multiplier applied in fly mode, not the gravity used by the
-            // physics.
-            float gravity = 8f;
+            // Speed multiplier applied in fly mode.
+            float flySpeed = 8f;
             if (_flyMode) {
                 Matrix orientation = FPSCamera.LocalToWorld;
-                Vector3 flyVelocity = Vector3.Multiply(orientation.Right, strafeAmount * walkSpeedFactor * gravity);
-                flyVelocity += Vector3.Multiply(orientation.Forward, -s * gravity);
+                Vector3 flyVelocity = Vector3.Multiply(orientation.Right, strafeAmount * walkSpeedFactor * flySpeed);
+                flyVelocity += Vector3.Multiply(orientation.Forward, -s * flySpeed);
                 PlayerPhysics.WorldVelocity = flyVelocity;
             } else if (InContact) {
                 // Horizontal speed is scaled by the cosine of the ground slope, so the player
@@ -1587,14 +1586,14 @@ namespace DRARAVAN.AvatarWarfare {
                     PlayerPhysics.LocalVelocity.Y, s * scaler);
             }
 
-            ((LayeredAnimationPlayer)Avatar.Animations).PlayAnimation((int)AnimChannels.Tilt,
+            Avatar.Animations.PlayAnimation((int)AnimChannels.Tilt,
                 _torsoPitchAnimation, TimeSpan.Zero);
             if (FPSMode) {
-                if (((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower] == null ||
-                        ((LayeredAnimationPlayer)Avatar.Animations)[(int)AnimChannels.Lower].Name != "Stand") {
+                if (Avatar.Animations[(int)AnimChannels.Lower] == null ||
+                        Avatar.Animations[(int)AnimChannels.Lower].Name != "Stand") {
                     Avatar.Animations.Play("Stand", (int)AnimChannels.Lower, TimeSpan.Zero);
                 }
-                ((LayeredAnimationPlayer)Avatar.Animations).ClearAnimation((int)AnimChannels.Head, TimeSpan.FromSeconds(0.25));
+                Avatar.Animations.ClearAnimation((int)AnimChannels.Head, TimeSpan.FromSeconds(0.25));
                 _torsoPitchAnimation.Progress = 0.5f;
             } else {
                 // Maps a torso pitch from -90 to 90 degrees onto Tilt progress 0..1. Level pitch

@@ -1,10 +1,10 @@
-// Stand-in for XNA 4.0's GamerServices AvatarBone, which MonoGame lacks: the bones of the 71-bone avatar skeleton the game names or casts.
+// Stand-in for XNA 4.0's GamerServices AvatarBone, which MonoGame lacks: the bones of the 71-bone avatar skeleton the game names.
 namespace Microsoft.Xna.Framework.GamerServices
 {
     /// <summary>
     /// A bone of the 71-bone avatar skeleton (the root is 0, parents before children).
-    /// Only the bones the game uses are named. The game casts 41 and 48 for the left- and right-hand attach
-    /// bones, which are SpecialLeft and SpecialRight.
+    /// Only the bones the game uses are named. SpecialLeft and SpecialRight are the left- and right-hand
+    /// attach bones.
     /// </summary>
     public enum AvatarBone
     {
