@@ -35,11 +35,11 @@ namespace DRARAVAN.AvatarWarfare.Achievements
         {
             get
             {
-                int num = PlayerStats.ShieldsTakenDownWithECMGrenade;
-                if (_lastAmount != num)
+                int amount = PlayerStats.ShieldsTakenDownWithECMGrenade;
+                if (_lastAmount != amount)
                 {
-                    _lastAmount = num;
-                    lastString = "(" + num + "/" + _shieldsToTakeDown + ") Shields";
+                    _lastAmount = amount;
+                    lastString = "(" + amount + "/" + _shieldsToTakeDown + ") Shields";
                 }
                 return lastString;
             }

@@ -43,11 +43,11 @@ namespace DRARAVAN.AvatarWarfare.Achievements
             {
                 // The progress string is rebuilt only when the count changes, which avoids a new
                 // string allocation every time the property is read.
-                int temp = PlayerStats.PlacedFirst;
-                if (_lastAmount != temp)
+                int amount = PlayerStats.PlacedFirst;
+                if (_lastAmount != amount)
                 {
-                    _lastAmount = temp;
-                    lastString = "(" + temp + "/" + _timesInFirst + ") First Places";
+                    _lastAmount = amount;
+                    lastString = "(" + amount + "/" + _timesInFirst + ") First Places";
 
                 }
                 return lastString; }

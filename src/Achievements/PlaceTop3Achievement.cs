@@ -25,8 +25,7 @@ namespace DRARAVAN.AvatarWarfare.Achievements
         {
             get
             {
-                string message = PlayerStats.PlaceTop3 ? "Placed In Top 3" : "Have Not Placed In Top 3";
-                return message;
+                return PlayerStats.PlaceTop3 ? "Placed In Top 3" : "Have Not Placed In Top 3";
             }
         }
     }

@@ -27,7 +27,7 @@ namespace DRARAVAN.AvatarWarfare.Achievements
         {
             get 
             {
-                return base.PlayerStats.TagsInMicroGrav >= _tags;
+                return PlayerStats.TagsInMicroGrav >= _tags;
             }
         }
 
@@ -37,7 +37,7 @@ namespace DRARAVAN.AvatarWarfare.Achievements
             {
                 // Divides by _tags, so _tags must be positive. For example, 3 of 10 tags gives
                 // 0.3, and the result is clamped to 1 once the goal is passed.
-                return MathHelper.Clamp((float)base.PlayerStats.TagsInMicroGrav / (float)_tags, 0, 1.0f);
+                return MathHelper.Clamp((float)PlayerStats.TagsInMicroGrav / (float)_tags, 0, 1.0f);
             }
         }
 
@@ -45,13 +45,13 @@ namespace DRARAVAN.AvatarWarfare.Achievements
         {
             get
             {
-                int val = base.PlayerStats.TagsInMicroGrav;
+                int amount = PlayerStats.TagsInMicroGrav;
                 // The string is rebuilt only when the count changes, for example "(3/10) Tags", so
                 // repeated reads do not allocate.
-                if (_lastAmount != val)
+                if (_lastAmount != amount)
                 {
-                    _lastAmount = val;
-                    lastString = "(" + val.ToString() + "/" + _tags.ToString() + ") Tags";
+                    _lastAmount = amount;
+                    lastString = "(" + amount.ToString() + "/" + _tags.ToString() + ") Tags";
                 }
                 return lastString;
             }

@@ -17,7 +17,7 @@ namespace DRARAVAN.AvatarWarfare.Achievements
 
         protected override bool IsSastified
         {
-            get { return this.PlayerStats.TotalKills >= _kills; }
+            get { return PlayerStats.TotalKills >= _kills; }
         }
 
         private string lastString;
@@ -34,13 +34,13 @@ namespace DRARAVAN.AvatarWarfare.Achievements
         {
             get
             {
-                int killstreak = PlayerStats.TotalKills;
+                int kills = PlayerStats.TotalKills;
                 // The text is rebuilt only when the count changes, so the display does not
                 // allocate a new string every frame; starting at -1 forces the first build.
-                if (_lastAmount != killstreak)
+                if (_lastAmount != kills)
                 {
-                    _lastAmount = killstreak;
-                    lastString = "(" + killstreak.ToString() + "/" + _kills.ToString() + ") Tags";
+                    _lastAmount = kills;
+                    lastString = "(" + kills.ToString() + "/" + _kills.ToString() + ") Tags";
                 }
                 return lastString;
             }
@@ -62,7 +62,7 @@ namespace DRARAVAN.AvatarWarfare.Achievements
 
         protected override bool IsSastified
         {
-            get { return this.PlayerStats.MeleeKills >= _meleeKills; }
+            get { return PlayerStats.MeleeKills >= _meleeKills; }
         }
 
         private string lastString;
@@ -104,7 +104,7 @@ namespace DRARAVAN.AvatarWarfare.Achievements
 
         protected override bool IsSastified
         {
-            get { return this.PlayerStats.TagsWithReflectedShot >= _tags; }
+            get { return PlayerStats.TagsWithReflectedShot >= _tags; }
         }
 
         private string lastString;
@@ -112,14 +112,14 @@ namespace DRARAVAN.AvatarWarfare.Achievements
 
         public override float ProgressTowardsUnlock
         {
-            get { return MathHelper.Clamp((float)this.PlayerStats.TagsWithReflectedShot / (float)_tags, 0f, 1f); }
+            get { return MathHelper.Clamp((float)PlayerStats.TagsWithReflectedShot / (float)_tags, 0f, 1f); }
         }
 
         public override string ProgressTowardsUnlockMessage
         {
             get
             {
-                int tags = this.PlayerStats.TagsWithReflectedShot;
+                int tags = PlayerStats.TagsWithReflectedShot;
                 if (_lastAmount != tags)
                 {
                     _lastAmount = tags;

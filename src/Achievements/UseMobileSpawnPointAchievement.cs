@@ -42,11 +42,11 @@ namespace DRARAVAN.AvatarWarfare.Achievements
             get 
             {
                 // Caches the string until the count changes, which avoids repeated allocation.
-                int temp = PlayerStats.SpawnPointsUsed;
-                if (_lastAmount != temp)
+                int amount = PlayerStats.SpawnPointsUsed;
+                if (_lastAmount != amount)
                 {
-                    _lastAmount = temp;
-                    lastString = "(" + temp + "/" + _spawnPointsUsed + ") Spawn Points";
+                    _lastAmount = amount;
+                    lastString = "(" + amount + "/" + _spawnPointsUsed + ") Spawn Points";
 
                 }
                 return lastString; }

@@ -34,11 +34,11 @@ namespace DRARAVAN.AvatarWarfare.Achievements
         {
             get
             {
-                int num = PlayerStats.TeamKillstreaksDeployed;
-                if(_lastAmount != num)
+                int amount = PlayerStats.TeamKillstreaksDeployed;
+                if(_lastAmount != amount)
                 {
-                    _lastAmount = num;
-                    lastString = "(" + num + "/" + _teamKillstreaks + ") Team Tagstreaks";
+                    _lastAmount = amount;
+                    lastString = "(" + amount + "/" + _teamKillstreaks + ") Team Tagstreaks";
                 }
                 return lastString;
             }

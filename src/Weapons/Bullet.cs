@@ -66,7 +66,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
             WaterSplashEffect = AvatarWarfareGame.Instance.Content.Load<ParticleEffect>("ParticleEffects\\WaterSplash");
         }
 
-        private DRARAVAN.Drawing.ModelEntity _tracer;
+        private ModelEntity _tracer;
 
         private GunClass GunFiredFrom;
 
@@ -142,7 +142,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
         private Bullet(Player shooter)
         {
             _tracer = new ModelEntity(_tracerModel);
-            _tracer.DrawPriority = 4;
+            _tracer.DrawPriority = (int)DrawPriorities.Tracers;
             _tracer.BlendState = BlendState.Additive;
             _tracer.DepthStencilState = DepthStencilState.DepthRead;
             _tracer.RasterizerState = RasterizerState.CullNone;
@@ -313,11 +313,11 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                     }
                     else if (c is Player && c != _shooter && !_firstUpdate)
                     {
-                        Player p1 = (Player)c;
+                        Player player = (Player)c;
 
                         // The body capsule runs from 0.25 above the feet to 0.25 below the avatar
                         // height, with radius 0.25. The head sphere sits on the capsule's top end.
-                        LineF3D line = new LineF3D(c.LocalPosition + new Vector3(0, 0.25f, 0), c.LocalPosition + new Vector3(0, p1.Avatar.AvatarHeight - 0.25f, 0));
+                        LineF3D line = new LineF3D(c.LocalPosition + new Vector3(0, 0.25f, 0), c.LocalPosition + new Vector3(0, player.Avatar.AvatarHeight - 0.25f, 0));
                         Capsule cap = new Capsule(line, 0.25f);
                         BoundingSphere head = new BoundingSphere(cap.Segment.End, 0.25f);
                         float? col, col2;
@@ -350,9 +350,9 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                             e = c;
                             LocalPosition = shootLine.GetValue(dist);
                             shootLine = new LineF3D(shootLine.GetValue(0), LocalPosition);
-                            Vector3 a = new Vector3(c.LocalPosition.X, 0, c.LocalPosition.Z);
-                            Vector3 b = new Vector3(LocalPosition.X, 0, LocalPosition.Z);
-                            Vector3 forward = a - b;
+                            Vector3 playerCenter = new Vector3(c.LocalPosition.X, 0, c.LocalPosition.Z);
+                            Vector3 hitPoint = new Vector3(LocalPosition.X, 0, LocalPosition.Z);
+                            Vector3 forward = playerCenter - hitPoint;
                             // Rotates the horizontal direction from hit point to player centre by
                             // 90°. Together with the vertical point this gives a vertical plane
                             // facing the bullet.
@@ -382,7 +382,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                 spark.LocalRotation = waterSplash.LocalRotation;
                 Scene.Children.Add(spark);
                 SoundManager.Instance.PlayInstance("Splash", Emitter);
-                waterSplash.DrawPriority = 6;
+                waterSplash.DrawPriority = (int)DrawPriorities.Effects;
             }
                 // The nearest hit, the last to set e, is reported with its plane.
                 if (e != null)

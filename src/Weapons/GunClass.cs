@@ -142,12 +142,12 @@ namespace DRARAVAN.AvatarWarfare.Weapons
         public string GunAbbrv = "";
         public string GunDefinition = "";
         public float DamageAmount = 0.2f;
-        public TimeSpan FireRate = TimeSpan.FromSeconds((double).1f);
-        public TimeSpan ReloadTime = TimeSpan.FromSeconds((double)3f);
-        public TimeSpan BoltTime = TimeSpan.FromSeconds((double)1f);
-        public TimeSpan ShoulderTime = TimeSpan.FromSeconds((double)0.5f);
-        public TimeSpan RaiseTime = TimeSpan.FromSeconds((double)1f);
-        public TimeSpan DropTime = TimeSpan.FromSeconds((double)1f);
+        public TimeSpan FireRate = TimeSpan.FromSeconds(.1f);
+        public TimeSpan ReloadTime = TimeSpan.FromSeconds(3f);
+        public TimeSpan BoltTime = TimeSpan.FromSeconds(1f);
+        public TimeSpan ShoulderTime = TimeSpan.FromSeconds(0.5f);
+        public TimeSpan RaiseTime = TimeSpan.FromSeconds(1f);
+        public TimeSpan DropTime = TimeSpan.FromSeconds(1f);
         public Angle Recoil = Angle.FromDegrees(3.0f);
         public int ShotsPerFire = 1;
 
@@ -163,7 +163,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
         /// The content folder must contain a "Model" asset with a bone named "BarrelTip"; a missing
         /// bone throws here, while the whole gun table is being built.
         /// </summary>
-        public GunClass(string assetFolder) : base(AvatarWarfareGame.Instance.Content.Load<Model>(System.IO.Path.Combine(assetFolder, @"Model")))
+        public GunClass(string assetFolder) : base(AvatarWarfareGame.Instance.Content.Load<Model>(Path.Combine(assetFolder, @"Model")))
         {
             this.AssetFolder = assetFolder;
 
@@ -218,37 +218,37 @@ namespace DRARAVAN.AvatarWarfare.Weapons
             _takeOutAnimation = GunAbbrv + "TakeOut";
             _boltAnimation = GunAbbrv + "Bolt";
 
-            string path = System.IO.Path.Combine(this.AssetFolder, @"Animation");
+            string path = Path.Combine(this.AssetFolder, @"Animation");
 
             AvatarAnimationManager manager = AvatarAnimationManager.Instance;
             ContentManager cm = AvatarWarfareGame.Instance.Content;
 
             manager.RegisterAnimation(_shoulderShootAnimation, 
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"ShoulderShoot")), true, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"ShoulderShoot")), true, new AvatarBone[] { AvatarBone.HandRight });
             manager.RegisterAnimation(_shoulderIdleAnimation, 
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"ShoulderIdle")), true, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"ShoulderIdle")), true, new AvatarBone[] { AvatarBone.HandRight });
             manager.RegisterAnimation(_shoulderWalkAnimation,
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"ShoulderWalk")), true, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"ShoulderWalk")), true, new AvatarBone[] { AvatarBone.HandRight });
 
 
             manager.RegisterAnimation(_shootAnimation,
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"Shoot")), true, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"Shoot")), true, new AvatarBone[] { AvatarBone.HandRight });
             manager.RegisterAnimation(_idleAnimation,
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"Idle")), true, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"Idle")), true, new AvatarBone[] { AvatarBone.HandRight });
             manager.RegisterAnimation(_walkAnimation,
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"Walk")), true, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"Walk")), true, new AvatarBone[] { AvatarBone.HandRight });
             manager.RegisterAnimation(_shoulderAnimation,
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"Shoulder")), false, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"Shoulder")), false, new AvatarBone[] { AvatarBone.HandRight });
             manager.RegisterAnimation(_reloadAnimation,
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"Reload")), false, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"Reload")), false, new AvatarBone[] { AvatarBone.HandRight });
             manager.RegisterAnimation(_takeOutAnimation,
-                cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"TakeOut")), false, new AvatarBone[] { AvatarBone.HandRight });
+                cm.Load<AnimationClip>(Path.Combine(path, @"TakeOut")), false, new AvatarBone[] { AvatarBone.HandRight });
             // The bolt clip is optional. When it fails to load, _boltAnimation stays null, and
             // callers must check for null before playing it.
             try
             {
                 manager.RegisterAnimation(_boltAnimation,
-                    cm.Load<AnimationClip>(System.IO.Path.Combine(path, @"Bolt")), false, new AvatarBone[] { AvatarBone.HandRight });
+                    cm.Load<AnimationClip>(Path.Combine(path, @"Bolt")), false, new AvatarBone[] { AvatarBone.HandRight });
             }
             catch (ContentLoadException)
             {
@@ -661,9 +661,9 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                     (hud.InnaccuracyMultiplier) * ((MaxInnaccuracy * hud.CrosshairSizeMultiplier) - (MinInnaccuracy * hud.CrosshairSizeMultiplier));
             }
 
-            // Reflect shots give a piercing count of 3; otherwise 0.
-            int piercing = hud.UsingReflectShots ? 3 : 0;
-            GunShotMessage.Send((LocalNetworkGamer)hud.LocalPlayer.Gamer, hud.GetShootingTarget(innaccuracy), piercing);
+            // Reflect shots give a bounce count of 3; otherwise 0.
+            int bounces = hud.UsingReflectShots ? 3 : 0;
+            GunShotMessage.Send((LocalNetworkGamer)hud.LocalPlayer.Gamer, hud.GetShootingTarget(innaccuracy), bounces);
             // Each shot sets the spread back to its maximum, so quick follow-up shots are the
             // least accurate.
             hud.InnaccuracyMultiplier = 1;

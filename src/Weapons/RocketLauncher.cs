@@ -42,8 +42,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons
         {
             ID = gunID;
             Automatic = false;
-            GunID type = ID;
-            switch (type)
+            switch (ID)
             {
                 case GunID.RPG:
                     this.GunName = "RPG-7";

@@ -112,10 +112,9 @@ namespace DRARAVAN.AvatarWarfare.Weapons
                 innaccuracy = MinInnaccuracy * hud.CrosshairSizeMultiplier + hud.InnaccuracyMultiplier * (MaxInnaccuracy * hud.CrosshairSizeMultiplier - MinInnaccuracy * hud.CrosshairSizeMultiplier);
 
 
-            // Reflect shots add 3 to the count sent. Otherwise 0 is sent and the receiver decides
-            // the pellets.
-            int numBullets = (hud.UsingReflectShots ? 3 : 0);
-            ShotgunShotMessage.Send((LocalNetworkGamer)hud.LocalPlayer.Gamer, innaccuracy, numBullets);
+            // Reflect shots give a bounce count of 3; otherwise 0.
+            int bounces = (hud.UsingReflectShots ? 3 : 0);
+            ShotgunShotMessage.Send((LocalNetworkGamer)hud.LocalPlayer.Gamer, innaccuracy, bounces);
             // Resets the spread multiplier to full after each shot.
             hud.InnaccuracyMultiplier = 1;
         }

@@ -65,11 +65,11 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
           if (!AvatarWarfareGame.Instance.GameScreen._environment.arenaCollsion.CollidesWith(line).HasValue)
           {
             // Stun length in seconds: an enemy grenade stuns twice as long as a teammate's.
-            float maxDamage = (this._shooter.Team == this._game.LocalPlayer.Team) ? 4 : 8;
+            float stunSeconds = (this._shooter.Team == this._game.LocalPlayer.Team) ? 4 : 8;
 
-            this._game.LocalPlayer.ConcussionTimer = new OneShotTimer(TimeSpan.FromSeconds(maxDamage));
+            this._game.LocalPlayer.ConcussionTimer = new OneShotTimer(TimeSpan.FromSeconds(stunSeconds));
 
-            DRARAVAN.Audio.SoundManager.Instance.SetGlobalVarible("Stunned", 1);
+            SoundManager.Instance.SetGlobalVarible("Stunned", 1);
 
             //if we are close but not on him.  could have more to do
             //with occlusion but whatever.
@@ -78,9 +78,9 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
               // Beyond 10 units the timer is advanced in proportion to distance. For example, an
               // enemy grenade at 15 units gives lineProp (5/10)*8 = 4, so the timer advances by 4
               // of its 8 seconds. At 20 units it advances by all 8.
-              float lineProp = ((20f - line.Length) / 10) * maxDamage;
+              float lineProp = ((20f - line.Length) / 10) * stunSeconds;
               this._game.LocalPlayer.ConcussionTimer.Update(TimeSpan.FromSeconds(
-              maxDamage - lineProp));
+              stunSeconds - lineProp));
             }
             this._game.SendStateMessage = true;
           }

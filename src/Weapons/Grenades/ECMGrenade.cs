@@ -112,13 +112,13 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
             }
 
 
-            base.LocalRotation = Quaternion.Identity;
+            LocalRotation = Quaternion.Identity;
 
             if (!_game.LocalPlayer.Dead)
             {
                 // Aimed one unit above the player's position so the line of sight targets the
                 // body, not the feet.
-                LineF3D localplayerRay = new LineF3D(base.LocalPosition, _game.LocalPlayer.LocalPosition + Vector3.UnitY);
+                LineF3D localplayerRay = new LineF3D(LocalPosition, _game.LocalPlayer.LocalPosition + Vector3.UnitY);
 
                 if (localplayerRay.Length < this.MaxDamageRadius)
                 {
@@ -159,20 +159,20 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
             explodeParticles.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90.0f).Radians);
 
 
-            ParticleEmitter sparkEffect = _sparkEffect.CreateEmitter(AvatarWarfareGame.Instance);
-            sparkEffect.Reset();
-            sparkEffect.Emitting = true;
-            sparkEffect.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90.0f).Radians);
+            ParticleEmitter sparkParticles = _sparkEffect.CreateEmitter(AvatarWarfareGame.Instance);
+            sparkParticles.Reset();
+            sparkParticles.Emitting = true;
+            sparkParticles.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90.0f).Radians);
 
 
-            Vector3 normal = Vector3.Reflect(this.GrenadePhysics.WorldVelocity, this.explodingPlane.Normal);
-            normal.Normalize();
+            Vector3 reflectedDirection = Vector3.Reflect(this.GrenadePhysics.WorldVelocity, this.explodingPlane.Normal);
+            reflectedDirection.Normalize();
 
             explodeParticles.LocalPosition = this.WorldPosition;
-            sparkEffect.LocalPosition = this.WorldPosition;
+            sparkParticles.LocalPosition = this.WorldPosition;
 
             this.Parent.Children.Add(explodeParticles);
-            this.Parent.Children.Add(sparkEffect);
+            this.Parent.Children.Add(sparkParticles);
 
             base.Explode();
         }

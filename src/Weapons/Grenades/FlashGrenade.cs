@@ -71,18 +71,18 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
 						SoundManager.Instance.SetGlobalVarible("Deafness", 1.0f);
 						// A flash from a teammate lasts 4 seconds and one from an opponent lasts
 						// 8.
-						float flashTimer = _shooter.Team == _game.LocalPlayer.Team ? 4 : 8;
+						float flashSeconds = _shooter.Team == _game.LocalPlayer.Team ? 4 : 8;
                         _game.LocalPlayer.FlashTimer = new
-                            OneShotTimer(TimeSpan.FromSeconds(flashTimer));
+                            OneShotTimer(TimeSpan.FromSeconds(flashSeconds));
                         if (explodedTo.Length > 10f)
                         {
                             // Beyond 10 units the flash fades in a straight line to nothing at 20.
                             // For example, at 15 units against an opponent, percent = 0.5 * 8 = 4,
                             // so 4 of the 8 seconds run off at once.
                             float percent = (20f - explodedTo.Length) / 10f;
-                            percent *= flashTimer;
+                            percent *= flashSeconds;
 
-                            _game.LocalPlayer.FlashTimer.Update(TimeSpan.FromSeconds(flashTimer - percent));
+                            _game.LocalPlayer.FlashTimer.Update(TimeSpan.FromSeconds(flashSeconds - percent));
                         }
                         
                         // Setting this flag makes the local player's state go out to the other
@@ -96,7 +96,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
             base.Explode();
         }
 
-        public override void OnCollisionWith(DRARAVAN.Drawing.Entity e, Plane collsionPlane)
+        public override void OnCollisionWith(Entity e, Plane collsionPlane)
         {
             if (Parent != null)
             {

@@ -38,18 +38,18 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
         protected Vector3 _lastPosition;
         protected bool _firstUpdate = true;
 
-        public Microsoft.Xna.Framework.Audio.AudioEmitter SoundEmitter = new Microsoft.Xna.Framework.Audio.AudioEmitter();
+        public AudioEmitter SoundEmitter = new AudioEmitter();
 
-        protected static DRARAVAN.Drawing.Particles.ParticleEffect _trailEffect;
-        protected static DRARAVAN.Drawing.Particles.ParticleEffect _spashEffect;
-        protected static DRARAVAN.Drawing.Particles.ParticleEffect _sparkEffect;
-        protected static DRARAVAN.Drawing.Particles.ParticleEffect _smokeEffect;
-        protected static DRARAVAN.Drawing.Particles.ParticleEffect _smokeGrenadeEffect;
+        protected static ParticleEffect _trailEffect;
+        protected static ParticleEffect _spashEffect;
+        protected static ParticleEffect _sparkEffect;
+        protected static ParticleEffect _smokeEffect;
+        protected static ParticleEffect _smokeGrenadeEffect;
 
         protected static Model _grenadeModel;
         protected static Model _tactGrenadeModel;
-        public static DRARAVAN.Drawing.Sprite[] Sprites = new DRARAVAN.Drawing.Sprite[7];
-        public static RankLevels[] UnlockRanks = new RankLevels[7];
+        public static Sprite[] Sprites = new Sprite[(int)GrenadeTypes.Count];
+        public static RankLevels[] UnlockRanks = new RankLevels[(int)GrenadeTypes.Count];
         public Player _shooter;
 
         protected ParticleEmitter _trailEmmiter;
@@ -114,13 +114,13 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
             _tactGrenadeModel = AvatarWarfareGame.Instance.Content.Load<Model>(cTactGrenadeModelName);
 
             // grenade icons
-            Sprites[4] = AvatarWarfareGame.Instance._dxtIconSprites["ConcussionGrenades"];
-            Sprites[2] = AvatarWarfareGame.Instance._dxtIconSprites["FlashGrenades"];
-            Sprites[0] = AvatarWarfareGame.Instance._dxtIconSprites["NormalGrenades"];
-            Sprites[3] = AvatarWarfareGame.Instance._dxtIconSprites["SmokeGrenades"];
-            Sprites[5] = AvatarWarfareGame.Instance._dxtIconSprites["SpawnPointGrenades"];
-            Sprites[1] = AvatarWarfareGame.Instance._dxtIconSprites["StickyGrenades"];
-            Sprites[6] = AvatarWarfareGame.Instance._dxtIconSprites["ECMGrenades"];
+            Sprites[(int)GrenadeTypes.Concussion] = AvatarWarfareGame.Instance._dxtIconSprites["ConcussionGrenades"];
+            Sprites[(int)GrenadeTypes.Flash] = AvatarWarfareGame.Instance._dxtIconSprites["FlashGrenades"];
+            Sprites[(int)GrenadeTypes.Normal] = AvatarWarfareGame.Instance._dxtIconSprites["NormalGrenades"];
+            Sprites[(int)GrenadeTypes.Smoke] = AvatarWarfareGame.Instance._dxtIconSprites["SmokeGrenades"];
+            Sprites[(int)GrenadeTypes.Spawn] = AvatarWarfareGame.Instance._dxtIconSprites["SpawnPointGrenades"];
+            Sprites[(int)GrenadeTypes.Sticky] = AvatarWarfareGame.Instance._dxtIconSprites["StickyGrenades"];
+            Sprites[(int)GrenadeTypes.ECM] = AvatarWarfareGame.Instance._dxtIconSprites["ECMGrenades"];
 
             UnlockRanks[(int)GrenadeTypes.Concussion] = RankLevels.SergeantMajor;
             UnlockRanks[(int)GrenadeTypes.ECM] = RankLevels.BrigadierGeneral;
@@ -335,7 +335,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
         protected virtual ParticleEmitter CreateTrailEffect(Color color)
         {
             var emitter = _trailEffect.CreateEmitter(AvatarWarfareGame.Instance);
-            emitter.DrawPriority = 6;
+            emitter.DrawPriority = (int)DrawPriorities.Effects;
             emitter.EntityColor = color;
 
             emitter.Emitting = true;
@@ -371,14 +371,14 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
 
             var velocity = GrenadePhysics.LocalVelocity;
 
-            Entity sparkEntity = null;
+            Entity hitEntity = null;
             Plane p = new Plane();
 
             for (int i = 0; i < collidees.Count; i++)
             {
-                var e2 = collidees[i];
+                var e = collidees[i];
 
-                if (CollidesAgainist(e2))
+                if (CollidesAgainist(e))
                 {
                     LineF3D line;
 
@@ -391,9 +391,9 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                     else
                         line = new LineF3D(_lastPosition, LocalPosition);
 
-                    if (e2 is DRARAVAN.AvatarWarfare.Environment.World)
+                    if (e is DRARAVAN.AvatarWarfare.Environment.World)
                     {
-                        var w = (DRARAVAN.AvatarWarfare.Environment.World)e2;
+                        var w = (DRARAVAN.AvatarWarfare.Environment.World)e;
 
                         Triangle3D t;
                         var dist = w.arenaCollsion.CollidesWith(line, out t);
@@ -404,22 +404,22 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                         {
                             LocalPosition = line.GetValue(dist.Value);
                             p = t.GetPlane();
-                            sparkEntity = e2;
+                            hitEntity = e;
                         }
                     }
-                    else if (e2 is Player)
+                    else if (e is Player)
                     {
                         // Skips the thrower, and skips players on the first frame so the grenade
                         // does not hit someone at the moment it is released.
-                        if (e2 != _shooter && _firstUpdate == false)
+                        if (e != _shooter && _firstUpdate == false)
                         {
-                            var p1 = (Player)e2;
+                            var player = (Player)e;
 
                             // Approximates the avatar as a vertical capsule of radius 0.25, inset
                             // 0.25 from the feet and from the top of the head.
                             var capsule = new Capsule(new LineF3D(
-                                e2.LocalPosition + new Vector3(0f, .25f, 0),
-                                e2.LocalPosition + new Vector3(0, p1.Avatar.AvatarHeight - .25f, 0)
+                                e.LocalPosition + new Vector3(0f, .25f, 0),
+                                e.LocalPosition + new Vector3(0, player.Avatar.AvatarHeight - .25f, 0)
                                 ), .25f);
 
                             // If the sweep starts inside the capsule it is ignored, so a grenade
@@ -437,13 +437,13 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                                         p = new Plane();
                                     else
                                     {
-                                        sparkEntity = e2;
+                                        hitEntity = e;
                                         LocalPosition = line.GetValue(amount);
 
-                                        var v1 = new Vector3(e2.LocalPosition.X, 0, e2.LocalPosition.Z);
-                                        var v2 = new Vector3(LocalPosition.X, 0, LocalPosition.Z);
+                                        var playerCenter = new Vector3(e.LocalPosition.X, 0, e.LocalPosition.Z);
+                                        var hitPoint = new Vector3(LocalPosition.X, 0, LocalPosition.Z);
 
-                                        var dif = v1 - v2;
+                                        var dif = playerCenter - hitPoint;
                                         // Turns the horizontal direction to the player by 90
                                         // degrees. The plane then contains the vertical and this
                                         // tangent, so its normal points away from the player's
@@ -462,8 +462,8 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                 }
             }
 
-            if (sparkEntity != null)
-                OnCollisionWith(sparkEntity, p);
+            if (hitEntity != null)
+                OnCollisionWith(hitEntity, p);
 
             // This position becomes the start of the next frame's sweep.
             _lastPosition = LocalPosition;

@@ -31,7 +31,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
         {
             get
             {
-                return TimeSpan.FromSeconds((double)5);
+                return TimeSpan.FromSeconds(5);
             }
         }
 
@@ -73,7 +73,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                 {
                     // The line ends one unit above the player's position, so the line-of-sight
                     // test aims at the body rather than the feet.
-                    LineF3D line = new LineF3D(base.LocalPosition, _game.LocalPlayer.LocalPosition + Vector3.UnitY);
+                    LineF3D line = new LineF3D(LocalPosition, _game.LocalPlayer.LocalPosition + Vector3.UnitY);
                     if (line.Length < this.MaxDamageRadius)
                     {
                         // Any hit against the arena geometry along the line blocks all damage, so
@@ -90,9 +90,9 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                             // Damage falls linearly with distance: with a radius of 10 and a
                             // distance of 4, the player takes 0.6 of the damage, halved again
                             // under BlastShield.
-                            float damage = (1.0f - line.Length / MaxDamageRadius) * dam; ;
+                            float damage = (1.0f - line.Length / MaxDamageRadius) * dam;
 
-                            bool dead = _game.GameScreen.HUD.ApplyDamage(damage, _shooter.Gamer.Id, base.LocalPosition);
+                            bool dead = _game.GameScreen.HUD.ApplyDamage(damage, _shooter.Gamer.Id, LocalPosition);
                             if (dead)
                             {
                                 _game.PlayerStats.GrenadeDeaths++;
@@ -107,32 +107,32 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                 }
 
             }
-            ParticleEmitter emit = _spashEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
-            emit.Reset();
-            emit.Emitting = true;
-            emit.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
+            ParticleEmitter spashEmitter = _spashEffect.CreateEmitter(AvatarWarfareGame.Instance);
+            spashEmitter.Reset();
+            spashEmitter.Emitting = true;
+            spashEmitter.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
 
-            ParticleEmitter emit2 = _sparkEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
-            emit2.Reset();
-            emit2.Emitting = true;
-            emit2.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
+            ParticleEmitter sparkEmitter = _sparkEffect.CreateEmitter(AvatarWarfareGame.Instance);
+            sparkEmitter.Reset();
+            sparkEmitter.Emitting = true;
+            sparkEmitter.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
 
-            ParticleEmitter emit3 = _smokeEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
-            emit3.Reset();
-            emit3.Emitting = true;
-            emit3.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
+            ParticleEmitter smokeEmitter = _smokeEffect.CreateEmitter(AvatarWarfareGame.Instance);
+            smokeEmitter.Reset();
+            smokeEmitter.Emitting = true;
+            smokeEmitter.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
             // This reflected direction is derived from the last surface hit, which OnCollisionWith
             // records in explodingPlane.
-            Vector3 normal = Vector3.Reflect(this.GrenadePhysics.WorldVelocity, explodingPlane.Normal);
-            normal.Normalize();
-            emit.LocalPosition = this.WorldPosition;
-            emit2.LocalPosition = this.WorldPosition;
-            emit3.LocalPosition = this.WorldPosition;
+            Vector3 reflectedDirection = Vector3.Reflect(this.GrenadePhysics.WorldVelocity, explodingPlane.Normal);
+            reflectedDirection.Normalize();
+            spashEmitter.LocalPosition = this.WorldPosition;
+            sparkEmitter.LocalPosition = this.WorldPosition;
+            smokeEmitter.LocalPosition = this.WorldPosition;
             // The emitters are added to the grenade's parent rather than the grenade, so they
             // outlive its removal.
-            this.Parent.Children.Add(emit);
-            this.Parent.Children.Add(emit2);
-            this.Parent.Children.Add(emit3);
+            this.Parent.Children.Add(spashEmitter);
+            this.Parent.Children.Add(sparkEmitter);
+            this.Parent.Children.Add(smokeEmitter);
 
             base.Explode();
         }
@@ -157,7 +157,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                 // squared speed it comes to rest silently.
                 if (this.GrenadePhysics.LocalVelocity.LengthSquared() > .5f)
                 {
-                    DRARAVAN.Audio.SoundManager.Instance.PlayInstance("Hit", this.SoundEmitter);
+                    SoundManager.Instance.PlayInstance("Hit", this.SoundEmitter);
                 }
                 else
                 {

@@ -56,7 +56,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
         protected override ParticleEmitter CreateTrailEffect(Color color)
         {
             ParticleEmitter trail = _smokeTrail.CreateEmitter(AvatarWarfareGame.Instance);
-            trail.DrawPriority = 6;
+            trail.DrawPriority = (int)DrawPriorities.Effects;
             trail.EntityColor = color;
             trail.Emitting = true;
             return trail;
@@ -99,8 +99,8 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
             particleEmitter.Emitting = true;
             particleEmitter.LocalRotation = Quaternion.CreateFromAxisAngle(Vector3.Left, Angle.FromDegrees(90).Radians);
 
-            Vector3 pos = Vector3.Reflect(GrenadePhysics.WorldVelocity, explodingPlane.Normal);
-            pos.Normalize();
+            Vector3 reflectedDirection = Vector3.Reflect(GrenadePhysics.WorldVelocity, explodingPlane.Normal);
+            reflectedDirection.Normalize();
 
             particleEmitter.LocalPosition = WorldPosition;
 

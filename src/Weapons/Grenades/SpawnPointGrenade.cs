@@ -85,7 +85,7 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
                 {
                     // Lit for the first 0.1 s of each 1 s cycle, giving a short green blink once a
                     // second.
-                    if (this._flashTimer.ElaspedTime.TotalSeconds < 0.10000000149011612)
+                    if (this._flashTimer.ElaspedTime.TotalSeconds < 0.1f)
                     {
                         this._light.Visible = true;
                         this._light.LightColor = Color.Green;

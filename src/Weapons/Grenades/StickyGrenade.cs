@@ -67,9 +67,9 @@ namespace DRARAVAN.AvatarWarfare.Weapons.Grenades
 
                 // In the last 2 seconds the light stays on for a shorter part of each cycle, and
                 // the cycle itself shortens to 0.156 s, so it blinks faster.
-                float period = (_lifeTime <= TimeSpan.FromSeconds(2) ? 0.075f : 0.1f);
+                float lightOnTime = (_lifeTime <= TimeSpan.FromSeconds(2) ? 0.075f : 0.1f);
                 _flashTimer.Update(gameTime.ElapsedGameTime);
-                if (_flashTimer.ElaspedTime.TotalSeconds < period)
+                if (_flashTimer.ElaspedTime.TotalSeconds < lightOnTime)
                 {
                     _light.Visible = true;
                     _light.LightColor = Color.Red;
