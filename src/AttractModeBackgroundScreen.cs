@@ -104,7 +104,7 @@ namespace DRARAVAN.AvatarWarfare
             SkySphere sphere = new SkySphere(_game.GraphicsDevice, 500, Vector3.Zero, 20,
                                              skySphereEffect, nightSkyTexture);
             // Negative priority draws the sky before other entities.
-            sphere.DrawPriority = -10;
+            sphere.DrawPriority = (int)DrawPriorities.Sky;
             
             _helicopter = new Helicopter(helo, heloBlades, _environment.arenaNodes, _mainScene, sphere, _game, _lighting);
 

@@ -577,9 +577,9 @@ namespace DRARAVAN.AvatarWarfare
 
         public void ProcessAuthorData(byte[] data)
         {
-            byte[] gogo = SecurityTools.DecryptData(_banListKey, data);
+            byte[] decrypted = SecurityTools.DecryptData(_banListKey, data);
 
-            System.IO.MemoryStream stream = new System.IO.MemoryStream(gogo);
+            System.IO.MemoryStream stream = new System.IO.MemoryStream(decrypted);
             System.IO.BinaryReader reader = new System.IO.BinaryReader(stream);
             int bancount = reader.ReadInt32();
             for (int i = 0; i < bancount; ++i)
@@ -762,7 +762,7 @@ namespace DRARAVAN.AvatarWarfare
         protected override void OnGamerJoined(NetworkGamer gamer)
         {
             LocalNetworkGamer lg = CurrentNetworkSession.LocalGamers[0];
-            System.Console.WriteLine("Player Joined: " + gamer.Gamertag );
+            Console.WriteLine("Player Joined: " + gamer.Gamertag );
             if (gamer == lg)
             {
                 MyNetworkGamer = lg;
@@ -786,7 +786,7 @@ namespace DRARAVAN.AvatarWarfare
             {
                 return;
             }
-            System.Console.WriteLine("Player Left: " + gamer.Gamertag );
+            Console.WriteLine("Player Left: " + gamer.Gamertag );
             if (gamer.Tag != null)
             {
             
@@ -812,9 +812,9 @@ namespace DRARAVAN.AvatarWarfare
             {
                 if (CurrentNetworkSession.AllGamers.Count <= _gamersToGoBackToFreeForAll)
                 {
-                    if (CurrentNetworkSession.SessionProperties[(int)NetworkProps.GameMode] != 0)
+                    if (CurrentNetworkSession.SessionProperties[(int)NetworkProps.GameMode] != (int)GameMode.FreeForAll)
                     {
-                        CurrentNetworkSession.SessionProperties[(int)NetworkProps.GameMode] = (int)DRARAVAN.AvatarWarfare.GameMode.FreeForAll;
+                        CurrentNetworkSession.SessionProperties[(int)NetworkProps.GameMode] = (int)GameMode.FreeForAll;
                         FreeForAllGameMessage.Send(MyNetworkGamer);
                         BroadcastTextMessage.Send(MyNetworkGamer, "Game Mode Changed To: Free For All");
                     }
@@ -830,7 +830,7 @@ namespace DRARAVAN.AvatarWarfare
         public void GetNetworkSessions(GotSessionsCallback callback)
         {
             NetworkSessionProperties props = new NetworkSessionProperties();
-            props[(int)NetworkProps.Version] = (int)4;
+            props[(int)NetworkProps.Version] = NetworkVersion;
           
             NetworkSession.BeginFind(NetworkSessionType.PlayerMatch, new SignedInGamer[] { Screen.CurrentGamer }, props, new AsyncCallback((result) =>
                 {
@@ -867,8 +867,8 @@ namespace DRARAVAN.AvatarWarfare
         public void HostGame(bool local, SuccessCallback callback)
         {
             NetworkSessionProperties props = new NetworkSessionProperties();
-            props[(int)NetworkProps.Version] = (int)4;
-            props[(int)NetworkProps.GameMode] = (int)DRARAVAN.AvatarWarfare.GameMode.FreeForAll;
+            props[(int)NetworkProps.Version] = NetworkVersion;
+            props[(int)NetworkProps.GameMode] = (int)GameMode.FreeForAll;
 
             if (local)
             {
@@ -1042,7 +1042,7 @@ namespace DRARAVAN.AvatarWarfare
                                     if (GameMode != GameMode.TeamDeathmatch)
                                     {
                                         GameMode = GameMode.TeamDeathmatch;
-                                        CurrentNetworkSession.SessionProperties[(int)NetworkProps.GameMode] = (int)DRARAVAN.AvatarWarfare.GameMode.TeamDeathmatch;
+                                        CurrentNetworkSession.SessionProperties[(int)NetworkProps.GameMode] = (int)GameMode.TeamDeathmatch;
                                         TeamAssignmentMessage.Send(MyNetworkGamer, CurrentNetworkSession.AllGamers, true);
                                         BroadcastTextMessage.Send(MyNetworkGamer, "Game Mode Changed To: Team Deathmatch");
                                     }
@@ -1228,9 +1228,9 @@ namespace DRARAVAN.AvatarWarfare
                     AddPlayerShotPointsMessage.Send(MyNetworkGamer, p.Gamer, ph.GunFiredFrom, ph.Headshot);
                 }
                 // Process hit
-                Player player2 = (Player)message.Sender.Tag;
+                Player attacker = (Player)message.Sender.Tag;
                 GameScreen.HUD.HitByGun(ph.GunFiredFrom);
-                float damage = player2.CurrentGun.DamageAmount;
+                float damage = attacker.CurrentGun.DamageAmount;
                 if (ph.Headshot)
                 {
                     damage *= 2;
@@ -1238,7 +1238,7 @@ namespace DRARAVAN.AvatarWarfare
 
                 GameScreen.HUD.HitByReflectedShot = ph.ReflectedShot;
 
-                if (GameScreen.HUD.ApplyDamage(damage, player2.Gamer.Id, player2.LocalPosition ))
+                if (GameScreen.HUD.ApplyDamage(damage, attacker.Gamer.Id, attacker.LocalPosition ))
                 {
                     ph.GunFiredFrom.CausedDeath();
                 }
@@ -1263,8 +1263,8 @@ namespace DRARAVAN.AvatarWarfare
                     AddPlayerMeleePointsMessage.Send(MyNetworkGamer, p.Gamer);
                 }
                                                         
-                Player player2 = (Player)message.Sender.Tag;
-                Vector3 posDiff = player2.LocalPosition - LocalPlayer.LocalPosition;
+                Player attacker = (Player)message.Sender.Tag;
+                Vector3 posDiff = attacker.LocalPosition - LocalPlayer.LocalPosition;
 
                 posDiff = Vector3.TransformNormal(posDiff, LocalPlayer.WorldToLocal);
 
@@ -1329,27 +1329,27 @@ namespace DRARAVAN.AvatarWarfare
 
                         if (lastHitGamerID == _localPlayer.Gamer.Id)
                         {
-                            if (!this.GameScreen.MicroGravTimer.Expired)
+                            if (!GameScreen.MicroGravTimer.Expired)
                             {
-                                this.PlayerStats.TagsInMicroGrav++;
+                                PlayerStats.TagsInMicroGrav++;
                             }
 
                             if (!deceased.ConcussionTimer.Expired)
                             {
-                                this.PlayerStats.StunnedOpponentTags++;
+                                PlayerStats.StunnedOpponentTags++;
                             }
                             if (LocalPlayer.Cloak)
                             {
-                                this.PlayerStats.TagsWhileUsingOpticCamo++;
+                                PlayerStats.TagsWhileUsingOpticCamo++;
                             }
                             if (LocalPlayer.Shielded)
                             {
-                                this.PlayerStats.TagsWhileUsingShield++;
+                                PlayerStats.TagsWhileUsingShield++;
                             }
 
                             if (pk.KilledByReflectiveShot)
                             {
-                                this.PlayerStats.TagsWithReflectedShot++;                                
+                                PlayerStats.TagsWithReflectedShot++;                                
                             }
 
                             GameScreen.HUD.PointsEarned(100 + assistBonus, "Tag");
@@ -1415,8 +1415,8 @@ namespace DRARAVAN.AvatarWarfare
 
             if (message.Sender.Tag != null)  // Player already exists
             {
-                Player deceased = (Player)message.Sender.Tag;
-                if (deceased.Team != _localPlayer.Team)
+                Player hitPlayer = (Player)message.Sender.Tag;
+                if (hitPlayer.Team != _localPlayer.Team)
                 {
                     if (ghm.GrenadeType == GrenadeTypes.ECM)
                     {
@@ -1435,7 +1435,7 @@ namespace DRARAVAN.AvatarWarfare
 
                     // No points for hitting shielded players
                     {
-                        if (!deceased.Shielded)
+                        if (!hitPlayer.Shielded)
                         {
                             PlayerStats.GrenadePlayerHits++;
                             GameScreen.HUD.PointsEarned(10, "");
@@ -1520,7 +1520,7 @@ namespace DRARAVAN.AvatarWarfare
             bool isHost = localGamer.IsHost;
             bool isEcho = message.Sender == localGamer;
 
-            if ((int)CurrentNetworkSession.SessionProperties[(int)NetworkProps.Version].Value != 4)
+            if (CurrentNetworkSession.SessionProperties[(int)NetworkProps.Version].Value != NetworkVersion)
             {
                 EndGame();
                 FrontEnd.ShowUIDialog("Session Ended", "You have a different version of the game than the host.", false);
@@ -1616,9 +1616,9 @@ namespace DRARAVAN.AvatarWarfare
                         };
                         break;
                     case AWMessage.MessageTypes.KillstreakMessage:
-                        if (this.GameScreen != null)
+                        if (GameScreen != null)
                         {
-                            this.GameScreen.HUD.killStreakManager.ProcessMessage(message);
+                            GameScreen.HUD.killStreakManager.ProcessMessage(message);
                         }
                         break;
                 }
@@ -1650,7 +1650,7 @@ namespace DRARAVAN.AvatarWarfare
 
             LoadPlayerData();
             Brightness = PlayerStats.brightness;
-            AchievementManager = new DRARAVAN.AvatarWarfare.Achievements.AWAchievementManager(this);
+            AchievementManager = new AWAchievementManager(this);
 
 
             IAsyncResult result = AvatarDescription.BeginGetFromGamer(gamer, null, null);

@@ -177,7 +177,7 @@ namespace DRARAVAN.AvatarWarfare
             // The overlay goes from opaque black to transparent over the 3 second timer.
             // NonPremultiplied blending is needed so the alpha in these colors is read as plain
             // alpha.
-            this.SpriteBatch.Draw(_game.DummyTexture, e.Device.Viewport.Bounds, Color.Lerp(new Color(0f, 0f, 0f, 1f), new Color(0, 0, 0, 0), (float)_fadeTimer.PercentComplete));
+            this.SpriteBatch.Draw(_game.DummyTexture, e.Device.Viewport.Bounds, Color.Lerp(new Color(0f, 0f, 0f, 1f), new Color(0, 0, 0, 0), _fadeTimer.PercentComplete));
             this.SpriteBatch.End();
         }
 
@@ -282,7 +282,7 @@ namespace DRARAVAN.AvatarWarfare
             // The timer runs in the draw pass and is reset each time it expires, so the text
             // flashes from white to blue every half second.
             textFlashTimer.Update(e.GameTime.ElapsedGameTime);
-            Color textFlashColor = Color.Lerp(Color.White, AWColors.MenuBlue, (float)textFlashTimer.PercentComplete);
+            Color textFlashColor = Color.Lerp(Color.White, AWColors.MenuBlue, textFlashTimer.PercentComplete);
 
             if (textFlashTimer.Expired)
             {

@@ -418,7 +418,7 @@ namespace DRARAVAN.AvatarWarfare
             mainScene.Children.Add(dl);
 
             _sky = new SkySphere(_game.GraphicsDevice, 500f, Vector3.Zero, 20, skySphereEffect, nightSkyTexture);
-            _sky.DrawPriority = -10;
+            _sky.DrawPriority = (int)DrawPriorities.Sky;
 
             mainScene.Children.Add(_environment);
 
@@ -632,7 +632,7 @@ namespace DRARAVAN.AvatarWarfare
                             // This fades the radar blips over the last 3 seconds, from 42s to 45s
                             // of the timer. At 43.5s, fade = 1.5/3 = 0.5. Past 45s the value turns
                             // negative, and Color clamps it to 0.
-                            float fade = (float)(45.0f - (float)HUD.AdvRadarTimer.ElaspedTime.TotalSeconds) / 3f;
+                            float fade = (45.0f - (float)HUD.AdvRadarTimer.ElaspedTime.TotalSeconds) / 3f;
                             color = new Color(fade, 0, 0, fade);
 
                         }
@@ -855,7 +855,7 @@ namespace DRARAVAN.AvatarWarfare
                             friendCount++;
 
                         }
-                        else if (driver.DrawNametag == true)
+                        else if (driver.DrawNametag)
                         {
                             LineF3D line = new LineF3D(_localPlayer.LocalPosition + Vector3.UnitY, driver.LocalPosition + Vector3.UnitY);
                             float? collidesWith = AvatarWarfareGame.Instance.GameScreen._environment.arenaCollsion.CollidesWith(line);
@@ -866,7 +866,7 @@ namespace DRARAVAN.AvatarWarfare
                             }
                         }
 
-                        if (driver.Visible == true && driver.DrawNametag == true && HUD.ECMGrenadeTimer.Expired && _localPlayer.FlashTimer.Expired)
+                        if (driver.Visible && driver.DrawNametag && HUD.ECMGrenadeTimer.Expired && _localPlayer.FlashTimer.Expired)
                         {
                             Vector3 namePos = driver.LocalPosition + new Vector3(0, 2, 0);
                             Vector4 rp4 = Vector4.Transform(namePos, viewProjection);

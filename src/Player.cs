@@ -331,7 +331,7 @@ namespace DRARAVAN.AvatarWarfare {
             _muzzleFlashLight.Visible = false;
             Children.Add(_muzzleFlashLight);
 
-            Avatar.DrawPriority = -4;
+            Avatar.DrawPriority = (int)DrawPriorities.Player;
             SetupAnimation();
             Avatar.EyePointCamera.Children.Add(AvatarHandsCamera);
 
@@ -364,7 +364,7 @@ namespace DRARAVAN.AvatarWarfare {
             _shadow.LocalPosition = new Vector3(0, 0.05f, 0);
             _shadow.BlendState = BlendState.AlphaBlend;
             _shadow.DepthStencilState = DepthStencilState.DepthRead;
-            _shadow.DrawPriority = -1;
+            _shadow.DrawPriority = (int)DrawPriorities.Shadows;
             Children.Add(_shadow);
 
             PutItemInHand(GunID.Colt);

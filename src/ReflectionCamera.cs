@@ -35,18 +35,18 @@ namespace DRARAVAN.AvatarWarfare
             if (_view.Camera is PerspectiveCamera)
             {
                 // get perspective camera
-                PerspectiveCamera view = (PerspectiveCamera)_view.Camera;
+                PerspectiveCamera viewCamera = (PerspectiveCamera)_view.Camera;
 
                 // copy properties off of the view camera
-                FieldOfView = view.FieldOfView;
-                NearPlane = view.NearPlane;
-                FarPlane = view.FarPlane;
+                FieldOfView = viewCamera.FieldOfView;
+                NearPlane = viewCamera.NearPlane;
+                FarPlane = viewCamera.FarPlane;
                 // The inverse of the view matrix is the camera's world transform.
-                LocalToParent = Matrix.Invert(view.View);
+                LocalToParent = Matrix.Invert(viewCamera.View);
 
                 // The camera is mirrored only while the eye is above the water. The plane holds y
                 // equal to the water height, e.g. water at y = 2 gives d = -2.
-                if (view.WorldPosition.Y > _waterPlane.WorldPosition.Y)
+                if (viewCamera.WorldPosition.Y > _waterPlane.WorldPosition.Y)
                 {
                     Plane plane = new Plane(0, 1, 0, -_waterPlane.WorldPosition.Y);
                     LocalToParent *= Matrix.CreateReflection(plane);

@@ -125,7 +125,7 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             _startLocation = startLoc;
 
             _tracer = new ModelEntity(_tracerModel);
-            _tracer.DrawPriority = 4;
+            _tracer.DrawPriority = (int)DrawPriorities.Tracers;
             _tracer.BlendState = BlendState.Additive;
             _tracer.DepthStencilState = DepthStencilState.DepthRead;
             _tracer.RasterizerState = RasterizerState.CullNone;
@@ -138,23 +138,23 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             this.Physics = new BasicPhysics(this);
         }
 
-        public override void OnCollisionWith(Entity e, Microsoft.Xna.Framework.Plane collsionPlane)
+        public override void OnCollisionWith(Entity e, Plane collsionPlane)
         {
             // The Parent check stops effects being spawned twice if the bullet was already removed
             // this frame.
             if (this.Parent != null)
             {
-                ParticleEmitter spark = _spashEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
+                ParticleEmitter flash = _spashEffect.CreateEmitter(AvatarWarfareGame.Instance);
+                flash.Reset();
+                flash.Emitting = true;
+
+                ParticleEmitter spark = _sparkEffect.CreateEmitter(AvatarWarfareGame.Instance);
                 spark.Reset();
                 spark.Emitting = true;
 
-                ParticleEmitter smoke = _sparkEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
+                ParticleEmitter smoke = _smokeEffect.CreateEmitter(AvatarWarfareGame.Instance);
                 smoke.Reset();
                 smoke.Emitting = true;
-
-                ParticleEmitter bulletHole = _smokeEffect.CreateEmitter((DRARAVANGame)AvatarWarfareGame.Instance);
-                bulletHole.Reset();
-                bulletHole.Emitting = true;
 
                 // The effects face along the velocity reflected off the surface, so particles
                 // spray away from the wall.
@@ -163,17 +163,17 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
 
                 Matrix l2p = Matrix.CreateWorld(this.WorldPosition, -p, Vector3.Up);
 
-                smoke.LocalToParent = l2p;
                 spark.LocalToParent = l2p;
-                bulletHole.LocalToParent = l2p;
+                flash.LocalToParent = l2p;
+                smoke.LocalToParent = l2p;
 
-                smoke.DrawPriority = 7;
                 spark.DrawPriority = 7;
-                bulletHole.DrawPriority = 6;
+                flash.DrawPriority = 7;
+                smoke.DrawPriority = (int)DrawPriorities.Effects;
 
-                this.Parent.Children.Add(bulletHole);
                 this.Parent.Children.Add(smoke);
                 this.Parent.Children.Add(spark);
+                this.Parent.Children.Add(flash);
 
                 // Velocity is zeroed so a reused bullet does not keep its old motion.
                 this.BulletPhysics.WorldVelocity = new Vector3(0f, 0f, 0f);
@@ -182,7 +182,7 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             base.OnCollisionWith(e, collsionPlane);
         }
 
-        List<DRARAVAN.Drawing.Drawing2D.Polygon2D.IntersectionData> intersections = new List<DRARAVAN.Drawing.Drawing2D.Polygon2D.IntersectionData>();
+        List<Polygon2D.IntersectionData> intersections = new List<Polygon2D.IntersectionData>();
 
         List<Polygon2D> colPolys = new List<Polygon2D>();
         public static Plane FromLine(LineF2D line)

@@ -86,7 +86,7 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             _muzzleFlashLight.Visible = false;
             Children.Add(_muzzleFlashLight);
 
-            DrawPriority = -4;
+            DrawPriority = (int)DrawPriorities.Player;
 
             SetupAnimation(id);
 
@@ -94,7 +94,7 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             _shadow.LocalPosition = new Vector3(0, .05f, 0);
             _shadow.BlendState = BlendState.AlphaBlend;
             _shadow.DepthStencilState = DepthStencilState.DepthRead;
-            _shadow.DrawPriority = -1;
+            _shadow.DrawPriority = (int)DrawPriorities.Shadows;
             Children.Add(_shadow);
 
             // Each soldier picks red or green at random, with equal odds.

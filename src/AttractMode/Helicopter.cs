@@ -171,7 +171,7 @@ namespace DRARAVAN.AvatarWarfare.AttractMode
             bladesSoundCue = SoundManager.Instance.PlayInstance("helicopterblades", emitter);
 
             // seat player if player is in the system
-            if (DRARAVAN.Drawing.UI.Screen.CurrentGamer != null)
+            if (Screen.CurrentGamer != null)
             {
                 AttractPlayer seatedAvatar = new AttractPlayer(1, Screen.CurrentGamer);
                 seatedAvatar.Animations.Play("AttractSitPose", 0, TimeSpan.Zero);

@@ -115,8 +115,8 @@ namespace DRARAVAN.AvatarWarfare.Environment
                                                 Matrix world, Matrix view, Matrix projection)
         {
             // The camera position is the translation of the inverted view matrix.
-            Matrix viewMatrix = Matrix.Invert(view);
-            Vector3 eyePos = viewMatrix.Translation;
+            Matrix inverseView = Matrix.Invert(view);
+            Vector3 eyePos = inverseView.Translation;
 
             LightEffect lightEffect = effect as LightEffect;
             if (lightEffect != null)

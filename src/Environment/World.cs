@@ -150,12 +150,12 @@ namespace DRARAVAN.AvatarWarfare.Environment
                 }
                 // Only the yaw of the bone's rotation is kept. Pitch and roll from the marker are
                 // dropped, and the light turns about the Down axis alone.
-                mb.Transform.Decompose( out position, out rotation, out scale);
+                mb.Transform.Decompose( out scale, out rotation, out position);
                 rot = new EulerAngle( rotation );
 
                 rotation = Quaternion.CreateFromAxisAngle(Vector3.Down, rot.Yaw.Radians);
 
-                pl.LocalPosition = scale;
+                pl.LocalPosition = position;
                 pl.LocalRotation = rotation;
                 this.Children.Add(pl);
 
@@ -201,8 +201,8 @@ namespace DRARAVAN.AvatarWarfare.Environment
             ModelEntity add = new ModelEntity( arenaadd );
 
             // A lower DrawPriority is meant to make the opaque ground come before the alpha layer.
-            groundEnt.DrawPriority = -3;
-            groundAlpha.DrawPriority = -2;
+            groundEnt.DrawPriority = (int)DrawPriorities.Environment;
+            groundAlpha.DrawPriority = (int)DrawPriorities.EnvironmentAlpha;
             this.Children.Add( groundEnt );
             this.Children.Add( groundAlpha );
             // The additive layer only adds light on top of what is already drawn. DepthRead lets
