@@ -15,7 +15,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Slips of the first commit that gave wrong results.
+    /// Rules the game once got wrong, each with the case that showed it.
     /// </summary>
     [Collection("Game")]
     public class SlipTests
